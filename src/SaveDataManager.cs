@@ -1,0 +1,123 @@
+using UnityEngine;
+using System.Collections;
+using Parse;
+using Newtonsoft.Json;
+
+/// <summary>
+/// Loadable system that keeps player progress in one JSON file; GetSaveDataModel stays null until
+/// StartLoad has run.
+/// </summary>
+public class SaveDataManager : ZalviZo.Singleton<SaveDataManager>, LoadableSystem
+{
+    private SaveDataModel m_progressModel;
+
+    private static string s_localProgressModelPath;
+	
+    private bool m_isLoaded;
+	
+    public event System.Action OnSaveDataUpdated;
+    private void Awake()
+    {
+        // Path is set in Awake, so Save and StartLoad must not run before this object has woken.
+        s_localProgressModelPath = DataPathResolver.persistentDataPath + "/ProgressModel.json";
+        ZalviZo.Singleton<SystemLoader>.Instance.RegisterLoadable(this, name);
+        ZalviZo.Singleton<DebugPanel>.Instance.RegisterCallback(DebugMenu);
+    }
+
+    private void DebugMenu()
+    {
+        if (GUILayout.Button("Complete All Levels up to last"))
+        {
+            var allcategories = ZalviZo.Singleton<GameData>.Instance.GetAllCategoryGroups();
+            for (int c0 = 0; c0 < allcategories.Count; c0++)
+            {
+                CategoryGroup cat = allcategories[c0];
+                for (int c1 = 0; c1 < cat.BoardGroups.Length;c1++)
+                {
+                    BoardGroup bg = cat.BoardGroups[c1];
+                    BoardTemplate[] all = bg.GetBoardTemplates(ZalviZo.Singleton<GameState>.Instance.GetGameDataLanguageCode());
+                    for (int c2 = 0; c2 < all.Length; c2++)
+                    {
+                        // Skips only the very last board of the last group in the last category,
+                        // leaving exactly one level to play.
+                        if (c0 == allcategories.Count-1 && c1 == cat.BoardGroups.Length - 1 && c2 == all.Length - 1)
+                        {
+                            continue;
+                        }
+                        BoardTemplate t = all[c2];
+                        SaveDataManager.Instance.GetSaveDataModel().MarkLevelComplete(bg, t);
+                    }
+
+                }
+            }
+            SaveDataManager.Instance.Save();
+        }
+    }
+
+    public SaveDataModel GetSaveDataModel()
+    {
+        return m_progressModel;
+    }
+
+    public void Save()
+    {
+        // A direct save makes any pending delayed save redundant, so it is cancelled first.
+        StopCoroutine("DoDelayedSave");
+        // The whole model is rewritten each time; there is no partial or incremental save.
+        var jsonstring = JsonConvert.SerializeObject(m_progressModel, Newtonsoft.Json.Formatting.Indented);
+        FileSystem.Provider.WriteAllText(s_localProgressModelPath, FileSystem.FileType.SaveData, jsonstring);
+        if (OnSaveDataUpdated != null)
+        {
+            OnSaveDataUpdated();
+        }
+    }
+
+    public void QueueSave()
+    {
+        // Restarting the coroutine debounces saves: repeated calls within 4 seconds collapse into
+        // one write.
+        StopCoroutine("DoDelayedSave");
+        StartCoroutine("DoDelayedSave");
+    }
+    private IEnumerator DoDelayedSave()
+    {
+        yield return new WaitForSeconds(4f);
+        // Guards against a queued save firing before StartLoad has created the model.
+        if (GetSaveDataModel() != null)
+        {
+            Save();
+        }
+    }
+
+    public bool IsLoaded()
+    {
+        return m_isLoaded;
+    }
+
+    public void StartLoad()
+    {
+        // With no file a fresh empty model is used, so a first launch never fails here.
+        if (FileSystem.Provider.Exists(s_localProgressModelPath, FileSystem.FileType.SaveData))
+        {
+            string json = FileSystem.Provider.ReadAllText(s_localProgressModelPath, FileSystem.FileType.SaveData);
+            m_progressModel = JsonConvert.DeserializeObject<SaveDataModel>(json);
+        }
+        else
+        {
+            m_progressModel = new SaveDataModel();
+        }
+
+        m_isLoaded = true;
+    }
+
+    /// <summary>
+    /// Loading waits on GameData, which level data in the model refers to.
+    /// </summary>
+    public LoadableSystem[] GetDependencies()
+    {
+        return new LoadableSystem[] { ZalviZo.Singleton<GameData>.Instance };
+    }
+
+
+   
+}

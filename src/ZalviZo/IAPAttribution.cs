@@ -1,0 +1,47 @@
+using UnityEngine;
+using com.adjust.sdk;
+
+namespace ZalviZo
+{
+	public class IAPAttribution : MonoBehaviour
+	{
+
+		[SerializeField] [AdjustEventReference] string m_onFirstPurchaseReference;
+	
+		[SerializeField] [AdjustEventReference] string m_onPurchaseReference;
+		
+		void Start()
+		{
+			// call Attribution Manager event handlers
+			Singleton<IAPOffers>.Instance.OnSuccessfulPurchaseMade += OnPurchase;
+		}
+
+		/// <summary>
+		/// The first-purchase event goes through the once-only flag. The purchase event is tracked
+		/// on every purchase with revenue, bypassing the flag and Facebook.
+		/// </summary>
+		void OnPurchase(IAPOfferType ot, IAPReceiptData rd)
+		{
+			AttributionEvent aae = Singleton<AttributionManager>.Instance.EventForName(m_onFirstPurchaseReference);
+			if(aae != null)
+			{
+				Singleton<AttributionManager>.Instance.PostUniqueEvent(aae);
+			}
+			
+			AttributionEvent aae2 = Singleton<AttributionManager>.Instance.EventForName(m_onPurchaseReference);
+			if(aae2 != null)
+			{
+				// send revenue event
+				var iapEvent = aae2.GetEvent();
+				iapEvent.setRevenue(ot.GetPrice(), Singleton<IAPOffers>.Instance.GetMainCurrencyType());
+				// Without receipt data, only the revenue is sent.
+				if (rd != null)
+				{
+					iapEvent.setTransactionId(rd.TransactionIdentifier);
+					iapEvent.setReceipt(rd.ReceiptInfo, rd.TransactionIdentifier);
+				}				
+				Adjust.trackEvent(iapEvent);
+			}
+		}
+	}
+}
