@@ -1,0 +1,2 @@
+// The stand-in engine: plays the part of Unity that the game relies on.
+namespace UnityEngine { }
