@@ -23,9 +23,11 @@ namespace UnityEngine
 	// Clips are added by the host with AddClip, or by setting clip.
 	public class Animation : Behaviour
 	{
+		[SerializeField] private List<string> m_names = new List<string>();
+		[SerializeField] private List<AnimationClip> m_clips = new List<AnimationClip>();
+		[SerializeField] private AnimationClip m_clip;
 		private readonly Dictionary<string, AnimationState> m_states = new Dictionary<string, AnimationState>();
 		private readonly List<string> m_queue = new List<string>();
-		private AnimationClip m_clip;
 
 		public AnimationClip clip
 		{
@@ -33,14 +35,25 @@ namespace UnityEngine
 			set
 			{
 				m_clip = value;
-				if (value != null && !m_states.ContainsKey(value.name))
+				if (value != null && !m_names.Contains(value.name))
 				{
 					AddClip(value, value.name);
 				}
 			}
 		}
 
-		public AnimationState this[string name] => m_states.TryGetValue(name, out AnimationState s) ? s : null;
+		public AnimationState this[string name]
+		{
+			get
+			{
+				int i = m_names.IndexOf(name);
+				if (i >= 0 && !m_states.ContainsKey(name))
+				{
+					m_states[name] = new AnimationState { m_clip = m_clips[i], name = name };
+				}
+				return i >= 0 ? m_states[name] : null;
+			}
+		}
 
 		public bool isPlaying
 		{
@@ -57,9 +70,20 @@ namespace UnityEngine
 			}
 		}
 
-		public void AddClip(AnimationClip clip, string newName) => m_states[newName] = new AnimationState { m_clip = clip, name = newName };
+		public void AddClip(AnimationClip clip, string newName)
+		{
+			m_states.Remove(newName);
+			int i = m_names.IndexOf(newName);
+			if (i >= 0)
+			{
+				m_clips[i] = clip;
+				return;
+			}
+			m_names.Add(newName);
+			m_clips.Add(clip);
+		}
 
-		public bool IsPlaying(string name) => this[name] != null && this[name].m_playing;
+		public bool IsPlaying(string name) => m_states.TryGetValue(name, out AnimationState s) && s.m_playing;
 
 		public bool Play() => m_clip != null && Play(m_clip.name);
 

@@ -33,14 +33,14 @@ namespace UnityEngine
 
 		internal static void Log(string condition, string stackTrace, LogType type)
 		{
-			Console.WriteLine(type == LogType.Log ? condition : $"[{type}] {condition}");
+			Console.WriteLine(type == LogType.Log ? condition : type == LogType.Exception ? $"[{type}] {condition}\n{stackTrace}" : $"[{type}] {condition}");
 			logMessageReceivedThreaded?.Invoke(condition, stackTrace, type);
 		}
 	}
 
 	public static class Debug
 	{
-		public static void Log(object message, Object context = null) => Application.Log(message?.ToString() ?? "Null", Environment.StackTrace, LogType.Log);
+		public static void Log(object message, Object context = null) => Application.Log(message?.ToString() ?? "Null", "", LogType.Log);
 		public static void LogWarning(object message, Object context = null) => Application.Log(message?.ToString() ?? "Null", Environment.StackTrace, LogType.Warning);
 		public static void LogError(object message, Object context = null) => Application.Log(message?.ToString() ?? "Null", Environment.StackTrace, LogType.Error);
 		public static void LogException(Exception exception) => Application.Log($"{exception.GetType().Name}: {exception.Message}", exception.StackTrace ?? "", LogType.Exception);

@@ -78,7 +78,7 @@ namespace UnityEngine
 				position = pos;
 				rotation = rot;
 				Vector3 ps = p == null ? Vector3.one : p.lossyScale;
-				localScale = new Vector3(scale.x / ps.x, scale.y / ps.y, scale.z / ps.z);
+				localScale = Vector3.Scale(scale, Inverse(ps));
 			}
 			gameObject.ActivationChanged(was);
 		}
@@ -104,13 +104,15 @@ namespace UnityEngine
 		{
 			get
 			{
-				Vector3 s = localScale;
-				Matrix4x4 inv = Matrix4x4.TRS(Vector3.zero, Quaternion.identity, new Vector3(1f / s.x, 1f / s.y, 1f / s.z))
+				Matrix4x4 inv = Matrix4x4.TRS(Vector3.zero, Quaternion.identity, Inverse(localScale))
 					* Matrix4x4.TRS(Vector3.zero, Quaternion.Inverse(localRotation), Vector3.one)
 					* Matrix4x4.TRS(-localPosition, Quaternion.identity, Vector3.one);
 				return m_parent == null ? inv : inv * m_parent.worldToLocalMatrix;
 			}
 		}
+
+		// A zero scale has no inverse; it is taken as zero so positions stay finite.
+		private static Vector3 Inverse(Vector3 s) => new Vector3(s.x == 0f ? 0f : 1f / s.x, s.y == 0f ? 0f : 1f / s.y, s.z == 0f ? 0f : 1f / s.z);
 
 		public Vector3 TransformPoint(Vector3 p) => localToWorldMatrix.MultiplyPoint3x4(p);
 		public Vector3 InverseTransformPoint(Vector3 p) => worldToLocalMatrix.MultiplyPoint3x4(p);

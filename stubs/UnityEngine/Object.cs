@@ -71,7 +71,7 @@ namespace UnityEngine
 		{
 			foreach (GameObject go in EngineLoop.s_objects)
 			{
-				if (go.activeInHierarchy)
+				if (go.activeInHierarchy && go.Live)
 				{
 					foreach (Component c in go.m_components)
 					{
@@ -90,7 +90,7 @@ namespace UnityEngine
 			List<T> found = new List<T>();
 			foreach (GameObject go in EngineLoop.s_objects)
 			{
-				if (go.activeInHierarchy)
+				if (go.activeInHierarchy && go.Live)
 				{
 					foreach (Component c in go.m_components)
 					{

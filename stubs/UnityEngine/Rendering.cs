@@ -157,10 +157,10 @@ namespace UnityEngine
 	{
 		private Material m_instance;
 
-		public bool enabled { get; set; } = true;
-		public int sortingOrder { get; set; }
-		public Material sharedMaterial { get; set; }
-		public Bounds localBounds { get; set; }
+		[field: SerializeField] public bool enabled { get; set; } = true;
+		[field: SerializeField] public int sortingOrder { get; set; }
+		[field: SerializeField] public Material sharedMaterial { get; set; }
+		[field: SerializeField] public Bounds localBounds { get; set; }
 
 		public Material material
 		{
@@ -184,10 +184,10 @@ namespace UnityEngine
 	// A camera that has a targetTexture fills it with its backgroundColor each frame (the stand-in's rendering).
 	public class Camera : Behaviour
 	{
-		public float orthographicSize { get; set; } = 5f;
-		public int cullingMask { get; set; } = -1;
-		public Color backgroundColor { get; set; }
-		public RenderTexture targetTexture { get; set; }
+		[field: SerializeField] public float orthographicSize { get; set; } = 5f;
+		[field: SerializeField] public int cullingMask { get; set; } = -1;
+		[field: SerializeField] public Color backgroundColor { get; set; }
+		[field: SerializeField] public RenderTexture targetTexture { get; set; }
 
 		public static Camera main => Array.Find(FindObjectsOfType<Camera>(), c => c.enabled);
 
@@ -209,13 +209,13 @@ namespace UnityEngine
 
 	public class Collider : Component
 	{
-		public bool enabled { get; set; } = true;
+		[field: SerializeField] public bool enabled { get; set; } = true;
 	}
 
 	public class BoxCollider : Collider
 	{
-		public Vector3 center { get; set; }
-		public Vector3 size { get; set; } = Vector3.one;
+		[field: SerializeField] public Vector3 center { get; set; }
+		[field: SerializeField] public Vector3 size { get; set; } = Vector3.one;
 	}
 
 	public struct Particle { }
@@ -223,9 +223,9 @@ namespace UnityEngine
 	// Counts what it is asked to emit; there is nothing to draw.
 	public class ParticleSystem : Component
 	{
-		public bool enableEmission { get; set; } = true;
-		public float emissionRate { get; set; }
-		public Color startColor { get; set; } = Color.white;
+		[field: SerializeField] public bool enableEmission { get; set; } = true;
+		[field: SerializeField] public float emissionRate { get; set; }
+		[field: SerializeField] public Color startColor { get; set; } = Color.white;
 		public int particleCount { get; private set; }
 		public bool isPlaying { get; private set; }
 

@@ -30,7 +30,7 @@ public class tk2dCamera : MonoBehaviour
 
 public class tk2dCameraAnchor : MonoBehaviour
 {
-	public Camera AnchorCamera { get; set; }
+	[field: SerializeField] public Camera AnchorCamera { get; set; }
 
 	// Anchors keep the positions they were built with; there is no screen edge to follow.
 	public void ForceUpdateTransform() { }

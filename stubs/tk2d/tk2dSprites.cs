@@ -5,9 +5,9 @@ public class tk2dFontData : Object { }
 
 public class tk2dBaseSprite : MonoBehaviour
 {
-	public Color color { get; set; } = Color.white;
-	public int SortingOrder { get; set; }
-	public string spriteName { get; private set; }
+	[field: SerializeField] public Color color { get; set; } = Color.white;
+	[field: SerializeField] public int SortingOrder { get; set; }
+	[field: SerializeField] public string spriteName { get; private set; }
 
 	public void SetSprite(string name) => spriteName = name;
 }
@@ -16,12 +16,12 @@ public class tk2dSprite : tk2dBaseSprite { }
 
 public class tk2dTextMesh : MonoBehaviour
 {
-	public string text { get; set; } = "";
-	public Color color { get; set; } = Color.white;
-	public Color color2 { get; set; } = Color.white;
-	public tk2dFontData font { get; set; }
-	public Vector3 scale { get; set; } = Vector3.one;
-	public int SortingOrder { get; set; }
+	[field: SerializeField] public string text { get; set; } = "";
+	[field: SerializeField] public Color color { get; set; } = Color.white;
+	[field: SerializeField] public Color color2 { get; set; } = Color.white;
+	[field: SerializeField] public tk2dFontData font { get; set; }
+	[field: SerializeField] public Vector3 scale { get; set; } = Vector3.one;
+	[field: SerializeField] public int SortingOrder { get; set; }
 
 	// The text is shown as set; there is no mesh to rebuild.
 	public void Commit() { }

@@ -21,7 +21,7 @@ public class tk2dUIItem : MonoBehaviour
 public class tk2dUIToggleButton : MonoBehaviour
 {
 	public tk2dUIItem uiItem;
-	public bool IsOn { get; set; }
+	[field: SerializeField] public bool IsOn { get; set; }
 	public event Action<tk2dUIToggleButton> OnToggle;
 
 	private void OnEnable() => uiItem.OnClick += Toggle;
@@ -43,9 +43,9 @@ public class tk2dUIScrollableArea : MonoBehaviour
 	public GameObject contentContainer;
 	public tk2dUIItem backgroundUIItem;
 	public float VisibleAreaLength;
-	private float m_value;
+	[SerializeField] private float m_value;
 
-	public float ContentLength { get; set; }
+	[field: SerializeField] public float ContentLength { get; set; }
 	public bool VelocitySwipeActive { get; set; }
 
 	public float Value
