@@ -100,7 +100,7 @@ public class BoardTile : MonoBehaviour {
 		
 	}
 	
-	public void LockComplete (float delay, bool instant) {
+	public void LockComplete (float delay, bool instant = false) {
 	
 		// A hint-filled tile keeps that origin as WordCompleteHint.
 		if(m_lockType == LockType.Hint) {

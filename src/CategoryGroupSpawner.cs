@@ -88,7 +88,7 @@ public class CategoryGroupSpawner : ScreenItemSpawner
         }
 
         m_groupTransform.gameObject.SetActive(true);
-        LayoutGrid layoutGrid = m_groupTransform.GetComponent<LayoutGrid>();
+        FixedLayout layoutGrid = m_groupTransform.GetComponent<FixedLayout>();
         layoutGrid.RepositionChildren();
         // Content length is measured after layout, so scrolling and ScrollToGroup use the final
         // size.

@@ -58,7 +58,7 @@ public class CurrencyManager : Singleton<CurrencyManager>
     }
     private void PurchaseCallback(IAPOffers.IAPResult result, PurchaseHooks.PurchaseHook purchaseHook, CommerceProduct product)
     {
-        if (result == IAPOffers.IAPResult.SUCCESSFUL_PURCHASE)
+        if (result == IAPOffers.IAPResult.Success)
         {
             CurrencyIAP packPurchased = null;
             // Matches on the reference the hook was created with, not the possibly suffixed
@@ -85,7 +85,7 @@ public class CurrencyManager : Singleton<CurrencyManager>
                 }
                 // The coins are credited locally and saved at once, so the award survives the app
                 // closing right after purchase.
-                Singleton<SaveDataManager>.Instance.GetSaveDataModel().PredictLocalHardCurrencyChange(coinsToAward);
+                Singleton<SaveDataManager>.Instance.GetSaveDataModel().PredictLocalHardCurrencyChange(coinsToAward, null);
                 Singleton<SaveDataManager>.Instance.Save();
             }
         }
@@ -114,7 +114,7 @@ public class CurrencyManager : Singleton<CurrencyManager>
         public bool showPopularBanner;
         [JsonProperty]
         [SerializeField]
-        [NamedTextAttribute]
+        [NamedText]
         public string OfferText;
         [JsonProperty]
         [SerializeField]

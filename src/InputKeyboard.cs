@@ -11,7 +11,7 @@ public class InputKeyboard : MonoBehaviour
 	[SerializeField] private GameObject m_letterPrefab;
 	[SerializeField] private Transform m_letterHierarchy;
 	[SerializeField] private GameObject m_activeHieararchy;
-	[SerializeField] LayoutGrid m_fixedLayout;
+	[SerializeField] FixedLayout m_fixedLayout;
 	[SerializeField] tk2dTextMesh m_descriptionText;
 	[NamedText][SerializeField] string m_singleWord;
 	[SerializeField][NamedText] string m_multipleWords;
@@ -110,7 +110,7 @@ public class InputKeyboard : MonoBehaviour
 		}
 
 		// Keys are laid out in two rows. For example, 9 keys gives ceil(4.5) = 5 columns.
-		m_fixedLayout.NumberOfColumns = Mathf.CeilToInt((float)lettersToCreate.Count/2f);
+		m_fixedLayout.SetNumberOfColumns(Mathf.CeilToInt((float)lettersToCreate.Count/2f));
 		m_fixedLayout.RepositionChildren();
 	}
 	

@@ -21,7 +21,7 @@ public class InterruptionManager : Singleton<InterruptionManager>
 
 	private List<Interruption> m_allInterruptions = new List<Interruption>();
 
-	public void RegisterInterruption(Func<bool> callback, int orderingInfo, bool shouldSkipOtherInterruptions, string timerReference, int waitTimeMinutes)
+	public void RegisterInterruption(Func<bool> callback, int orderingInfo, bool shouldSkipOtherInterruptions = false, string timerReference = null, int waitTimeMinutes = 0)
 	{
 		Interruption interruption = new Interruption();
 		interruption.m_actionCallback = callback;

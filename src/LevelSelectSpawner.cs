@@ -118,7 +118,7 @@ public class LevelSelectSpawner : CustomActivator
 
 
         // Children are placed by the grid only after all buttons exist.
-        m_groupTransform.GetComponent<LayoutGrid>().RepositionChildren();
+        m_groupTransform.GetComponent<FixedLayout>().RepositionChildren();
 
         if (callback != null)
         {

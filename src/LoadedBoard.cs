@@ -60,7 +60,7 @@ public class LoadedBoard : MonoBehaviour
 		m_loadedTemplate = template;
 		m_boardTemplateProgress = boardTemplateProgress;
 		m_loadedTexture = Singleton<ResourcesTextureCache>.Instance.LoadTexture(template.m_imageReference);
-		m_renderer.SafeSwitchTexture(m_loadedTexture.m_texture);
+		RendererUtils.SafeSwitchTexture(m_renderer, m_loadedTexture.m_texture);
 
 		m_gridTiles = new BoardTile[template.m_width, template.m_height];
 
@@ -323,7 +323,7 @@ public class LoadedBoard : MonoBehaviour
 		ForEachLetterInWord(word, delegate(BoardTile tile)
 		{
 			// The first letter has to be white, the rest have to be filled
-			if(tile.GetState() == BoardTile.BoardTileState.Available)
+			if(tile.GetState() == BoardTile.BoardTileState.Unfilled)
 			{
 				tile.SetIsNextToBeEntered(highlight && firstLetter);
 				firstLetter = false;
@@ -403,7 +403,7 @@ public class LoadedBoard : MonoBehaviour
 		ForEachLetterInWord(word, delegate(BoardTile tile)
 		{
 			// Empty squares count as wrong, so a partly filled word is never correct.
-			if(tile.GetState() != BoardTile.BoardTileState.Available)
+			if(tile.GetState() != BoardTile.BoardTileState.Unfilled)
 			{
 				if(tile.GetFilledLetter() != tile.GetLetter())
 				{
@@ -429,7 +429,7 @@ public class LoadedBoard : MonoBehaviour
 			ForEachLetterInWord(m_selectedWord, delegate(BoardTile tile)
 			{
 				// Fills only the first empty square, then stops the walk.
-				if(tile.GetState() == BoardTile.BoardTileState.Available)
+				if(tile.GetState() == BoardTile.BoardTileState.Unfilled)
 				{
 					filled = true;
 					tile.Fill(letter);
@@ -538,7 +538,7 @@ public class LoadedBoard : MonoBehaviour
 			{
 				if(m_gridTiles[i,j] != null)
 				{
-					if(m_gridTiles[i,j].GetState() == BoardTile.BoardTileState.Available)
+					if(m_gridTiles[i,j].GetState() == BoardTile.BoardTileState.Unfilled)
 					{
 						allCorrect = false;
 					}
@@ -564,7 +564,7 @@ public class LoadedBoard : MonoBehaviour
 		{
 			ForEachLetterInWord(m_selectedWord, delegate(BoardTile tile)
 			{
-				if(tile.GetState() == BoardTile.BoardTileState.Available)
+				if(tile.GetState() == BoardTile.BoardTileState.Unfilled)
 				{
 					tile.FillFromHint();
 					Singleton<BoardManager>.Instance.GetKeyboard().ExternalTypeLetter(tile.GetLetter());

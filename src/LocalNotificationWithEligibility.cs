@@ -62,7 +62,7 @@ public class LocalNotificationWithEligibility {
 									completedSquareFound = true;
 									// A square that is present but has LockType.None does not
 									// count as solved.
-									if( cs.m_lockType == LockType.None ){
+									if( cs.m_lockType == BoardTile.LockType.None ){
 										wordComplete = false;
 									}
 									break;

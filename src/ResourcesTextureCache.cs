@@ -20,7 +20,7 @@ public class ResourcesTextureCache : Singleton<ResourcesTextureCache> {
 	private int m_numberOfLoadingTexturesAsync = 0;
 	private List<LoadedTextureAsset> m_loadedTextures = new List<LoadedTextureAsset>();
 	
-	public LoadedTextureAsset LoadTexture(string texName, bool allowAsync) {
+	public LoadedTextureAsset LoadTexture(string texName, bool allowAsync = false) {
 		foreach(LoadedTextureAsset lta in m_loadedTextures)
 		{
 			if(lta.m_name == texName)

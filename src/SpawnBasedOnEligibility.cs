@@ -28,7 +28,7 @@ public class SpawnBasedOnEligibility : MonoBehaviour
 	{
 		if ( m_refreshOnNewData )
 		{
-			AssetArbitrator.Instance.OnAnyNewAssets += RefreshIfDifferent;
+			AssetVersionCatalogue.Instance.OnAnyNewData += RefreshIfDifferent;
 		}
 
 		// With no locator set, spawned objects are parented to this object.
@@ -48,7 +48,7 @@ public class SpawnBasedOnEligibility : MonoBehaviour
 	/// </summary>
 	private void Spawn()
 	{
-		GameObject prefab = m_prefabToSpawn.GetValue().Get();
+		GameObject prefab = m_prefabToSpawn.GetValue().GetAsset();
 		if ( prefab != null )
 		{
 			m_prefabSpawnedFrom = prefab;
@@ -72,7 +72,7 @@ public class SpawnBasedOnEligibility : MonoBehaviour
 	/// </summary>
 	private void RefreshIfDifferent()
 	{
-		if ( m_prefabSpawnedFrom != m_prefabToSpawn.GetValue().Get() )
+		if ( m_prefabSpawnedFrom != m_prefabToSpawn.GetValue().GetAsset() )
 		{
 			Refresh();
 		}

@@ -136,7 +136,7 @@ public class SpitfireGameObject : MonoBehaviour
 			QueueExecutor.Locale = SpitfireUtils.GetPhoneLocale ();
 			// Only a Google Play build profile reports "android". Every other store reports
 			// "amazon". The user agent is the same in both cases.
-			if (ZalviZo.Singleton<BuildConfig>.Instance.GetCurrentBuildProfile ().m_androidAppStore == BuildProfile.AndroidAppStore.GooglePlay) {
+			if (ZalviZo.Singleton<BuildConfig>.Instance.GetCurrentBuildProfile ().m_androidAppStore == BuildProfile.AndroidAppStoreType.GooglePlay) {
 				QueueExecutor.Platform = "android";
 				QueueExecutor.UserAgent = "Android/"+applicationName+"/" + QueueExecutor.Version;
 			} else {

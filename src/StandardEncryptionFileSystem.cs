@@ -5,7 +5,7 @@ using UnityEngine;
 using TorroVel;
 
 /// <summary>
-/// Only FileType.User files are encrypted, and they are stored under the name plus a trailing
+/// Only FileType.SaveData files are encrypted, and they are stored under the name plus a trailing
 /// underscore. Other types are read and written as plain files.
 /// </summary>
 public class StandardEncryptionFileSystem : FileSystemProvider
@@ -36,7 +36,7 @@ public class StandardEncryptionFileSystem : FileSystemProvider
 
 	public override void WriteAllBytes(string filename, FileSystem.FileType fileType, byte[] data)
 	{
-		if (fileType == FileSystem.FileType.User)
+		if (fileType == FileSystem.FileType.SaveData)
 		{
 			string encryptedFilename = ModifyFilenameForEncryption (filename);
 			byte[] encryptedData = Encryption.Encrypt (data, m_keyBytes, m_saltBytes);
@@ -51,7 +51,7 @@ public class StandardEncryptionFileSystem : FileSystemProvider
 
 	public override byte[] ReadAllBytes(string filename, FileSystem.FileType fileType)
 	{
-		if (fileType == FileSystem.FileType.User)
+		if (fileType == FileSystem.FileType.SaveData)
 		{
 			string encryptedFilename = ModifyFilenameForEncryption (filename);
 			string oldLocation = GetOldLocation(filename);
@@ -138,7 +138,7 @@ public class StandardEncryptionFileSystem : FileSystemProvider
 
 	public override bool Exists(string filename, FileSystem.FileType fileType)
 	{
-		if (fileType == FileSystem.FileType.User)
+		if (fileType == FileSystem.FileType.SaveData)
 		{
 			// Counts a plain or encrypted copy at either location, matching what ReadAllBytes can
 			// load.
@@ -163,7 +163,7 @@ public class StandardEncryptionFileSystem : FileSystemProvider
 		// File.Delete does nothing for an absent file, so deleting both copies never fails on the
 		// one that isn't there.
 		File.Delete (filename);
-		if (fileType == FileSystem.FileType.User)
+		if (fileType == FileSystem.FileType.SaveData)
 		{
 			File.Delete (ModifyFilenameForEncryption (filename));
 		}

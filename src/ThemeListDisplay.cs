@@ -5,7 +5,7 @@ using System.Collections.Generic;
 
 public partial class ThemeListDisplay : MonoBehaviour 
 {
-	[SerializeField] private LayoutGrid m_layoutGrid;
+	[SerializeField] private FixedLayout m_layoutGrid;
 	[SerializeField] private GameObject m_themePreviewDisplayPrefab;
     [SerializeField] private tk2dUIScrollableArea m_scrollableArea;
     [SerializeField] private ThemeShopButton m_shopButton;

@@ -1,4 +1,5 @@
 using UnityEngine;
+using ZalviZo;
 
 public class ThemeShopButton : MonoBehaviour 
 {

@@ -3,7 +3,7 @@ using System;
 
 public static class TimeUtils
 {
-	public static bool IsTimeBetweenTwoTimes( DateTime timeToCheck, TimeSpan start, TimeSpan end )
+	public static bool IsTimeBetweenTwoTimes( this DateTime timeToCheck, TimeSpan start, TimeSpan end )
 	{
 		return IsTimeBetweenTwoTimes( timeToCheck.TimeOfDay, start, end );
 	}

@@ -4,7 +4,7 @@ namespace TorroVel
 	/// persisted is explicitly false. The response is an ExchangeRate.
 	/// </summary>
 	[API("commerce/exchangeRate", description = "returns exchange rate for currency", persisted = false)]
-	public class RequestExchangeRate : Request<ExchangeRate> {
+	public class RequestExchangeRate : Request<Spitfire.ExchangeRate> {
 		
 		public RequestExchangeRate(){
 		}

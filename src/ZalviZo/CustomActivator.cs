@@ -95,13 +95,13 @@ namespace ZalviZo
         /// </summary>
         /// <param name="delay">Delay before the returning the callback.</param>
         /// <param name="callback">The callback to invoke, null to ignore.</param>
-        public abstract void Show(float? delay, ActivatorCallback callback);
+        public abstract void Show(float? delay, ActivatorCallback callback = null);
 
         /// <summary>
         /// Hide the gameObject, disabling it afterwards once hidden.
         /// </summary>
         /// <param name="callback">The callback to invoke, null to ignore.</param>
-        public abstract void Hide(ActivatorCallback callback);
+        public abstract void Hide(ActivatorCallback callback = null);
 
         /// <summary>
         /// Determines whether this content is active and visible.
