@@ -1,8 +1,45 @@
 // The start: a console program doing the engine's host part for the game.
-public static class Program
+using System;
+using UnityEngine;
+
+namespace Host
 {
-    public static int Main(string[] args)
-    {
-        return 0;
-    }
+	public static class Program
+	{
+		public static int Main(string[] args)
+		{
+			HostOptions options;
+			try
+			{
+				options = HostOptions.Parse(args);
+			}
+			catch (Exception e)
+			{
+				Console.Error.WriteLine(e.Message);
+				Console.Error.WriteLine("usage: dotnet run --project host -- [--data DIR] [--debug] [--store googleplay|amazon] [--platform android|webgl]");
+				return 2;
+			}
+
+			bool quit = false;
+			EngineLoop.Notice += what =>
+			{
+				Console.WriteLine("[Engine] " + what);
+				quit |= what == "Quit";
+			};
+			Scene.Build(options);
+			Shell.Settle();
+
+			string line;
+			while (!quit && (line = Console.ReadLine()) != null)
+			{
+				Console.WriteLine("> " + line);
+				if (!Shell.Run(line))
+				{
+					break;
+				}
+			}
+			Server.StandInServer.Stop();
+			return 0;
+		}
+	}
 }

@@ -1,0 +1,186 @@
+// The host's commands: what is on screen, taps, the back key, debug-menu buttons, waiting, pausing.
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Globalization;
+using System.Linq;
+using System.Text;
+using System.Threading;
+using UnityEngine;
+
+namespace Host
+{
+	public static class Shell
+	{
+		// Runs one command line, then frames until the game is idle; false for "quit".
+		public static bool Run(string line)
+		{
+			string[] words = line.Trim().Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
+			if (words.Length == 0)
+			{
+				return true;
+			}
+			string arg = words.Length > 1 ? words[1].Trim() : "";
+			switch (words[0])
+			{
+				case "show":
+					Console.Write(Show());
+					return true;
+				case "tap":
+					Tap(arg);
+					break;
+				case "back":
+					EngineLoop.PressBack();
+					break;
+				case "gui":
+					EngineLoop.PressGui(arg);
+					break;
+				case "wait":
+					Wait(float.Parse(arg, CultureInfo.InvariantCulture));
+					break;
+				case "pause":
+					EngineLoop.Pause(true);
+					break;
+				case "resume":
+					EngineLoop.Pause(false);
+					break;
+				case "quit":
+					return false;
+				default:
+					Console.WriteLine("commands: show, tap N|NAME, back, gui LABEL, wait SECONDS, pause, resume, quit");
+					return true;
+			}
+			Settle();
+			return true;
+		}
+
+		public static void Settle()
+		{
+			if (!EngineLoop.RunUntilIdle())
+			{
+				Console.WriteLine("(the game is still busy after 10 s)");
+			}
+		}
+
+		// Frames for that much game time, kept in step with real time so that network answers and the
+		// clock the game reads move on with it.
+		public static void Wait(float seconds)
+		{
+			Stopwatch clock = Stopwatch.StartNew();
+			for (float start = Time.time; Time.time < start + seconds;)
+			{
+				EngineLoop.Frame();
+				int ahead = (int)((Time.time - start) * 1000f - clock.ElapsedMilliseconds);
+				if (ahead > 0)
+				{
+					Thread.Sleep(ahead);
+				}
+			}
+		}
+
+		// The active screen, the open popup, the visible texts and the items a tap would reach.
+		public static string Show()
+		{
+			StringBuilder sb = new StringBuilder();
+			ZalviZo.UIScreenManager screens = ZalviZo.UIScreenManager.Instance;
+			GameObject popup = OpenPopup();
+			sb.AppendLine("screen: " + (screens != null && screens.ActiveScreen != null ? screens.ActiveScreen.name : "(none)"));
+			sb.AppendLine("popup: " + (popup != null ? popup.name : "(none)"));
+			sb.AppendLine("texts:");
+			foreach (GameObject root in Roots())
+			{
+				foreach (tk2dTextMesh text in root.GetComponentsInChildren<tk2dTextMesh>())
+				{
+					if (!string.IsNullOrEmpty(text.text))
+					{
+						sb.AppendLine("  " + text.text.Replace("\n", " / "));
+					}
+				}
+			}
+			sb.AppendLine("items:");
+			List<tk2dUIItem> items = Reachable();
+			for (int i = 0; i < items.Count; i++)
+			{
+				sb.AppendLine("  " + (i + 1) + ". " + Label(items[i]));
+			}
+			foreach (string drawn in EngineLoop.GuiDrawn)
+			{
+				sb.AppendLine("gui: " + drawn);
+			}
+			return sb.ToString();
+		}
+
+		// Taps item N of the list "show" prints, or the first whose name or text is NAME.
+		public static void Tap(string which)
+		{
+			List<tk2dUIItem> items = Reachable();
+			tk2dUIItem item = int.TryParse(which, out int n) ? (n >= 1 && n <= items.Count ? items[n - 1] : null)
+				: items.Find(i => string.Equals(Name(i.gameObject), which, StringComparison.OrdinalIgnoreCase))
+				  ?? items.Find(i => Texts(i.gameObject).Any(t => string.Equals(t, which, StringComparison.OrdinalIgnoreCase)));
+			if (item == null)
+			{
+				Console.WriteLine("no item " + which + " to tap");
+				return;
+			}
+			Console.WriteLine("tap " + Label(item));
+			try
+			{
+				item.SimulateClick();
+			}
+			catch (Exception e)
+			{
+				UnityEngine.Debug.LogException(e);
+			}
+		}
+
+		// Active items that take input, in scene order; while a popup is open only the popup's.
+		public static List<tk2dUIItem> Reachable()
+		{
+			GameObject popup = OpenPopup();
+			IEnumerable<GameObject> roots = popup != null ? new[] { popup } : Roots();
+			return roots.SelectMany(r => r.GetComponentsInChildren<tk2dUIItem>())
+				.Where(i => i.enabled && InputLayerInterface.Instance.IsInputAllowed(i)).ToList();
+		}
+
+		// The top popup: the last active child of the popup manager.
+		public static GameObject OpenPopup()
+		{
+			ZalviZo.UIPopupManager manager = ZalviZo.UIPopupManager.Instance;
+			if (manager == null)
+			{
+				return null;
+			}
+			GameObject top = null;
+			foreach (Transform child in manager.transform)
+			{
+				if (child.gameObject.activeSelf)
+				{
+					top = child.gameObject;
+				}
+			}
+			return top;
+		}
+
+		// The active objects without a parent, in the order they were made.
+		private static IEnumerable<GameObject> Roots()
+		{
+			return UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => t.parent == null).Select(t => t.gameObject);
+		}
+
+		private static string Name(GameObject go)
+		{
+			return go.name.Replace("(Clone)", "");
+		}
+
+		private static List<string> Texts(GameObject go)
+		{
+			return go.GetComponentsInChildren<tk2dTextMesh>().Select(t => t.text).Where(t => !string.IsNullOrEmpty(t)).ToList();
+		}
+
+		private static string Label(tk2dUIItem item)
+		{
+			List<string> texts = Texts(item.gameObject);
+			return Name(item.gameObject) + (texts.Count > 0 ? " [" + string.Join(" | ", texts) + "]" : "");
+		}
+	}
+}
