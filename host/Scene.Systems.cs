@@ -1,4 +1,5 @@
 // The scene-wide systems: loaders, save data, configuration, managers the boot and the screens reach.
+using System.Collections.Generic;
 using UnityEngine;
 using ZalviZo;
 
@@ -103,15 +104,20 @@ namespace Host
 			};
 		}
 
-		// The store providers; IAPOffers uses the first one the platform and build profile support.
-		private static void BuildStore(GameObject go)
+		// The store providers the build carries; IAPOffers uses the first one the platform and build
+		// profile support. Only the web build carries Facebook's, which waits for a Facebook login.
+		private void BuildStore(GameObject go)
 		{
-			IAPOfferProvider googlePlay = go.Add<IAPOfferProvider_GooglePlay>(("m_androidKey", "wordfill-google-play-key"));
-			IAPOfferProvider amazon = go.Add<IAPOfferProvider_Amazon>();
-			IAPOfferProvider facebook = go.Add<IAPOfferProvider_Facebook>(
-				("m_failureTextUnverified", "payment_unverified"), ("m_failureTextUnknownError", "payment_unknown_error"),
-				("m_failureTextWaitForUpdate", "payment_wait_for_update"));
-			go.Add<IAPOffers>(("m_providers", new[] { googlePlay, amazon, facebook }));
+			List<IAPOfferProvider> providers = new List<IAPOfferProvider>();
+			providers.Add(go.Add<IAPOfferProvider_GooglePlay>(("m_androidKey", "wordfill-google-play-key")));
+			providers.Add(go.Add<IAPOfferProvider_Amazon>());
+			if (Options.Platform == "webgl")
+			{
+				providers.Add(go.Add<IAPOfferProvider_Facebook>(
+					("m_failureTextUnverified", "payment_unverified"), ("m_failureTextUnknownError", "payment_unknown_error"),
+					("m_failureTextWaitForUpdate", "payment_wait_for_update")));
+			}
+			go.Add<IAPOffers>(("m_providers", providers));
 		}
 
 		// SetLOD reads the colour a camera draws into a render texture; this phone draws it right.
@@ -119,7 +125,7 @@ namespace Host
 		{
 			GameObject test = Obj("ChipsetTest", go);
 			RenderTexture target = new RenderTexture(256, 256, 0) { name = "ChipsetTest" };
-			test.Add<Camera>(("backgroundColor", Color.red), ("targetTexture", target));
+			test.Add<Camera>(("backgroundColor", new Color(1f, 0f, 0f, 1f)), ("targetTexture", target));
 			go.Add<SetLOD>(("m_renderTexture", target), ("m_hierarchyToDisableOnComplete", test));
 		}
 	}

@@ -58,7 +58,7 @@ namespace Host
 		{
 			if (!EngineLoop.RunUntilIdle())
 			{
-				Console.WriteLine("(the game is still busy after 10 s)");
+				Console.WriteLine("(the game is still busy after 10 s of game time)");
 			}
 		}
 
@@ -177,7 +177,7 @@ namespace Host
 			return go.GetComponentsInChildren<tk2dTextMesh>().Select(t => t.text).Where(t => !string.IsNullOrEmpty(t)).ToList();
 		}
 
-		private static string Label(tk2dUIItem item)
+		public static string Label(tk2dUIItem item)
 		{
 			List<string> texts = Texts(item.gameObject);
 			return Name(item.gameObject) + (texts.Count > 0 ? " [" + string.Join(" | ", texts) + "]" : "");

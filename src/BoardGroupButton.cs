@@ -85,6 +85,7 @@ public class BoardGroupButton : MonoBehaviour
     {
         if (m_group != null)
         {
+            m_uiItem.OnClick -= GoToBoardGroup;
             m_uiItem.OnClick += GoToBoardGroup;
             if (m_catGroup != null)
             {

@@ -26,6 +26,7 @@ public class CategoryGroupSpawner : ScreenItemSpawner
 
     public override void Hide(ActivatorCallback callback)
     {
+        gameObject.SetActive(false);
         if (callback != null)
         {
             callback();

@@ -32,6 +32,7 @@ public class LevelSelectSpawner : CustomActivator
 
     public override void Hide(ActivatorCallback callback)
     {
+        gameObject.SetActive(false);
         if (callback != null)
         {
             callback();

@@ -1,0 +1,100 @@
+using System;
+using System.IO;
+using System.Linq;
+using Host;
+using UnityEngine;
+using Xunit;
+using ZalviZo;
+
+// The start (issue 7): boot to the start screen, browse categories, packs and levels, keep the save.
+public class StartTests : IDisposable
+{
+	private readonly string m_data = Path.Combine(Path.GetTempPath(), "wordfill-tests", Guid.NewGuid().ToString("N"));
+
+	public void Dispose()
+	{
+		EngineLoop.Reset();
+		Directory.Delete(m_data, true);
+	}
+
+	private void Start()
+	{
+		Scene.Build(new HostOptions { DataDir = m_data });
+		EngineLoop.RunUntilIdle();
+	}
+
+	private static string ActiveScreen => UIScreenManager.Instance.ActiveScreen.name;
+
+	private static void Tap(string name)
+	{
+		Shell.Tap(name);
+		EngineLoop.RunUntilIdle();
+	}
+
+	private static void Back()
+	{
+		EngineLoop.PressBack();
+		EngineLoop.RunUntilIdle();
+	}
+
+	private static string[] Labels => Shell.Reachable().Select(Shell.Label).ToArray();
+
+	[Fact]
+	public void BootLoadsEverySystemThenShowsTheStartScreen()
+	{
+		Start();
+
+		Assert.True(SystemLoader.Instance.IsInitialised());
+		Assert.Equal("StartScreen", ActiveScreen);
+		Assert.Null(GameObject.Find("Splash"));
+		Assert.Contains("PlayButton [PLAY]", Labels);
+	}
+
+	[Fact]
+	public void TapsReachCategoriesPackAndLevelGridAndBackReturns()
+	{
+		Start();
+
+		Tap("PLAY");
+		Assert.Equal("CategorySelectScreen", ActiveScreen);
+		// Only the first category is open: its packs can be tapped, with their progress.
+		Assert.Equal(new[] { "Pack [PACK 1 | 0 / 3]", "Pack [PACK 2 | 0 / 3]", "BackButton" }, Labels);
+
+		Tap("Pack");
+		Assert.Equal("LevelSelectScreen", ActiveScreen);
+		BoardTemplateButton[] tiles = UnityEngine.Object.FindObjectsOfType<BoardTemplateButton>();
+		Assert.Equal(3, tiles.Length);
+		Assert.Equal(new[] { "Level", "BackButton" }, Labels);
+		Assert.Equal(2, tiles.Count(t => Fields.Get<GameObject>(t, "m_lockedPlate").activeSelf));
+
+		Back();
+		Assert.Equal("CategorySelectScreen", ActiveScreen);
+		Assert.Empty(UnityEngine.Object.FindObjectsOfType<BoardTemplateButton>());
+		Back();
+		Assert.Equal("StartScreen", ActiveScreen);
+	}
+
+	[Fact]
+	public void ASecondStartWithTheSameDataKeepsWhatTheFirstSaved()
+	{
+		Start();
+		SaveDataModel save = SaveDataManager.Instance.GetSaveDataModel();
+		string key = save.UniqueKey();
+		CategoryGroup category = GameData.Instance.GetAllCategoryGroups()[0];
+		BoardGroup pack = category.BoardGroups[0];
+		save.MarkLevelComplete(pack, pack.GetBoard(GameState.Instance.GetGameDataLanguageCode(), 0));
+		SaveDataManager.Instance.Save();
+		Assert.True(File.Exists(Path.Combine(m_data, "ProgressModel.json_")));
+		Assert.False(File.Exists(Path.Combine(m_data, "ProgressModel.json")));
+
+		Start();
+		Assert.Equal(key, SaveDataManager.Instance.GetSaveDataModel().UniqueKey());
+		Tap("PLAY");
+		Assert.Contains("Pack [PACK 1 | 1 / 3]", Labels);
+		Tap("Pack");
+		BoardTemplateButton[] tiles = UnityEngine.Object.FindObjectsOfType<BoardTemplateButton>();
+		Assert.True(Fields.Get<GameObject>(tiles[0], "m_solvedHierarchy").activeSelf);
+		Assert.False(Fields.Get<GameObject>(tiles[1], "m_lockedPlate").activeSelf);
+		Assert.Equal(new[] { "Level", "BackButton" }, Labels);
+	}
+}
