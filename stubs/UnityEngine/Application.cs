@@ -29,7 +29,11 @@ namespace UnityEngine
 		public static int targetFrameRate { get; set; } = -1;
 
 		public static void OpenURL(string url) => EngineLoop.Tell("OpenURL " + url);
-		public static void Quit() => EngineLoop.Tell("Quit");
+		public static void Quit()
+		{
+			PlayerPrefs.Save();
+			EngineLoop.Tell("Quit");
+		}
 
 		internal static void Log(string condition, string stackTrace, LogType type)
 		{

@@ -15,7 +15,7 @@ namespace UnityEngine
 	//                     animations, destroys, presses, unstarted behaviours) or max simulated seconds
 	//                     passed; true if idle.
 	// RunFor(seconds)     frames for that much simulated time.
-	// Pause(paused)       OnApplicationPause(paused) to every awake behaviour on an active object.
+	// Pause(paused)       OnApplicationPause(paused) to every awake behaviour on an active object; a pause saves PlayerPrefs.
 	// PressBack()         Input.GetKeyDown(KeyCode.Escape) is true in the next frame.
 	// PressGui(label)     GUILayout.Button(label) returns true once in the next OnGUI pass.
 	// GuiDrawn            labels and "[button]"s drawn in the last OnGUI pass.
@@ -184,6 +184,10 @@ namespace UnityEngine
 				{
 					mb.Send("OnApplicationPause", paused);
 				}
+			}
+			if (paused)
+			{
+				PlayerPrefs.Save();
 			}
 		}
 
