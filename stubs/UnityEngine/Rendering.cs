@@ -226,10 +226,12 @@ namespace UnityEngine
 		[field: SerializeField] public bool enableEmission { get; set; } = true;
 		[field: SerializeField] public float emissionRate { get; set; }
 		[field: SerializeField] public Color startColor { get; set; } = Color.white;
+		[field: SerializeField] public float startLifetime { get; set; } = 5f;
 		public int particleCount { get; private set; }
 		public bool isPlaying { get; private set; }
 
 		public void Emit(int count) => particleCount += count;
-		public void Play(bool withChildren) => isPlaying = true;
+		public void Play(bool withChildren = true) => isPlaying = true;
+		public void Clear() => particleCount = 0;
 	}
 }
