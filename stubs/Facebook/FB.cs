@@ -1,0 +1,214 @@
+// Stand-in for the Facebook SDK's FB class: init, the stand-in player's login and logout, Graph calls, app requests, app events and Canvas payments.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Facebook.MiniJSON;
+using UnityEngine;
+
+namespace Facebook.Unity
+{
+	public class AppEvent
+	{
+		public string Name;
+		public float? ValueToSum;
+		public Dictionary<string, object> Parameters;
+	}
+
+	public class AppRequest
+	{
+		public string Id;
+		public string Message;
+		public string Title;
+		public string Data;
+		public List<string> To;
+	}
+
+	public static class FB
+	{
+		static long s_nextId = 1000;
+
+		public static string AppId { get; set; } = "100000000000001";
+		public static bool IsLoggedIn => AccessToken.CurrentAccessToken != null;
+		public static readonly List<AppEvent> LoggedEvents = new List<AppEvent>();
+		public static readonly List<AppRequest> SentRequests = new List<AppRequest>();
+
+		internal static string NextId() => (++s_nextId).ToString();
+
+		public static void Init(InitDelegate onInitComplete)
+		{
+			Callbacks.Post(() => onInitComplete());
+		}
+
+		public static void ActivateApp()
+		{
+			LogAppEvent(AppEventName.ActivatedApp);
+		}
+
+		public static void LogInWithReadPermissions(IEnumerable<string> permissions, FacebookDelegate<ILoginResult> callback)
+		{
+			LogIn(permissions, callback);
+		}
+
+		public static void LogInWithPublishPermissions(IEnumerable<string> permissions, FacebookDelegate<ILoginResult> callback)
+		{
+			LogIn(permissions, callback);
+		}
+
+		// The stand-in player accepts the dialog: every asked permission is granted and a new token is made.
+		static void LogIn(IEnumerable<string> permissions, FacebookDelegate<ILoginResult> callback)
+		{
+			foreach (string p in new[] { "public_profile" }.Concat(permissions ?? Enumerable.Empty<string>()))
+				if (!StandInPlayer.GrantedPermissions.Contains(p))
+					StandInPlayer.GrantedPermissions.Add(p);
+			AccessToken.CurrentAccessToken = new AccessToken("EAAT" + Guid.NewGuid().ToString("N"));
+			Debug.Log("[Facebook] Logged in as " + StandInPlayer.Me.Name + " (" + string.Join(",", StandInPlayer.GrantedPermissions) + ")");
+			string raw = Json.Serialize(new Dictionary<string, object>
+			{
+				{ "user_id", StandInPlayer.Me.Id },
+				{ "access_token", AccessToken.CurrentAccessToken.TokenString },
+				{ "granted_permissions", string.Join(",", StandInPlayer.GrantedPermissions) },
+			});
+			Callbacks.Post(() => callback(new Result(raw)));
+		}
+
+		public static void LogOut()
+		{
+			AccessToken.CurrentAccessToken = null;
+			Debug.Log("[Facebook] Logged out");
+		}
+
+		public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback, IDictionary<string, string> formData)
+		{
+			Graph.Call(query, method, formData, null, callback);
+		}
+
+		public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback, WWWForm formData)
+		{
+			Graph.Call(query, method, null, formData, callback);
+		}
+
+		public static void AppRequest(string message, OGActionType actionType, string objectId, IEnumerable<string> to, string data, string title, FacebookDelegate<IAppRequestResult> callback)
+		{
+			SendRequest(message, to, data, title, callback);
+		}
+
+		public static void AppRequest(string message, IEnumerable<string> to, IEnumerable<object> filters, IEnumerable<string> excludeIds, int? maxRecipients, string data, string title, FacebookDelegate<IAppRequestResult> callback)
+		{
+			SendRequest(message, to, data, title, callback);
+		}
+
+		// With no recipients given, the stand-in player picks all their friends; with none to pick, the dialog is cancelled.
+		static void SendRequest(string message, IEnumerable<string> to, string data, string title, FacebookDelegate<IAppRequestResult> callback)
+		{
+			List<string> recipients = to != null ? to.ToList() : StandInPlayer.Friends.ConvertAll(f => f.Id);
+			if (recipients.Count == 0)
+			{
+				Callbacks.Post(() => callback(new Result("{\"cancelled\":true}", null, true)));
+				return;
+			}
+			var request = new AppRequest { Id = NextId(), Message = message, Title = title, Data = data, To = recipients };
+			SentRequests.Add(request);
+			Debug.Log("[Facebook] App request " + request.Id + " \"" + title + "\": \"" + message + "\" to " + string.Join(",", recipients));
+			string raw = Json.Serialize(new Dictionary<string, object> { { "request", request.Id }, { "to", recipients } });
+			Callbacks.Post(() => callback(new Result(raw)));
+		}
+
+		public static void LogAppEvent(string logEvent, float? valueToSum = null, Dictionary<string, object> parameters = null)
+		{
+			LoggedEvents.Add(new AppEvent { Name = logEvent, ValueToSum = valueToSum, Parameters = parameters });
+			Debug.Log("[Facebook] App event " + logEvent + (valueToSum.HasValue ? " " + valueToSum.Value : "") + (parameters != null ? " " + Json.Serialize(parameters) : ""));
+		}
+
+		public static void LogPurchase(float logPurchase, string currency = null, Dictionary<string, object> parameters = null)
+		{
+			var all = parameters != null ? new Dictionary<string, object>(parameters) : new Dictionary<string, object>();
+			all[AppEventParameterName.Currency] = currency;
+			LogAppEvent(AppEventName.Purchased, logPurchase, all);
+		}
+
+		public static class Canvas
+		{
+			public class Payment
+			{
+				public long Id;
+				public string Product;
+				public int Quantity;
+				public string Status;
+			}
+
+			// Test hook: the next Pay is paid (completed) instead of cancelled by the player.
+			public static bool NextPayPaid;
+			public static readonly List<Payment> Payments = new List<Payment>();
+
+			public static void Pay(string product, string action, int quantity, int? quantityMin, int? quantityMax, string requestId, string pricepointId, string testCurrency, FacebookDelegate<IPayResult> callback)
+			{
+				Debug.Log("[Facebook] Canvas.Pay " + action + " " + quantity + " x " + product + (NextPayPaid ? ": paid" : ": cancelled"));
+				if (!NextPayPaid)
+				{
+					Callbacks.Post(() => callback(new Result("{\"error_code\":1383010,\"error_message\":\"User canceled the order.\"}", null, true)));
+					return;
+				}
+				NextPayPaid = false;
+				var payment = new Payment { Id = long.Parse(NextId()), Product = product, Quantity = quantity, Status = "completed" };
+				Payments.Add(payment);
+				string raw = Json.Serialize(new Dictionary<string, object>
+				{
+					{ "payment_id", payment.Id }, { "quantity", quantity.ToString() }, { "status", payment.Status },
+				});
+				Callbacks.Post(() => callback(new Result(raw)));
+			}
+		}
+	}
+
+	// The SDK answers on the main thread a frame later; this hidden object delivers the queued answers in its Update.
+	class Callbacks : MonoBehaviour
+	{
+		static readonly List<Action> s_queue = new List<Action>();
+		static Callbacks s_instance;
+
+		// From the main thread: the runner is made on first use, and again if a scene reset destroyed it.
+		internal static void Post(Action action)
+		{
+			EnsureRunner();
+			Enqueue(action);
+		}
+
+		internal static void EnsureRunner()
+		{
+			if (s_instance == null)
+			{
+				var go = new GameObject("FacebookStandIn");
+				DontDestroyOnLoad(go);
+				s_instance = go.AddComponent<Callbacks>();
+			}
+		}
+
+		// From any thread, once the runner is made.
+		internal static void Enqueue(Action action)
+		{
+			lock (s_queue)
+				s_queue.Add(action);
+		}
+
+		void Update()
+		{
+			Action[] due;
+			lock (s_queue)
+			{
+				due = s_queue.ToArray();
+				s_queue.Clear();
+			}
+			foreach (Action a in due)
+			{
+				try
+				{
+					a();
+				}
+				catch (Exception e)
+				{
+					Debug.LogException(e);
+				}
+			}
+		}
+	}
+}
