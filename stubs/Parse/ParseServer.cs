@@ -18,8 +18,12 @@ namespace Parse
 		static int s_nextId;
 		static string s_userId;
 
-		// Data files in the output folder's Parse/ (copied from stubs/Parse).
-		static string DataFile(string name) => Path.Combine(AppContext.BaseDirectory, "Parse", name);
+		// The data files of stubs/Parse, embedded in the assembly.
+		static string DataFile(string name)
+		{
+			using (var reader = new StreamReader(typeof(ParseServer).Assembly.GetManifestResourceStream("Parse." + name)))
+				return reader.ReadToEnd();
+		}
 
 		// The store, with the downloadable assets of assets.json loaded on first use.
 		static Dictionary<string, Dictionary<string, JObject>> Classes
@@ -29,7 +33,7 @@ namespace Parse
 				if (s_classes == null)
 				{
 					s_classes = new Dictionary<string, Dictionary<string, JObject>>();
-					foreach (JObject asset in ParseCodec.Parse(File.ReadAllText(DataFile("assets.json"))))
+					foreach (JObject asset in ParseCodec.Parse(DataFile("assets.json")))
 						Store("DownloadableAsset", (string)asset["objectId"], asset);
 				}
 				return s_classes;
@@ -89,7 +93,7 @@ namespace Parse
 				JObject json = Objects(className).FirstOrDefault(o => (string)o["objectId"] == objectId);
 				if (json == null)
 					throw new InvalidOperationException("Object not found: " + className + " " + objectId);
-				return json.ToString();
+				return json.ToString(Newtonsoft.Json.Formatting.None);
 			}
 		}
 
@@ -113,7 +117,7 @@ namespace Parse
 					default: throw new InvalidOperationException("Invalid function: " + name);
 				}
 			}
-			return new JObject { ["result"] = result }.ToString();
+			return new JObject { ["result"] = result }.ToString(Newtonsoft.Json.Formatting.None);
 		}
 
 		// Every asset outside an A/B test, and those of the groups the player is in, followed by the names of those groups.
@@ -140,7 +144,7 @@ namespace Parse
 		// rates.json holds the units of each currency to one US dollar.
 		static JToken ConvertCurrency(double cost, string currencyCode)
 		{
-			s_rates = s_rates ?? (JObject)ParseCodec.Parse(File.ReadAllText(DataFile("rates.json")));
+			s_rates = s_rates ?? (JObject)ParseCodec.Parse(DataFile("rates.json"));
 			JToken rate = s_rates[currencyCode];
 			if (rate == null)
 				throw new InvalidOperationException("Unknown currency: " + currencyCode);
