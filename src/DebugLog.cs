@@ -57,4 +57,9 @@ public static class DebugLog
 	{
 		Debug.LogError(message, context);
 	}
+
+	public static void LogException(System.Exception exception)
+	{
+		Debug.LogException(exception);
+	}
 }

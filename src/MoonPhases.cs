@@ -1,0 +1,11 @@
+public enum MoonPhases
+{
+	New,
+	WaxingCrescent,
+	FirstQuarter,
+	WaxingGibbous,
+	Full,
+	WaningGibbous,
+	LastQuarter,
+	WaningCrescent
+}

@@ -1,0 +1,4 @@
+namespace ZalviZo
+{
+	public delegate void FacebookCallback(bool success);
+}

@@ -1,0 +1,4 @@
+namespace ZalviZo
+{
+	public delegate void ScreenEventDelegate(UIScreen screen);
+}
