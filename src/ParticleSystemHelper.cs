@@ -31,7 +31,7 @@ public class ParticleSystemHelper : MonoBehaviour
 	public void StartParticleEmission()
 	{
 		m_particleSystem.enableEmission = true;
-		m_particleSystem.Play();
+		m_particleSystem.Play(true);
 	}
 
 	public void StopParticleEmission()
