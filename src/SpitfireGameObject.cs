@@ -11,7 +11,7 @@ public class SpitfireGameObject : MonoBehaviour
 	 * Note that the shared key needs to match the one registered for this client on the server.
 	 * 
 	 ******/
-	private static byte[] sharedKey = TorroVel.Encryption.StringToByteArray("REPLACE_WITH_SHARED_KEY_HEX");
+	private static byte[] sharedKey = TorroVel.Encryption.StringToByteArray("dee3723575bb0a3e23bddc6ece8e0c5dd675bc21fe5ca41deb8dd5c455c0cbb7");
 	
 	/** Name of the application. Used in the User Agent sent to the server. */
 	public String applicationName;

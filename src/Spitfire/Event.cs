@@ -1,0 +1,12 @@
+namespace Spitfire
+{
+	// The GUI event kinds the backend registers (game/common/events).
+	public enum Event
+	{
+		GuiStartup,
+		GuiShown,
+		GuiInteraction,
+		GuiLeft,
+		GuiError
+	}
+}

@@ -1,0 +1,7 @@
+namespace TorroVel
+{
+	public class Response
+	{
+		public string status { get; set; }
+	}
+}
