@@ -12,8 +12,8 @@ namespace Host
 		public const string SaveSaltHex = "e678208284b6871d20a3267805c05fea";
 
 		// Assets in src/Resources the scene refers to.
-		public const string LevelDataAsset = "Levels/AllLevelData";
-		public const string LetterSettingsAsset = "Levels/WordLetterSettings";
+		public const string LevelDataAsset = "BaseLevelData";
+		public const string LetterSettingsAsset = "WordLetterSettings";
 
 		public const int VersionMajor = 1;
 		public const int VersionMinor = 0;
