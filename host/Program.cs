@@ -38,6 +38,8 @@ namespace Host
 					break;
 				}
 			}
+			// The app is closed: its preferences are kept, as the engine does on quit.
+			PlayerPrefs.Save();
 			Server.StandInServer.Stop();
 			return 0;
 		}
