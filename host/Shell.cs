@@ -85,7 +85,7 @@ namespace Host
 			ZalviZo.UIScreenManager screens = ZalviZo.UIScreenManager.Instance;
 			GameObject popup = OpenPopup();
 			sb.AppendLine("screen: " + (screens != null && screens.ActiveScreen != null ? screens.ActiveScreen.name : "(none)"));
-			sb.AppendLine("popup: " + (popup != null ? popup.name : "(none)"));
+			sb.AppendLine("popup: " + (popup != null ? Name(popup) : "(none)"));
 			sb.AppendLine("texts:");
 			foreach (GameObject root in Roots())
 			{
