@@ -29,6 +29,7 @@ namespace Host
 			tk2dUIItem play = Button(screen, "PlayButton", 500f, 160f);
 			Text(play.gameObject, "Label", "PLAY");
 			play.gameObject.Add<NavigateToScreenButton>(("m_screen", CategorySelectScreen.GetComponent<UIScreen>()), ("m_uiItem", play));
+			CoinButton(screen);
 			GameObject version = Obj("Version", screen, new Vector3(0f, -900f, 0f));
 			version.Add<DisplayVersionNumber>(("m_textMesh", Text(version, "Text")));
 		}
@@ -43,6 +44,7 @@ namespace Host
 			GameObject groups = Obj("Groups", content);
 			groups.Add<FixedLayout>(("m_numberOfColumns", 1), ("m_cellDimensions", new Vector2(1000f, 700f)), ("m_cellPadding", new Vector2(0f, 40f)),
 				("m_horizontalAlignment", FixedLayout.HorizontalAlignment.Centre));
+			CoinButton(screen);
 			screen.Add<CategoryGroupSpawner>(("m_groupTransform", groups.transform), ("m_categoryGroupPrefab", CategoryHeaderPrefab()), ("m_scrollArea", area));
 			screen.Add<PackSelectBackButton>();
 			screen.Add<BackButtonScreenChange>(("m_toScreen", StartScreen.GetComponent<UIScreen>()));
@@ -55,6 +57,7 @@ namespace Host
 			tk2dSprite headerBackground = Sprite(header, "Background", 1080f, 240f);
 			tk2dTextMesh title = Text(header, "Title");
 			tk2dTextMesh subTitle = Text(header, "SubTitle");
+			CoinButton(screen);
 			GameObject solved = Obj("SolvedIndicator", screen, new Vector3(0f, 600f, 0f));
 			Text(solved, "Label", "PACK COMPLETE");
 			GameObject grid = Obj("Grid", screen);

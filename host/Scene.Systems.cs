@@ -76,12 +76,19 @@ namespace Host
 			// The consumers GameData hands the AppConfig sections to.
 			Obj("PurchaseHooks", root).Add<PurchaseHooks>();
 			BuildStore(Obj("IAPOffers", root));
-			Obj("CurrencyManager", root).Add<CurrencyManager>();
+			Obj("CurrencyManager", root).Add<CurrencyManager>(("m_hardCurrencyPopup", HardCurrencyPopupPrefab()));
 			Obj("DailyGiftManager", root).Add<DailyGiftManager>(
 				("m_namedTextDailyGiftTitle", "daily_gift_ready_title"), ("m_namedTextDailyGiftOffsetBy12Title", "daily_gift_ready_title"),
 				("m_namedTextDailyGiftBody", "daily_gift_ready_body"), ("m_namedTextDailyGiftOffsetBy12Body", "daily_gift_ready_body"));
 			Obj("Achievements", root).Add<Achievements>();
 			Obj("CrossPromotionManager", root).Add<CrossPromotionManager>(("m_crossPromoDelayConfigString", "CROSS_PROMO_DELAY_MINUTES"));
+			Obj("AnalyticsInterface", root).Add<AnalyticsInterface>(("m_productionApiKey", "wordfill-amplitude"), ("m_developmentApiKey", "wordfill-amplitude-dev"));
+			Obj("AttributionManager", root).Add<AttributionManager>(("m_appTokenAndroid", "wordfilladjust"), ("m_events", new List<AttributionEvent> {
+				new AttributionEvent { Name = "first_purchase", EventCode_GooglePlay = "fp1st1" },
+				new AttributionEvent { Name = "purchase", EventCode_GooglePlay = "pur4se" },
+			}));
+			Obj("IAPAttribution", root).Add<IAPAttribution>(("m_onFirstPurchaseReference", "first_purchase"), ("m_onPurchaseReference", "purchase"));
+			BuildConnectionErrorBanner(Obj("ConnectionErrorMessageBanner", root));
 			Obj("EventSaleManager", root).Add<EventSaleManager>(("m_eventPopupsToShow", new GameObject[0]), ("m_minTimeConfigKey", "EVENT_SALE_MIN_MINUTES_BETWEEN"));
 		}
 
@@ -117,7 +124,7 @@ namespace Host
 					("m_failureTextUnverified", "payment_unverified"), ("m_failureTextUnknownError", "payment_unknown_error"),
 					("m_failureTextWaitForUpdate", "payment_wait_for_update")));
 			}
-			go.Add<IAPOffers>(("m_providers", providers));
+			go.Add<IAPOffers>(("m_providers", providers), ("m_purchaseInProgressPrefab", PurchaseInProgressPrefab()));
 		}
 
 		// SetLOD reads the colour a camera draws into a render texture; this phone draws it right.

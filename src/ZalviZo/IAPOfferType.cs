@@ -88,9 +88,9 @@ namespace ZalviZo
 						try
 						{
 							System.Globalization.RegionInfo r = new System.Globalization.RegionInfo(cultureInfo.LCID);
-							if(!m_cultureMap.ContainsKey(r.CurrencySymbol))
+							if(!m_cultureMap.ContainsKey(r.ISOCurrencySymbol))
 							{
-								m_cultureMap.Add(r.CurrencySymbol, cultureInfo);
+								m_cultureMap.Add(r.ISOCurrencySymbol, cultureInfo);
 							}
 						}
 						catch

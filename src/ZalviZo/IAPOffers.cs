@@ -427,6 +427,7 @@ public class IAPReceiptData
     public IAPReceiptData(GooglePurchase transaction)
     {
         ProductIdentifier = transaction.productId;
+        TransactionIdentifier = transaction.orderId;
 
         var dict = new Dictionary<String, object>();
 
@@ -444,6 +445,8 @@ public class IAPReceiptData
 
     public IAPReceiptData(com.amazon.device.iap.cpt.PurchaseResponse pr)
     {
+        ProductIdentifier = pr.PurchaseReceipt.Sku;
+        TransactionIdentifier = pr.PurchaseReceipt.ReceiptId;
         var dict = pr.PurchaseReceipt.GetObjectDictionary();
 
         ReceiptInfo = Newtonsoft.Json.JsonConvert.SerializeObject(dict);

@@ -23,7 +23,7 @@ namespace Server
 			public long coins;
 		}
 
-		// Catalogue, starting coins, A/B test groups and settings.
+		// Catalogue, starting coins, A/B test groups, settings, and the Facebook payment products (GraphProducts).
 		public static string DataFile = Path.Combine(AppContext.BaseDirectory, "Server", "backend.json");
 
 		static readonly Dictionary<long, Account> s_accounts = new Dictionary<long, Account>();
@@ -173,7 +173,7 @@ namespace Server
 			return new JObject { ["status"] = "ERROR", ["message"] = message };
 		}
 
-		static JObject Data
+		internal static JObject Data
 		{
 			get
 			{

@@ -35,6 +35,7 @@ namespace Server
 		{
 			Routes["api/"] = Backend.Handle;
 			Routes["content/"] = ServeFile;
+			Routes["graph/"] = GraphProducts.Handle;
 		}
 
 		public static string BaseUrl

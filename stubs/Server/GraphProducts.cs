@@ -1,0 +1,32 @@
+// Stands in for the Graph API's answer about a payment product URL ("?id=<url>"): the product object with its prices.
+using System.Net;
+using Newtonsoft.Json.Linq;
+
+namespace Server
+{
+	// The products are the "facebookProducts" of backend.json (product URL -> title and prices); any other
+	// URL is not an object Graph knows.
+	public static class GraphProducts
+	{
+		public static void Handle(HttpListenerContext context, string path, string body)
+		{
+			string url = context.Request.QueryString["id"];
+			JObject product = path.Length == 0 && url != null ? (JObject)Backend.Data["facebookProducts"]?[url] : null;
+			if (product == null)
+			{
+				JObject error = new JObject { ["message"] = "(#803) Some of the aliases you requested do not exist: " + url, ["type"] = "OAuthException", ["code"] = 803 };
+				StandInServer.Reply(context, 404, "application/json", new JObject { ["error"] = error }.ToString());
+				return;
+			}
+			JObject answer = new JObject
+			{
+				["id"] = "og" + (uint)url.GetHashCode(),
+				["url"] = url,
+				["type"] = "og:product",
+				["title"] = product["title"],
+				["data"] = new JObject { ["price"] = product["price"] },
+			};
+			StandInServer.Reply(context, 200, "application/json", answer.ToString());
+		}
+	}
+}

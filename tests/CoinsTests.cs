@@ -1,0 +1,167 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using com.adjust.sdk;
+using com.amazon.device.iap.cpt;
+using Host;
+using UnityEngine;
+using Xunit;
+using ZalviZo;
+
+// Coins (issue 10): the counter, the coin shop and buying coins through each store.
+public class CoinsTests : IDisposable
+{
+	private readonly string m_data = Path.Combine(Path.GetTempPath(), "wordfill-tests", Guid.NewGuid().ToString("N"));
+
+	public CoinsTests()
+	{
+		Server.StandInServer.Reset();
+		Server.StandInServer.Down = false;
+	}
+
+	public void Dispose()
+	{
+		Server.StandInServer.Down = false;
+		EngineLoop.Reset();
+		Directory.Delete(m_data, true);
+	}
+
+	// A fresh install of the build for the store, once the backend has sent its catalogue and the coin wallet.
+	private void Start(string store, bool online = true)
+	{
+		GoogleIAB.TestReset();
+		AmazonIapV2Impl.TestReset();
+		Scene.Build(new HostOptions { DataDir = m_data, Store = store == "webgl" ? "googleplay" : store, Platform = store == "webgl" ? "webgl" : "android" });
+		EngineLoop.RunUntilIdle();
+		if (online)
+		{
+			Until(() => Spitfire.CommerceMethods.GetProductWithName("word_coins_200") != null && Spitfire.CommerceMethods.CoinWalletAvailable());
+		}
+	}
+
+	// Frames until the condition holds, in step with real time, since backend answers come over HTTP.
+	private static void Until(Func<bool> done)
+	{
+		Stopwatch clock = Stopwatch.StartNew();
+		while (!done())
+		{
+			Assert.True(clock.Elapsed < TimeSpan.FromSeconds(10), "timed out");
+			EngineLoop.Frame();
+			Thread.Sleep(5);
+		}
+		EngineLoop.RunUntilIdle();
+	}
+
+	private static void Tap(string name)
+	{
+		Shell.Tap(name);
+		EngineLoop.RunUntilIdle();
+	}
+
+	private static int Coins => SaveDataManager.Instance.GetSaveDataModel().GetHardCurrency();
+	private static bool ShopOpen => UIPopupManager.Instance.IsCurrentlyShowingPopup;
+	private static string[] Labels => Shell.Reachable().Select(Shell.Label).ToArray();
+
+	private static void PayNext(string store)
+	{
+		switch (store)
+		{
+			case "googleplay": GoogleIAB.TestPayNextPurchase(); break;
+			case "amazon": AmazonIapV2Impl.TestPayNextPurchase(); break;
+			default: Facebook.Unity.FB.Canvas.NextPayPaid = true; break;
+		}
+	}
+
+	private static List<string> ReceiptsSent => Server.StandInServer.Received()
+		.Where(r => r.Key.StartsWith("api/commerce/purchase") && r.Value.Contains("\"receipt\"")).Select(r => r.Value).ToList();
+
+	[Theory]
+	[InlineData("googleplay", "$0.99")]
+	[InlineData("amazon", "US$ 0.99")]
+	public void PaidPurchaseCreditsSavesVerifiesAttributesAndClosesTheShop(string store, string price)
+	{
+		Start(store);
+		Assert.Equal(100, Coins);
+		Tap("CoinButton");
+		Assert.True(ShopOpen);
+		Assert.Equal(new[] { "CloseButton [X]", "Pack [200 COINS | " + price + "]", "Pack [500 COINS | " + price.Replace("0.99", "1.99") + "]",
+			"Pack [1200 COINS | " + price.Replace("0.99", "3.99") + "]" }, Labels);
+
+		Adjust.Told.Clear();
+		PayNext(store);
+		Tap("Pack");
+		Assert.Equal(300, Coins);
+		Assert.False(ShopOpen);
+		Until(() => Spitfire.CommerceMethods.AvailableCoins == 300 && ReceiptsSent.Count == 1);
+		Assert.Contains("\"name\":\"word_coins_200\"", ReceiptsSent[0]);
+		Assert.Contains(Adjust.Told, t => t.StartsWith("trackEvent fp1st1"));
+		Assert.Contains(Adjust.Told, t => t.StartsWith("trackEvent pur4se revenue 0.99 USD transaction "));
+
+		// The coins are in the save: a restart with the backend down still has them.
+		Server.StandInServer.Down = true;
+		Start(store, false);
+		Assert.False(Spitfire.CommerceMethods.CoinWalletAvailable());
+		Assert.Equal(300, Coins);
+	}
+
+	[Theory]
+	[InlineData("googleplay")]
+	[InlineData("amazon")]
+	public void UnpaidPurchaseChangesNothingAndLeavesTheStoreFreeForTheNext(string store)
+	{
+		Start(store);
+		Tap("CoinButton");
+		int adjustEvents = Adjust.Told.Count;
+
+		Tap("Pack");
+		Assert.Equal(100, Coins);
+		Assert.True(ShopOpen);
+		Assert.False(IAPOffers.Instance.IsPurchaseInProgress());
+		Assert.Null(GameObject.Find("PurchaseInProgress(Clone)"));
+		Assert.Equal(adjustEvents, Adjust.Told.Count);
+		Assert.Empty(ReceiptsSent);
+
+		PayNext(store);
+		Tap("Pack");
+		Assert.Equal(300, Coins);
+		Assert.False(ShopOpen);
+	}
+
+	[Fact]
+	public void ShopWithoutStoreDataShowsTheConnectionBannerInstead()
+	{
+		// The web build's store answers only once the player is logged in to Facebook.
+		Start("webgl");
+		Assert.False(IAPOffers.Instance.HasReceivedItemData());
+		GameObject banner = Fields.Get<GameObject>(ConnectionErrorMessageBanner.Instance, "m_messageHierarchy");
+		Assert.False(banner.activeSelf);
+
+		Shell.Tap("CoinButton");
+		EngineLoop.Frame();
+		Assert.False(ShopOpen);
+		Assert.True(banner.activeSelf);
+		Assert.Empty(UnityEngine.Object.FindObjectsOfType<HardCurrencyPack>());
+	}
+
+	[Fact]
+	public void CounterShowsTheCoinsAndRampsToANewCount()
+	{
+		Start("googleplay");
+		tk2dTextMesh counter = GameObject.Find("CoinButton").GetComponentInChildren<tk2dTextMesh>();
+		Assert.Equal("100", counter.text);
+
+		SaveDataManager.Instance.GetSaveDataModel().PredictLocalHardCurrencyChange(200, null);
+		List<int> shown = new List<int>();
+		for (int i = 0; i < 60; i++)
+		{
+			EngineLoop.Frame();
+			shown.Add(int.Parse(counter.text));
+		}
+		Assert.Equal(300, shown.Last());
+		Assert.Contains(shown, n => n > 100 && n < 300);
+		Assert.Equal(shown.OrderBy(n => n), shown);
+	}
+}
