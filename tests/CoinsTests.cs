@@ -38,7 +38,7 @@ public class CoinsTests : IDisposable
 		EngineLoop.RunUntilIdle();
 		if (online)
 		{
-			Until(() => Spitfire.CommerceMethods.GetProductWithName("word_coins_200") != null && Spitfire.CommerceMethods.CoinWalletAvailable());
+			Until(() => Spitfire.CommerceMethods.GetProductWithName("coins_small") != null && Spitfire.CommerceMethods.CoinWalletAvailable());
 		}
 	}
 
@@ -87,16 +87,16 @@ public class CoinsTests : IDisposable
 		Assert.Equal(100, Coins);
 		Tap("CoinButton");
 		Assert.True(ShopOpen);
-		Assert.Equal(new[] { "CloseButton [X]", "Pack [200 COINS | " + price + "]", "Pack [500 COINS | " + price.Replace("0.99", "1.99") + "]",
-			"Pack [1200 COINS | " + price.Replace("0.99", "3.99") + "]" }, Labels);
+		Assert.Equal(new[] { "CloseButton [X]", "Pack [100 COINS | " + price + "]", "Pack [300 COINS | " + price.Replace("0.99", "1.99") + "]",
+			"Pack [1000 COINS | " + price.Replace("0.99", "3.99") + "]" }, Labels);
 
 		Adjust.Told.Clear();
 		PayNext(store);
 		Tap("Pack");
-		Assert.Equal(300, Coins);
+		Assert.Equal(200, Coins);
 		Assert.False(ShopOpen);
-		Until(() => Spitfire.CommerceMethods.AvailableCoins == 300 && ReceiptsSent.Count == 1);
-		Assert.Contains("\"name\":\"word_coins_200\"", ReceiptsSent[0]);
+		Until(() => Spitfire.CommerceMethods.AvailableCoins == 200 && ReceiptsSent.Count == 1);
+		Assert.Contains("\"name\":\"coins_small\"", ReceiptsSent[0]);
 		Assert.Contains(Adjust.Told, t => t.StartsWith("trackEvent fp1st1"));
 		Assert.Contains(Adjust.Told, t => t.StartsWith("trackEvent pur4se revenue 0.99 USD transaction "));
 
@@ -104,7 +104,7 @@ public class CoinsTests : IDisposable
 		Server.StandInServer.Down = true;
 		Start(store, false);
 		Assert.False(Spitfire.CommerceMethods.CoinWalletAvailable());
-		Assert.Equal(300, Coins);
+		Assert.Equal(200, Coins);
 	}
 
 	[Theory]
@@ -126,8 +126,23 @@ public class CoinsTests : IDisposable
 
 		PayNext(store);
 		Tap("Pack");
-		Assert.Equal(300, Coins);
+		Assert.Equal(200, Coins);
 		Assert.False(ShopOpen);
+	}
+
+	[Fact]
+	public void ATileOnSaleShowsBothPricesAndBuysTheSaleProductForThePacksCoins()
+	{
+		// AppConfig's sale of the 300 pack runs while the player has fewer than 20 coins.
+		Start("googleplay");
+		SaveDataManager.Instance.GetSaveDataModel().PredictLocalHardCurrencyChange(-90, null);
+		Tap("CoinButton");
+		Assert.Equal(new[] { "CloseButton [X]", "Pack [100 COINS | $0.99]", "Pack [300 COINS | $1.99 | $0.99]", "Pack [1000 COINS | $3.99]" }, Labels);
+
+		GoogleIAB.TestPayNextPurchase();
+		Tap("3");
+		Assert.Contains("purchaseProduct coins_medium_sale", GoogleIAB.Told);
+		Assert.Equal(310, Coins);
 	}
 
 	[Fact]

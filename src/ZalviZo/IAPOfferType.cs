@@ -51,6 +51,10 @@ namespace ZalviZo
 				}
 				return parsedPrice;
 			}
+			else if(FacebookProduct != null)
+			{
+				return FacebookProduct.GetPriceForCurrencyCode();
+			}
 			
 			return 0;
             
