@@ -66,12 +66,5 @@ namespace Host
 			screen.Add<global::LevelSelectScreen>(("m_solvedIndicator", solved), ("m_levelSelection", spawner));
 			screen.Add<LevelSelectBackButton>();
 		}
-
-		// The play screen; its board, keyboard and sequences come with the play issue.
-		private void BuildInGameScreen(GameObject screen)
-		{
-			GameObject fader = Obj("ForegroundFader", screen);
-			screen.Add<global::InGameScreen>(("m_foregroundFader", fader));
-		}
 	}
 }

@@ -72,6 +72,13 @@ namespace Host
 			Obj("InterruptionManager", root).Add<InterruptionManager>();
 			Obj("NewSessionDetector", root).Add<NewSessionDetector>();
 			Obj("GameState", root).Add<GameState>();
+			// What a played level reports to and asks after it is complete.
+			Obj("AnalyticsInterface", root).Add<AnalyticsInterface>(("m_productionApiKey", "wordfill-amplitude"), ("m_developmentApiKey", "wordfill-amplitude-dev"));
+			Obj("AttributionManager", root).Add<AttributionManager>(("m_appTokenAndroid", "wordfill-adjust"), ("m_events", new AttributionEvent[0]));
+			Obj("WordFillAttribution", root).Add<WordFillAttribution>();
+			Obj("RateGame", root).Add<RateGame>(("m_rateGamePopup", MessagePopupPrefab("RateGamePopup", "ENJOYING THE PUZZLES?")), ("m_firstShowAfterLevel", 5), ("m_showAfterNumberOfLevels", 10));
+			Obj("ShowNotificationOnboarding", root).Add<ShowNotificationOnboarding>();
+			Obj("GooglePlayServicesManager", root).Add<GooglePlayServicesManager>();
 
 			// The consumers GameData hands the AppConfig sections to.
 			Obj("PurchaseHooks", root).Add<PurchaseHooks>();

@@ -29,6 +29,9 @@ namespace Host
 				case "tap":
 					Tap(arg);
 					break;
+				case "solve":
+					Solve();
+					break;
 				case "back":
 					EngineLoop.PressBack();
 					break;
@@ -47,7 +50,7 @@ namespace Host
 				case "quit":
 					return false;
 				default:
-					Console.WriteLine("commands: show, tap N|NAME, back, gui LABEL, wait SECONDS, pause, resume, quit");
+					Console.WriteLine("commands: show, tap N|NAME|X,Y, solve, back, gui LABEL, wait SECONDS, pause, resume, quit");
 					return true;
 			}
 			Settle();
@@ -86,12 +89,13 @@ namespace Host
 			GameObject popup = OpenPopup();
 			sb.AppendLine("screen: " + (screens != null && screens.ActiveScreen != null ? screens.ActiveScreen.name : "(none)"));
 			sb.AppendLine("popup: " + (popup != null ? Name(popup) : "(none)"));
+			ShowBoard(sb);
 			sb.AppendLine("texts:");
 			foreach (GameObject root in Roots())
 			{
 				foreach (tk2dTextMesh text in root.GetComponentsInChildren<tk2dTextMesh>())
 				{
-					if (!string.IsNullOrEmpty(text.text))
+					if (!string.IsNullOrEmpty(text.text) && Above<BoardTile>(text.gameObject) == null)
 					{
 						sb.AppendLine("  " + text.text.Replace("\n", " / "));
 					}
@@ -110,13 +114,67 @@ namespace Host
 			return sb.ToString();
 		}
 
-		// Taps item N of the list "show" prints, or the first whose name or text is NAME.
+		// The loaded board row by row: a locked letter in capitals, a typed one in small letters, _ for an
+		// empty square, # for no square; * marks the squares of the selected word.
+		private static void ShowBoard(StringBuilder sb)
+		{
+			LoadedBoard board = BoardManager.Instance != null ? BoardManager.Instance.GetLoadedBoard() : null;
+			if (board == null || !board.gameObject.activeInHierarchy)
+			{
+				return;
+			}
+			BoardTile[,] tiles = Fields.Get<BoardTile[,]>(board, "m_gridTiles");
+			sb.AppendLine("board:");
+			for (int y = 0; y < tiles.GetLength(1); y++)
+			{
+				StringBuilder row = new StringBuilder("  ");
+				for (int x = 0; x < tiles.GetLength(0); x++)
+				{
+					BoardTile tile = tiles[x, y];
+					char c = tile == null ? '#' : tile.GetState() == BoardTile.BoardTileState.Unfilled ? '_'
+						: tile.GetState() == BoardTile.BoardTileState.FilledLocked ? char.ToUpper(tile.GetFilledLetter()) : char.ToLower(tile.GetFilledLetter());
+					row.Append(c).Append(tile != null && Fields.Get<bool>(tile, "m_isHighlighted") ? '*' : ' ');
+				}
+				sb.AppendLine(row.ToString().TrimEnd());
+			}
+		}
+
+		// Types the selected word: for each empty square in turn, taps a key with the letter the board
+		// checks that square against (BoardTile.GetLetter).
+		public static void Solve()
+		{
+			LoadedBoard board = BoardManager.Instance.GetLoadedBoard();
+			BoardTemplate.Word word = board != null ? Fields.Get<BoardTemplate.Word>(board, "m_selectedWord") : null;
+			if (word == null)
+			{
+				Console.WriteLine("no word selected");
+				return;
+			}
+			List<char> letters = new List<char>();
+			board.ForEachLetterInWord(word, tile =>
+			{
+				if (tile.GetState() == BoardTile.BoardTileState.Unfilled)
+				{
+					letters.Add(tile.GetLetter());
+				}
+				return true;
+			});
+			foreach (char letter in letters)
+			{
+				tk2dUIItem key = Reachable().Find(i => Above<InputLetter>(i.gameObject) is InputLetter l && l.IsActivated() && l.GetCharacter() == letter);
+				Console.WriteLine("tap " + (key != null ? Label(key) : "(no key " + letter + ")"));
+				key?.SimulateClick();
+			}
+		}
+
+		// Taps item N of the list "show" prints, the first whose name or text is NAME, or the board's square X,Y.
 		public static void Tap(string which)
 		{
 			List<tk2dUIItem> items = Reachable();
 			tk2dUIItem item = int.TryParse(which, out int n) ? (n >= 1 && n <= items.Count ? items[n - 1] : null)
 				: items.Find(i => string.Equals(Name(i.gameObject), which, StringComparison.OrdinalIgnoreCase))
-				  ?? items.Find(i => Texts(i.gameObject).Any(t => string.Equals(t, which, StringComparison.OrdinalIgnoreCase)));
+				  ?? items.Find(i => Texts(i.gameObject).Any(t => string.Equals(t, which, StringComparison.OrdinalIgnoreCase)))
+				  ?? items.Find(i => Square(i) == which);
 			if (item == null)
 			{
 				Console.WriteLine("no item " + which + " to tap");
@@ -180,7 +238,29 @@ namespace Host
 		public static string Label(tk2dUIItem item)
 		{
 			List<string> texts = Texts(item.gameObject);
-			return Name(item.gameObject) + (texts.Count > 0 ? " [" + string.Join(" | ", texts) + "]" : "");
+			string square = Square(item);
+			return Name(item.gameObject) + (square != null ? " " + square : "") + (texts.Count > 0 ? " [" + string.Join(" | ", texts) + "]" : "");
+		}
+
+		// "X,Y" for a board square's item.
+		private static string Square(tk2dUIItem item)
+		{
+			BoardTile tile = Above<BoardTile>(item.gameObject);
+			return tile != null ? tile.GetGridReference().m_x + "," + tile.GetGridReference().m_y : null;
+		}
+
+		// The first T on the object or above it.
+		private static T Above<T>(GameObject go) where T : Component
+		{
+			for (Transform t = go.transform; t != null; t = t.parent)
+			{
+				T found = t.GetComponent<T>();
+				if (found != null)
+				{
+					return found;
+				}
+			}
+			return null;
 		}
 	}
 }

@@ -260,7 +260,10 @@ public class BoardTile : MonoBehaviour {
 		m_gridSquare = gridSquareDetails;
 		m_gridRef = gridRef;
 		m_loadedBoard = loadedBoard;
-		m_boardTileState = BoardTileState.Unfilled;
+		// A tile from the pool still shows its last board's state, so it starts over as empty.
+		m_isHighlighted = false;
+		m_nextToEnterHierarchy.SetActive(false);
+		ToState(BoardTileState.Unfilled, LockType.None, true);
 		
 		m_isSmallFont = true;
 		m_textMesh.font = m_smallFont;

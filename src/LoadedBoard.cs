@@ -111,6 +111,7 @@ public class LoadedBoard : MonoBehaviour
 				if(grid[i, j].m_filled)
 				{
 					GameObject gInstance = Singleton<PoolManager>.Instance.GetFromPool(m_tilePrefab);
+					m_tiles.Add(gInstance);
 					Transform tInstance = gInstance.GetComponent<Transform>();
 					tInstance.parent = m_rootNode;
 					// Centres the grid on the root with y going down. For example, with width 3
@@ -493,8 +494,7 @@ public class LoadedBoard : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Nothing is ever added to m_tiles in this class, so the tiles are not returned to the pool
-	/// here.
+	/// The tiles go back to the pool before the board is destroyed, so they outlive it.
 	/// </summary>
 	public void Unload()
 	{
