@@ -1,0 +1,27 @@
+using System.Globalization;
+using System.Threading;
+using Xunit;
+
+public class VersionAndTimeTests
+{
+	[Fact]
+	public void VersionNumberPadsMinorSoTenIsAboveNineWhateverTheCulture()
+	{
+		var saved = Thread.CurrentThread.CurrentCulture;
+		var comma = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+		comma.NumberFormat.NumberDecimalSeparator = ",";
+		comma.NumberFormat.NumberGroupSeparator = ".";
+		Thread.CurrentThread.CurrentCulture = comma;
+		try
+		{
+			Assert.Equal("1.023", VersionUtils.GetVersionString(1, 23));
+			Assert.Equal(1.023f, VersionUtils.GetVersionFloatingPointNumber(1, 23));
+			Assert.True(VersionUtils.GetVersionFloatingPointNumber(1, 10) > VersionUtils.GetVersionFloatingPointNumber(1, 9));
+			Assert.True(VersionUtils.GetVersionFloatingPointNumber(2, 0) > VersionUtils.GetVersionFloatingPointNumber(1, 999));
+		}
+		finally
+		{
+			Thread.CurrentThread.CurrentCulture = saved;
+		}
+	}
+}
