@@ -1,3 +1,4 @@
+using System;
 using System.Globalization;
 using System.Threading;
 using Xunit;
@@ -23,5 +24,16 @@ public class VersionAndTimeTests
 		{
 			Thread.CurrentThread.CurrentCulture = saved;
 		}
+	}
+
+	[Theory]
+	[InlineData(9, 17, 17, true)]
+	[InlineData(9, 17, 8, false)]
+	[InlineData(22, 6, 5, true)]
+	[InlineData(22, 6, 12, false)]
+	public void QuietHoursTakeBothEndsAndMayRunPastMidnight(int start, int end, int hour, bool expected)
+	{
+		var time = new DateTime(2020, 3, 4, hour, 0, 0);
+		Assert.Equal(expected, time.IsTimeBetweenTwoTimes(TimeSpan.FromHours(start), TimeSpan.FromHours(end)));
 	}
 }
