@@ -80,4 +80,47 @@ public class EligibilityTests
 			"{\"m_value\":\"first\",\"m_eligibiltyConditions\":[" + Fail + "]}]}");
 		Assert.Equal("default", conclusion.GetValue());
 	}
+
+	static bool Holds(string rule, string values)
+	{
+		return Condition("{\"m_conditionType\":\"" + rule + "\"," + values + "}").GetIsValid();
+	}
+
+	[Fact]
+	public void SaveBackedRulesReadThePlayersProgress()
+	{
+		using var game = new BootedGame();
+		var model = SaveDataManager.Instance.GetSaveDataModel();
+		var pack = GameData.Instance.GetAllCategoryGroups()[0].BoardGroups[0];
+
+		Assert.False(Holds("NumberOfCompletedLevelsIsAtLeast", "\"m_genericInt\":[1]"));
+		model.MarkLevelComplete(pack, pack.GetBoardTemplates(GameState.Instance.GetGameDataLanguageCode())[0]);
+		Assert.True(Holds("NumberOfCompletedLevelsIsAtLeast", "\"m_genericInt\":[1]"));
+
+		Assert.False(Holds("HintsUsedIsAtLeast", "\"m_genericInt\":[1]"));
+		model.AddUsedHint();
+		Assert.True(Holds("HintsUsedIsAtLeast", "\"m_genericInt\":[1]"));
+
+		model.IncreaseSpentDollars(0.99f);
+		Assert.False(Holds("HasSpentXDollars", "\"m_genericFloat\":[0.99]"));
+		model.IncreaseSpentDollars(1f);
+		Assert.True(Holds("HasSpentXDollars", "\"m_genericFloat\":[0.99]"));
+
+		var coins = model.GetHardCurrency();
+		Assert.True(Holds("CoinsGreaterEqualTo", "\"m_genericInt\":[" + coins + "]"));
+		Assert.False(Holds("CoinsGreaterEqualTo", "\"m_genericInt\":[" + (coins + 1) + "]"));
+
+		Assert.False(Holds("HasAllWallpapersUnlocked", "\"m_genericInt\":[]"));
+		model.SetAllThemesUnlocked();
+		Assert.True(Holds("HasAllWallpapersUnlocked", "\"m_genericInt\":[]"));
+
+		Assert.False(Holds("OfferReceivedXDaysAgoIs", "\"m_genericInt\":[0,0]"));
+		model.GetDailyGiftLastClaimedTime();
+		model.ClaimDailyGift(new DailyGiftManager.LockedInGift { m_giftType = DailyGiftManager.GiftRewardType.FreeTheme });
+		model.ClaimDailyGift(new DailyGiftManager.LockedInGift { m_giftType = DailyGiftManager.GiftRewardType.Coins });
+		Assert.True(Holds("OfferReceivedXDaysAgoIs", "\"m_genericInt\":[0,0]"));
+		Assert.True(Holds("OfferReceivedXDaysAgoIs", "\"m_genericInt\":[1,4]"));
+		Assert.False(Holds("OfferReceivedXDaysAgoIs", "\"m_genericInt\":[1,0]"));
+		Assert.False(Holds("OfferReceivedXDaysAgoIs", "\"m_genericInt\":[2,0]"));
+	}
 }

@@ -73,4 +73,31 @@ public class ProgressTests
 		var loaded = JsonConvert.DeserializeObject<BoardTemplateProgress>(JsonConvert.SerializeObject(old));
 		Assert.Equal(new Dictionary<int, int> { { 2, 2 }, { 5, 1 } }, loaded.GetWordTaps());
 	}
+
+	[Fact]
+	public void PacksAndCategoriesCompleteThroughTheirBoardsOrTheirSavedFlag()
+	{
+		using var game = new BootedGame();
+		var model = SaveDataManager.Instance.GetSaveDataModel();
+		var language = GameState.Instance.GetGameDataLanguageCode();
+		var categories = GameData.Instance.GetAllCategoryGroups();
+		BoardGroup pack = categories[0].BoardGroups[0], other = categories[0].BoardGroups[1];
+		var boards = pack.GetBoardTemplates(language);
+
+		Assert.Equal(0, pack.GetLastBoardIndexUnlocked(language));
+		model.MarkLevelComplete(pack, boards[1]);
+		Assert.Equal(2, pack.GetLastBoardIndexUnlocked(language));
+		Assert.False(pack.IsComplete(language));
+		model.MarkLevelComplete(pack, boards[0]);
+		model.MarkLevelComplete(pack, boards[2]);
+		Assert.True(pack.IsComplete(language) && pack.IsCompleteFast(language));
+		Assert.False(categories[0].IsComplete());
+
+		model.GetBoardGroupProgress(other).HasReceivedReward = true;
+		Assert.True(other.IsCompleteFast(language));
+		Assert.True(categories[0].IsComplete());
+		Assert.False(categories[1].IsCompleteFast());
+		model.GetCategoryGroupProgress(categories[1]).Complete = true;
+		Assert.True(categories[1].IsCompleteFast());
+	}
 }
