@@ -74,7 +74,10 @@ namespace Host
 			Obj("GameState", root).Add<GameState>();
 			// What a played level reports to and asks after it is complete.
 			Obj("AnalyticsInterface", root).Add<AnalyticsInterface>(("m_productionApiKey", "wordfill-amplitude"), ("m_developmentApiKey", "wordfill-amplitude-dev"));
-			Obj("AttributionManager", root).Add<AttributionManager>(("m_appTokenAndroid", "wordfill-adjust"), ("m_events", new AttributionEvent[0]));
+			Obj("AttributionManager", root).Add<AttributionManager>(("m_appTokenAndroid", "wordfill-adjust"), ("m_events", new[] {
+				new AttributionEvent { Name = "first_purchase", EventCode_GooglePlay = "fp1st1" },
+				new AttributionEvent { Name = "purchase", EventCode_GooglePlay = "pur4se" },
+			}));
 			Obj("WordFillAttribution", root).Add<WordFillAttribution>();
 			Obj("RateGame", root).Add<RateGame>(("m_rateGamePopup", MessagePopupPrefab("RateGamePopup", "ENJOYING THE PUZZLES?")), ("m_firstShowAfterLevel", 5), ("m_showAfterNumberOfLevels", 10));
 			Obj("ShowNotificationOnboarding", root).Add<ShowNotificationOnboarding>();
@@ -89,11 +92,6 @@ namespace Host
 				("m_namedTextDailyGiftBody", "daily_gift_ready_body"), ("m_namedTextDailyGiftOffsetBy12Body", "daily_gift_ready_body"));
 			Obj("Achievements", root).Add<Achievements>();
 			Obj("CrossPromotionManager", root).Add<CrossPromotionManager>(("m_crossPromoDelayConfigString", "CROSS_PROMO_DELAY_MINUTES"));
-			Obj("AnalyticsInterface", root).Add<AnalyticsInterface>(("m_productionApiKey", "wordfill-amplitude"), ("m_developmentApiKey", "wordfill-amplitude-dev"));
-			Obj("AttributionManager", root).Add<AttributionManager>(("m_appTokenAndroid", "wordfilladjust"), ("m_events", new List<AttributionEvent> {
-				new AttributionEvent { Name = "first_purchase", EventCode_GooglePlay = "fp1st1" },
-				new AttributionEvent { Name = "purchase", EventCode_GooglePlay = "pur4se" },
-			}));
 			Obj("IAPAttribution", root).Add<IAPAttribution>(("m_onFirstPurchaseReference", "first_purchase"), ("m_onPurchaseReference", "purchase"));
 			BuildConnectionErrorBanner(Obj("ConnectionErrorMessageBanner", root));
 			Obj("EventSaleManager", root).Add<EventSaleManager>(("m_eventPopupsToShow", new GameObject[0]), ("m_minTimeConfigKey", "EVENT_SALE_MIN_MINUTES_BETWEEN"));
