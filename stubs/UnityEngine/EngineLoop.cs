@@ -132,11 +132,12 @@ namespace UnityEngine
 			Time.time += Time.Step;
 		}
 
+		// As in the engine, a behaviour enabled during a pass gets the message from the next pass on.
 		private static void SendToStarted(string message)
 		{
-			foreach (MonoBehaviour mb in s_behaviours.ToArray())
+			foreach (MonoBehaviour mb in s_behaviours.FindAll(b => b.m_started && CanRun(b)))
 			{
-				if (mb.m_started && CanRun(mb))
+				if (CanRun(mb))
 				{
 					mb.Send(message);
 				}
