@@ -1,6 +1,7 @@
-// What build of the game the host starts: data folder, debug menu, store and platform.
+// What build of the game the host starts: data folder, debug menu, store and platform, the phone's language.
 using System;
 using System.IO;
+using UnityEngine;
 
 namespace Host
 {
@@ -10,8 +11,9 @@ namespace Host
 		public bool Debug;
 		public string Store = "googleplay";
 		public string Platform = "android";
+		public SystemLanguage Language = SystemLanguage.English;
 
-		// --data DIR, --debug, --store googleplay|amazon, --platform android|webgl
+		// --data DIR, --debug, --store googleplay|amazon, --platform android|webgl, --language English|French|...
 		public static HostOptions Parse(string[] args)
 		{
 			HostOptions options = new HostOptions();
@@ -30,6 +32,9 @@ namespace Host
 						break;
 					case "--platform":
 						options.Platform = OneOf(args[++i], "android", "webgl");
+						break;
+					case "--language":
+						options.Language = Enum.Parse<SystemLanguage>(args[++i], true);
 						break;
 					default:
 						throw new ArgumentException("unknown option " + args[i]);

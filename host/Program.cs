@@ -16,7 +16,7 @@ namespace Host
 			catch (Exception e)
 			{
 				Console.Error.WriteLine(e.Message);
-				Console.Error.WriteLine("usage: dotnet run --project host -- [--data DIR] [--debug] [--store googleplay|amazon] [--platform android|webgl]");
+				Console.Error.WriteLine("usage: dotnet run --project host -- [--data DIR] [--debug] [--store googleplay|amazon] [--platform android|webgl] [--language English|French|...]");
 				return 2;
 			}
 

@@ -83,6 +83,8 @@ namespace Host
 			Obj("Achievements", root).Add<Achievements>();
 			Obj("CrossPromotionManager", root).Add<CrossPromotionManager>(("m_crossPromoDelayConfigString", "CROSS_PROMO_DELAY_MINUTES"));
 			Obj("EventSaleManager", root).Add<EventSaleManager>(("m_eventPopupsToShow", new GameObject[0]), ("m_minTimeConfigKey", "EVENT_SALE_MIN_MINUTES_BETWEEN"));
+			Obj("AnalyticsInterface", root).Add<AnalyticsInterface>(("m_productionApiKey", "wordfill-amplitude"), ("m_developmentApiKey", "wordfill-amplitude-dev"));
+			BuildSettingsSystems(root);
 		}
 
 		private static AssetVersionCatalogue.BuiltInAsset BuiltIn(string identifier, string resource)
@@ -90,14 +92,14 @@ namespace Host
 			return new AssetVersionCatalogue.BuiltInAsset { m_identifier = identifier, m_asset = Resources.Load<TextAsset>(resource), m_versionNumber = 1 };
 		}
 
-		// The unique id is also the text code: the automatic choice loads texts by the unique id.
-		private static LanguagePackSelection.LanguageTypeSelection Language(string id, string gameCode, SystemLanguage system)
+		// A language: the unique id saved as the choice, and the code its levels and texts are found by.
+		private static LanguagePackSelection.LanguageTypeSelection Language(string id, string code, SystemLanguage system)
 		{
 			return new LanguagePackSelection.LanguageTypeSelection
 			{
 				m_uniqueIdentifier = id,
-				m_gameLanguageCode = gameCode,
-				m_textLanguageCode = id,
+				m_gameLanguageCode = code,
+				m_textLanguageCode = code,
 				m_fromSystemLanguage = system,
 				m_extendedLanguageCode = "",
 				m_availableInRelease = true,

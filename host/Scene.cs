@@ -40,6 +40,7 @@ namespace Host
 			Directory.CreateDirectory(options.DataDir);
 			Application.persistentDataPath = options.DataDir;
 			Application.platform = options.Platform == "webgl" ? RuntimePlatform.WebGLPlayer : RuntimePlatform.Android;
+			Application.systemLanguage = options.Language;
 			PlayerPrefs.Reload();
 
 			Scene scene = new Scene { Options = options, ServerUrl = url };

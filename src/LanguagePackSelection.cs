@@ -37,7 +37,7 @@ public class LanguagePackSelection : Singleton<LanguagePackSelection>, LoadableS
     private void SetAuto()
     {
         Singleton<SaveDataManager>.Instance.GetSaveDataModel().SetLanguageSelection( GetAuto() );
-        LoadStrings(GetAuto());
+        LoadStrings((System.Array.Find(m_languages, lt => lt.m_uniqueIdentifier == GetAuto()) ?? m_defaultLanguage).m_textLanguageCode);
         Singleton<SaveDataManager>.Instance.Save();
     }
 
