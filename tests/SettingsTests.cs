@@ -1,0 +1,182 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Host;
+using UnityEngine;
+using Xunit;
+using ZalviZo;
+
+// Settings (issue 13): language, sound, support e-mail, rating prompt, quitting and back navigation.
+public class SettingsTests : IDisposable
+{
+	private readonly string m_data = Path.Combine(Path.GetTempPath(), "wordfill-tests", Guid.NewGuid().ToString("N"));
+	private readonly List<string> m_told = new List<string>();
+
+	public SettingsTests()
+	{
+		EngineLoop.Notice += m_told.Add;
+	}
+
+	public void Dispose()
+	{
+		EngineLoop.Notice -= m_told.Add;
+		EngineLoop.Reset();
+		Directory.Delete(m_data, true);
+	}
+
+	private void Start(SystemLanguage phone = SystemLanguage.English)
+	{
+		Scene.Build(new HostOptions { DataDir = m_data, Language = phone });
+		EngineLoop.RunUntilIdle();
+	}
+
+	private static void Tap(string name)
+	{
+		Shell.Tap(name);
+		EngineLoop.RunUntilIdle();
+	}
+
+	private static void Back()
+	{
+		EngineLoop.PressBack();
+		EngineLoop.RunUntilIdle();
+	}
+
+	private static string ActiveScreen => UIScreenManager.Instance.ActiveScreen.name;
+	private static string Popup => Shell.OpenPopup() == null ? null : Shell.OpenPopup().name.Replace("(Clone)", "");
+	private static string[] Labels => Shell.Reachable().Select(Shell.Label).ToArray();
+	private static SaveDataModel Save => SaveDataManager.Instance.GetSaveDataModel();
+	private static string Text(string key) => LanguageProvider.Instance.GetNamedTextImmediate(key);
+
+	[Fact]
+	public void FirstStartTakesThePhonesLanguageOrTheDefault()
+	{
+		Start(SystemLanguage.French);
+		Assert.Equal("fr", Save.GetLanguageSelection());
+		Assert.Equal("fr", GameState.Instance.GetGameDataLanguageCode());
+		Tap("PLAY");
+		Assert.Contains("ANIMAUX", Shell.Show());
+
+		// A phone language the game has no texts for gets the default language.
+		Directory.Delete(m_data, true);
+		Start(SystemLanguage.German);
+		Assert.Equal("us", Save.GetLanguageSelection());
+		Assert.Equal("en", GameState.Instance.GetGameDataLanguageCode());
+		Assert.Equal("Quit game?", Text("quit_title"));
+	}
+
+	[Fact]
+	public void AChosenLanguageReloadsTheTextsReturnsToTheStartScreenAndIsKept()
+	{
+		Start();
+		Tap("PLAY");
+		Tap("Pack");
+		Back();
+		Back();
+		Tap("LanguageButton");
+		Assert.Equal("LanguagePopup", Popup);
+		Assert.Equal(new[] { "Language [English | SELECTED]", "Language [Français]", "CloseButton [X]" }, Labels);
+
+		Tap("Français");
+		Assert.Null(Popup);
+		Assert.Equal("StartScreen", ActiveScreen);
+		Assert.Null(GameState.Instance.GetCurrentlySelectedCategoryGroup());
+		Assert.Equal("Quitter le jeu ?", Text("quit_title"));
+		Tap("PLAY");
+		Assert.Contains("ANIMAUX", Shell.Show());
+
+		// The saved choice wins over the phone's language on the next start.
+		Start(SystemLanguage.English);
+		Assert.Equal("fr", GameState.Instance.GetGameDataLanguageCode());
+		Assert.Equal("Quitter le jeu ?", Text("quit_title"));
+		Tap("LanguageButton");
+		Assert.Contains("Language [Français | SELECTED]", Labels);
+	}
+
+	[Fact]
+	public void MutedSoundEffectsStayMutedAfterARestartUntilUnmuted()
+	{
+		Start();
+		Tap("SoundButton");
+		Assert.True(Save.MuteSoundEffects);
+
+		Start();
+		Assert.Contains("SoundButton [SOUND OFF]", Labels);
+		WingroveAudio.WingroveRoot.Told.Clear();
+		Tap("PLAY");
+		Tap("Pack");
+		Assert.DoesNotContain("BoardPackSelect", WingroveAudio.WingroveRoot.Told);
+
+		Back();
+		Back();
+		Tap("SoundButton");
+		Assert.False(Save.MuteSoundEffects);
+		Assert.Contains("SoundButton [SOUND ON]", Labels);
+		Tap("PLAY");
+		Tap("Pack");
+		Assert.Contains("BoardPackSelect", WingroveAudio.WingroveRoot.Told);
+	}
+
+	[Fact]
+	public void TheRatingPopupShowsAtTheFirstSetLevelThenEveryIntervalUntilReviewed()
+	{
+		Start();
+		string language = GameState.Instance.GetGameDataLanguageCode();
+		var boards = GameData.Instance.GetAllCategoryGroups().SelectMany(c => c.BoardGroups)
+			.SelectMany(g => Enumerable.Range(0, 3).Select(i => (g, g.GetBoard(language, i)))).ToList();
+		List<int> shownAt = new List<int>();
+		for (int level = 1; level <= boards.Count; level++)
+		{
+			if (level == 9)
+			{
+				Save.PlayerDidReview = true;
+			}
+			Save.MarkLevelComplete(boards[level - 1].g, boards[level - 1].Item2);
+			RateGame.Instance.OnLevelComplete();
+			EngineLoop.RunUntilIdle();
+			if (Popup == "RateGamePopup")
+			{
+				shownAt.Add(level);
+				Tap("CloseButton");
+			}
+		}
+		Assert.Equal(18, boards.Count);
+		Assert.Equal(new[] { Scene.RateFirstLevel, Scene.RateFirstLevel + Scene.RateEveryLevels }, shownAt);
+		Assert.Null(Popup);
+	}
+
+	[Fact]
+	public void SupportMailCarriesUserCoinsVersionAndDevice()
+	{
+		Start();
+		Tap("SupportButton");
+
+		string url = m_told.Single(t => t.StartsWith("OpenURL "));
+		Assert.StartsWith("OpenURL mailto:" + Scene.SupportAddress + "?subject=Word%20puzzle%20support&body=", url);
+		string body = Uri.UnescapeDataString(url.Substring(url.IndexOf("&body=") + 6));
+		Assert.StartsWith("U: " + SpitfireGameObject.Instance.GetUserId() + " | C: " + Save.GetHardCurrency() + "\n V: 1.000\n D: StandIn Phone | OS: ", body);
+		Assert.EndsWith("Please tell us about your problem:", body);
+	}
+
+	[Fact]
+	public void BackActsAsTheScreensBackAndOnTheStartScreenAsksBeforeQuitting()
+	{
+		Start();
+		Tap("PLAY");
+		Back();
+		Assert.Equal("StartScreen", ActiveScreen);
+		Assert.Null(Popup);
+
+		Back();
+		Assert.Equal("QuitPopup", Popup);
+		Assert.Equal(new[] { "PositiveButton [QUIT]", "NegativeButton [CANCEL]" }, Labels);
+		Tap("CANCEL");
+		Assert.Null(Popup);
+		Assert.DoesNotContain("Quit", m_told);
+
+		Back();
+		Tap("QUIT");
+		Assert.Contains("Quit", m_told);
+	}
+}
