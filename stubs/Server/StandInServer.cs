@@ -122,9 +122,13 @@ namespace Server
 				{
 					Handle(context);
 				}
-				catch (Exception e)
+				catch (Exception e) when (httpListener.IsListening)
 				{
 					Reply(context, 500, "text/plain", e.ToString());
+				}
+				catch (Exception)
+				{
+					return;
 				}
 			}
 		}
