@@ -1,4 +1,4 @@
-// Settings on the start screen (sound, language, support e-mail, quitting), the rating prompt and their popups.
+// Settings on the start screen (sound, language, support e-mail, quitting) and their popups.
 using UnityEngine;
 using ZalviZo;
 
@@ -10,16 +10,11 @@ namespace Host
 		private static readonly (string id, string name)[] LanguageNames = { ("us", "English"), ("fr", "Français") };
 
 		public const string SupportAddress = "support@wordfill.example";
-		// The rating popup shows at this many completed levels, then every RateEveryLevels more.
-		public const int RateFirstLevel = 3;
-		public const int RateEveryLevels = 5;
 
 		private void BuildSettingsSystems(GameObject root)
 		{
 			Obj("CustomerServiceEmailManager", root).Add<CustomerServiceEmailManager>(("m_customerServiceEmail", SupportAddress),
 				("m_subjectText", "support_email_subject"), ("m_bodyText", "support_email_body"));
-			Obj("RateGame", root).Add<RateGame>(("m_rateGamePopup", RateGamePopupPrefab()), ("m_firstShowAfterLevel", RateFirstLevel),
-				("m_showAfterNumberOfLevels", RateEveryLevels));
 		}
 
 		// The sound toggle, the language and support buttons, and the back button that asks before quitting.
@@ -37,7 +32,7 @@ namespace Host
 
 			tk2dUIItem language = Button(screen, "LanguageButton", 160f, 160f);
 			Text(language.gameObject, "Label", "LANGUAGE");
-			language.gameObject.Add<PopupButton>(("m_uiItem", language), ("m_popup", LanguagePopupPrefab()));
+			language.gameObject.Add<ShowPopupButton>(("m_uiItem", language), ("m_popup", LanguagePopupPrefab()));
 
 			tk2dUIItem support = Button(screen, "SupportButton", 160f, 160f);
 			Text(support.gameObject, "Label", "SUPPORT");
@@ -69,20 +64,9 @@ namespace Host
 					button.gameObject.Add<LanguageSelectionButton>(("m_languageToken", LanguageNames[i].id), ("m_uiItem", button),
 						("m_backgroundEnabled", selected), ("m_backgroundDisabled", unselected));
 				}
-				CloseButton(root);
-				return root;
-			});
-		}
-
-		private static GameObject RateGamePopupPrefab()
-		{
-			return Prefab(() =>
-			{
-				GameObject root = Obj("RateGamePopup");
-				Sprite(root, "Background", 900f, 700f);
-				Text(root, "Title", "ENJOYING THE GAME?");
-				Text(root, "Body", "PLEASE RATE US IN THE STORE");
-				CloseButton(root);
+				tk2dUIItem close = Button(root, "CloseButton", 120f, 120f);
+				Text(close.gameObject, "Label", "X");
+				root.Add<PopupCloseButton>(("m_button", close), ("m_popup", root.Add<UIPopUp>()));
 				return root;
 			});
 		}
@@ -103,37 +87,17 @@ namespace Host
 				return root;
 			});
 		}
-
-		private static void CloseButton(GameObject popup)
-		{
-			tk2dUIItem close = Button(popup, "CloseButton", 120f, 120f);
-			Text(close.gameObject, "Label", "X");
-			close.gameObject.Add<PopupButton>(("m_uiItem", close));
-		}
 	}
 
-	// What the scene gives an item as its click target: a tap shows the popup, or with none set closes
-	// the popup on top.
-	public class PopupButton : MonoBehaviour
+	// A button that shows a popup: the click wiring a scene gives it.
+	public class ShowPopupButton : MonoBehaviour
 	{
 		[SerializeField] private tk2dUIItem m_uiItem;
 		[SerializeField] private GameObject m_popup;
 
 		private void Awake()
 		{
-			m_uiItem.OnClick += OnClick;
-		}
-
-		private void OnClick()
-		{
-			if (m_popup != null)
-			{
-				UIPopupManager.Instance.DisplayPopup(m_popup);
-			}
-			else
-			{
-				UIPopupManager.Instance.DismissCurrentPopup();
-			}
+			m_uiItem.OnClick += () => UIPopupManager.Instance.DisplayPopup(m_popup);
 		}
 	}
 }

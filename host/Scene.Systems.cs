@@ -90,7 +90,6 @@ namespace Host
 			Obj("Achievements", root).Add<Achievements>();
 			Obj("CrossPromotionManager", root).Add<CrossPromotionManager>(("m_crossPromoDelayConfigString", "CROSS_PROMO_DELAY_MINUTES"));
 			Obj("EventSaleManager", root).Add<EventSaleManager>(("m_eventPopupsToShow", new GameObject[0]), ("m_minTimeConfigKey", "EVENT_SALE_MIN_MINUTES_BETWEEN"));
-			Obj("AnalyticsInterface", root).Add<AnalyticsInterface>(("m_productionApiKey", "wordfill-amplitude"), ("m_developmentApiKey", "wordfill-amplitude-dev"));
 			BuildSettingsSystems(root);
 		}
 

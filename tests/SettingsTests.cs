@@ -122,27 +122,31 @@ public class SettingsTests : IDisposable
 	public void TheRatingPopupShowsAtTheFirstSetLevelThenEveryIntervalUntilReviewed()
 	{
 		Start();
+		int first = Fields.Get<int>(RateGame.Instance, "m_firstShowAfterLevel");
+		int every = Fields.Get<int>(RateGame.Instance, "m_showAfterNumberOfLevels");
 		string language = GameState.Instance.GetGameDataLanguageCode();
 		var boards = GameData.Instance.GetAllCategoryGroups().SelectMany(c => c.BoardGroups)
-			.SelectMany(g => Enumerable.Range(0, 3).Select(i => (g, g.GetBoard(language, i)))).ToList();
+			.SelectMany(g => Enumerable.Range(0, 3).Select(i => (pack: g, board: g.GetBoard(language, i)))).Take(first + every).ToList();
+		Assert.Equal(first + every, boards.Count);
 		List<int> shownAt = new List<int>();
-		for (int level = 1; level <= boards.Count; level++)
+		// Each level completed as the end of the level-complete sequence reports it.
+		foreach (var level in boards)
 		{
-			if (level == 9)
-			{
-				Save.PlayerDidReview = true;
-			}
-			Save.MarkLevelComplete(boards[level - 1].g, boards[level - 1].Item2);
+			Save.MarkLevelComplete(level.pack, level.board);
 			RateGame.Instance.OnLevelComplete();
 			EngineLoop.RunUntilIdle();
 			if (Popup == "RateGamePopup")
 			{
-				shownAt.Add(level);
+				shownAt.Add(Save.GetNumberOfLevelsCompleted());
 				Tap("CloseButton");
 			}
 		}
-		Assert.Equal(18, boards.Count);
-		Assert.Equal(new[] { Scene.RateFirstLevel, Scene.RateFirstLevel + Scene.RateEveryLevels }, shownAt);
+		Assert.Equal(new[] { first, first + every }, shownAt);
+		Assert.Null(Popup);
+
+		Save.PlayerDidReview = true;
+		RateGame.Instance.OnLevelComplete();
+		EngineLoop.RunUntilIdle();
 		Assert.Null(Popup);
 	}
 
