@@ -31,6 +31,7 @@ namespace Host
 			play.gameObject.Add<NavigateToScreenButton>(("m_screen", CategorySelectScreen.GetComponent<UIScreen>()), ("m_uiItem", play));
 			GameObject version = Obj("Version", screen, new Vector3(0f, -900f, 0f));
 			version.Add<DisplayVersionNumber>(("m_textMesh", Text(version, "Text")));
+			BuildSocialButtons(screen);
 		}
 
 		// The scrolling list of categories with their pack buttons. Back leaves the category selection

@@ -36,7 +36,7 @@ namespace ZalviZo
 
 	    public FacebookPlayer()
 	    {
-	        m_profileData = new FacebookProfileData("me", "name,gender,score,permissions");
+	        m_profileData = new FacebookProfileData("me", "name,gender,scores,permissions");
 	    }
 
 	    public IEnumerator DoPost(Texture2D texture, FacebookCallback callback)

@@ -44,7 +44,12 @@ namespace ZalviZo {
 		}
 
 		IEnumerator RefreshConfig() {
-			yield return null;
+			IsBusy = true;
+			var fetch = ParseConfig.GetAsync();
+			while (!fetch.IsCompleted) {
+				yield return null;
+			}
+			IsBusy = false;
 		}
 	}
 }

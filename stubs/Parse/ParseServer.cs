@@ -17,6 +17,7 @@ namespace Parse
 		static JObject s_rates;
 		static int s_nextId;
 		static string s_userId;
+		static readonly JObject s_config = new JObject();
 
 		// The data files of stubs/Parse, embedded in the assembly.
 		static string DataFile(string name)
@@ -78,6 +79,22 @@ namespace Parse
 		{
 			lock (s_lock)
 				return Store("ParseMessage", null, new JObject { ["toUserId"] = toUserId, ["fromUserId"] = fromUserId, ["messageData"] = ParseCodec.Encode(messageData) });
+		}
+
+		// Test hook: a value of the app's config, as set on the Parse dashboard.
+		public static void SetConfig(string key, object value)
+		{
+			lock (s_lock)
+				s_config[key] = ParseCodec.Encode(value);
+		}
+
+		internal static string GetConfig()
+		{
+			lock (s_lock)
+			{
+				Debug.Log("[Parse] Config fetched: " + s_config.ToString(Newtonsoft.Json.Formatting.None));
+				return s_config.ToString(Newtonsoft.Json.Formatting.None);
+			}
 		}
 
 		internal static string Save(string className, string objectId, string fieldsJson)

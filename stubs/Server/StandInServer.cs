@@ -35,6 +35,7 @@ namespace Server
 		{
 			Routes["api/"] = Backend.Handle;
 			Routes["content/"] = ServeFile;
+			Routes["graph/"] = Graph.Handle;
 		}
 
 		public static string BaseUrl

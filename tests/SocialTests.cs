@@ -1,0 +1,219 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using Facebook.Unity;
+using GooglePlayGames;
+using Host;
+using Parse;
+using UnityEngine;
+using Xunit;
+using ZalviZo;
+
+// Facebook, Google Play Games and Parse (issue 16): login states, the picture, app requests, achievements,
+// messages and config.
+public class SocialTests : IDisposable
+{
+	private readonly string m_data = Path.Combine(Path.GetTempPath(), "wordfill-tests", Guid.NewGuid().ToString("N"));
+	private Scene m_scene;
+
+	public void Dispose()
+	{
+		EngineLoop.Reset();
+		FB.LogOut();
+		Directory.Delete(m_data, true);
+	}
+
+	private void Start(string store = "googleplay")
+	{
+		m_scene = Scene.Build(new HostOptions { DataDir = m_data, Store = store });
+		EngineLoop.RunUntilIdle();
+	}
+
+	// Frames in step with real time until the condition holds (network answers come from other threads).
+	private static void Until(Func<bool> done)
+	{
+		for (Stopwatch clock = Stopwatch.StartNew(); !done() && clock.ElapsedMilliseconds < 5000;)
+		{
+			EngineLoop.Frame();
+			Thread.Sleep(5);
+		}
+		EngineLoop.RunUntilIdle();
+	}
+
+	private static void Tap(string name)
+	{
+		Shell.Tap(name);
+		EngineLoop.RunUntilIdle();
+	}
+
+	private string Shown(GameObject panel)
+	{
+		return string.Join(",", panel.transform.Cast<Transform>().Where(t => t.gameObject.activeSelf).Select(t => t.name));
+	}
+
+	private Texture Picture => Fields.Get<MeshRenderer>(m_scene.FacebookPanel.GetComponentInChildren<FacebookTextureQuadController>(true), "m_renderer").material.mainTexture;
+
+	[Fact]
+	public void FacebookLoginLoadsTheProfilePictureAndRequestsAndLogoutReturns()
+	{
+		Start();
+		Assert.True(FacebookManager.Instance.IsInitialised());
+		Assert.Equal("LoggedOut", Shown(m_scene.FacebookPanel));
+		string request = Server.Graph.SendToPlayer(StandInPlayer.Friends[0], "A gift for you", "gift");
+		List<FacebookAppRequest> fetched = null;
+		FacebookAppRequestFetcher.Instance.OnAppRequestsFetched += list => fetched = list;
+
+		Tap("FacebookLogin");
+		Until(() => fetched != null && Picture != null);
+		Assert.Equal("LoggedIn", Shown(m_scene.FacebookPanel));
+		Assert.True(FacebookManager.Instance.HasInitialisedProfile());
+		Assert.Equal("Alex Player", FacebookManager.Instance.Profile.ProfileData.Name);
+		Assert.True(FacebookManager.Instance.HasInitialisedFriendList());
+		FacebookAppRequest fromFriend = Assert.Single(fetched);
+		Assert.Equal((request, "Robin Friend", "gift"), (fromFriend.id, fromFriend.from.name, fromFriend.data));
+		Assert.Equal((256, 256), (Picture.width, Picture.height));
+		Assert.True(File.Exists(Path.Combine(m_data, "ImgCache_" + StandInPlayer.Me.Id + "_256_.png")));
+
+		// Each resume fetches the pending requests again.
+		fetched = null;
+		EngineLoop.Pause(true);
+		EngineLoop.Pause(false);
+		Until(() => fetched != null);
+		Assert.Single(fetched);
+
+		Tap("FacebookLogout");
+		Assert.Equal("LoggedOut", Shown(m_scene.FacebookPanel));
+		Assert.False(FB.IsLoggedIn);
+		Assert.Null(FacebookManager.Instance.Profile);
+		Assert.Empty(fetched);
+	}
+
+	[Fact]
+	public void ANewStartWithTheKeptLoginShowsThePictureFromDisk()
+	{
+		Start();
+		Tap("FacebookLogin");
+		Until(() => Picture != null);
+		int pictureRequests = Server.StandInServer.Received().Count(r => r.Key.Contains("/picture"));
+		PlayerPrefs.Save();
+
+		Start();
+		Until(() => Picture != null);
+		Assert.Equal("LoggedIn", Shown(m_scene.FacebookPanel));
+		Assert.Equal(256, Picture.width);
+		Assert.Equal(pictureRequests, Server.StandInServer.Received().Count(r => r.Key.Contains("/picture")));
+	}
+
+	[Fact]
+	public void GooglePlaySignsInAtStartAndByButtonOnlyInTheGooglePlayBuild()
+	{
+		Start();
+		Assert.Equal(GooglePlayServicesManager.ConnectionState.LoggedIn, GooglePlayServicesManager.Instance.State);
+		Assert.Equal("SignedIn", Shown(m_scene.GooglePlayPanel));
+
+		Tap("GooglePlaySignOut");
+		Assert.Equal("SignedOut", Shown(m_scene.GooglePlayPanel));
+		Shell.Tap("GooglePlaySignIn");
+		EngineLoop.Frame();
+		Assert.Equal("SigningIn", Shown(m_scene.GooglePlayPanel));
+		EngineLoop.RunUntilIdle();
+		Assert.Equal("SignedIn", Shown(m_scene.GooglePlayPanel));
+
+		PlayGamesPlatform.Told.Clear();
+		Start("amazon");
+		Assert.False(m_scene.GooglePlayPanel.activeSelf);
+		Assert.Equal(GooglePlayServicesManager.ConnectionState.LoggedOut, GooglePlayServicesManager.Instance.State);
+		Assert.Empty(PlayGamesPlatform.Told);
+	}
+
+	[Fact]
+	public void AchievementsAreReportedAtTheirThresholdsOnceSignedIn()
+	{
+		Start();
+		PlayGamesPlatform.Progress.Clear();
+		SaveDataModel save = SaveDataManager.Instance.GetSaveDataModel();
+		string language = GameState.Instance.GetGameDataLanguageCode();
+		Queue<(BoardGroup, BoardTemplate)> levels = new Queue<(BoardGroup, BoardTemplate)>(GameData.Instance.GetAllCategoryGroups()
+			.SelectMany(c => c.BoardGroups).SelectMany(bg => bg.GetBoardTemplates(language).Select(bt => (bg, bt))));
+		Func<string[]> reported = () => PlayGamesPlatform.Progress.Where(p => p.Value == 100).Select(p => p.Key).OrderBy(k => k).ToArray();
+		Action<int> complete = count =>
+		{
+			for (int i = 0; i < count; i++)
+			{
+				(BoardGroup pack, BoardTemplate board) = levels.Dequeue();
+				save.MarkLevelComplete(pack, board);
+				Achievements.Instance.ReportLevelCompleted();
+				EngineLoop.RunUntilIdle();
+			}
+		};
+
+		// One reached while signed out is reported at the next completion once signed in.
+		Tap("GooglePlaySignOut");
+		complete(1);
+		Assert.Empty(reported());
+		Tap("GooglePlaySignIn");
+		complete(1);
+		Assert.Equal(new[] { "achievement_first_puzzle" }, reported());
+		complete(2);
+		Assert.Equal(new[] { "achievement_first_puzzle" }, reported());
+		complete(1);
+		Assert.Equal(new[] { "achievement_first_puzzle", "achievement_five_puzzles" }, reported());
+
+		Tap("Achievements");
+		Assert.Equal("ShowAchievementsUI: achievement_first_puzzle 100%, achievement_five_puzzles 100%", PlayGamesPlatform.Told.Last());
+	}
+
+	[Fact]
+	public void DismissedMessagesStayDismissedAfterARestart()
+	{
+		string everyone = ParseServer.AddMessage(null, "team", new Dictionary<string, object> { { "text", "Welcome" } });
+		string mine = ParseServer.AddMessage(ParseUser.CurrentUser.ObjectId, "team", new Dictionary<string, object> { { "text", "For you" } });
+		Func<string[]> messages = () =>
+		{
+			bool done = false;
+			ParseMessageManager.Instance.StartCoroutine(Refresh(() => done = true));
+			Until(() => done);
+			return ParseMessageManager.Instance.AllMessages.Select(m => m.ObjectId).Where(id => id == everyone || id == mine).ToArray();
+		};
+		Start();
+		Assert.Equal(new[] { everyone, mine }, messages());
+
+		foreach (ParseMessage message in ParseMessageManager.Instance.AllMessages.ToList())
+		{
+			message.DismissMessage();
+		}
+		Until(() => ParseMessageManager.Instance.AllMessages.Count == 0);
+		Assert.Empty(ParseMessageManager.Instance.AllMessages);
+
+		// The one for everyone stays on the server but hidden; the player's own is deleted there.
+		Start();
+		Assert.Empty(messages());
+		List<object> onServer = ParseCloud.CallFunctionAsync<List<object>>("fetchMessages", new Dictionary<string, object>()).Result;
+		Assert.Equal(new[] { everyone }, onServer.Cast<ParseMessage>().Select(m => m.ObjectId).Where(id => id == everyone || id == mine));
+	}
+
+	private static System.Collections.IEnumerator Refresh(Action done)
+	{
+		yield return ParseMessageManager.Instance.StartCoroutine(ParseMessageManager.Instance.RefreshMessages());
+		done();
+	}
+
+	[Fact]
+	public void ParseConfigIsFetchedAgainOnANewSession()
+	{
+		Start();
+		ParseServer.SetConfig("SOCIAL_TEST_VALUE", 7);
+		int value = 0;
+		Assert.False(ParseConfigManager.Instance.TryGetConfigValue("SOCIAL_TEST_VALUE", ref value));
+
+		EngineLoop.Pause(true);
+		PlayerPrefsWrapper.SetString("LastSessionEnded", DateTime.UtcNow.AddMinutes(-5).Ticks.ToString());
+		EngineLoop.Pause(false);
+		Until(() => !ParseConfigManager.Instance.IsBusy);
+		Assert.True(ParseConfigManager.Instance.TryGetConfigValue("SOCIAL_TEST_VALUE", ref value));
+		Assert.Equal(7, value);
+	}
+}
