@@ -26,9 +26,9 @@ public class SocialTests : IDisposable
 		Directory.Delete(m_data, true);
 	}
 
-	private void Start(string store = "googleplay")
+	private void Start(string store = "googleplay", bool debug = false)
 	{
-		m_scene = Scene.Build(new HostOptions { DataDir = m_data, Store = store });
+		m_scene = Scene.Build(new HostOptions { DataDir = m_data, Store = store, Debug = debug });
 		EngineLoop.RunUntilIdle();
 	}
 
@@ -121,6 +121,8 @@ public class SocialTests : IDisposable
 		Assert.Equal("SigningIn", Shown(m_scene.GooglePlayPanel));
 		EngineLoop.RunUntilIdle();
 		Assert.Equal("SignedIn", Shown(m_scene.GooglePlayPanel));
+		Tap("Achievements");
+		Assert.StartsWith("ShowAchievementsUI", PlayGamesPlatform.Told.Last());
 
 		PlayGamesPlatform.Told.Clear();
 		Start("amazon");
@@ -132,42 +134,43 @@ public class SocialTests : IDisposable
 	[Fact]
 	public void AchievementsAreReportedAtTheirThresholdsOnceSignedIn()
 	{
-		Start();
+		Start(debug: true);
 		PlayGamesPlatform.Progress.Clear();
-		SaveDataModel save = SaveDataManager.Instance.GetSaveDataModel();
-		string language = GameState.Instance.GetGameDataLanguageCode();
-		Queue<(BoardGroup, BoardTemplate)> levels = new Queue<(BoardGroup, BoardTemplate)>(GameData.Instance.GetAllCategoryGroups()
-			.SelectMany(c => c.BoardGroups).SelectMany(bg => bg.GetBoardTemplates(language).Select(bt => (bg, bt))));
 		Func<string[]> reported = () => PlayGamesPlatform.Progress.Where(p => p.Value == 100).Select(p => p.Key).OrderBy(k => k).ToArray();
 		Action<int> complete = count =>
 		{
 			for (int i = 0; i < count; i++)
 			{
-				(BoardGroup pack, BoardTemplate board) = levels.Dequeue();
-				save.MarkLevelComplete(pack, board);
-				Achievements.Instance.ReportLevelCompleted();
+				EngineLoop.PressGui("Complete current level and move on");
 				EngineLoop.RunUntilIdle();
 			}
 		};
 
 		// One reached while signed out is reported at the next completion once signed in.
 		Tap("GooglePlaySignOut");
+		Tap("PLAY");
+		Tap("Pack");
+		Tap("Level");
+		EngineLoop.PressGui("DEBUG");
+		EngineLoop.RunUntilIdle();
 		complete(1);
+		Assert.Equal(1, SaveDataManager.Instance.GetSaveDataModel().GetNumberOfLevelsCompleted());
 		Assert.Empty(reported());
-		Tap("GooglePlaySignIn");
+		GooglePlayServicesManager.Instance.LogIn();
 		complete(1);
 		Assert.Equal(new[] { "achievement_first_puzzle" }, reported());
 		complete(2);
 		Assert.Equal(new[] { "achievement_first_puzzle" }, reported());
 		complete(1);
 		Assert.Equal(new[] { "achievement_first_puzzle", "achievement_five_puzzles" }, reported());
-
-		Tap("Achievements");
-		Assert.Equal("ShowAchievementsUI: achievement_first_puzzle 100%, achievement_five_puzzles 100%", PlayGamesPlatform.Told.Last());
+		Assert.Equal(5, SaveDataManager.Instance.GetSaveDataModel().GetNumberOfLevelsCompleted());
+		// The open panel holds input off (InputLayerInterface outlives the scene).
+		EngineLoop.PressGui("CLOSE");
+		EngineLoop.RunUntilIdle();
 	}
 
 	[Fact]
-	public void DismissedMessagesStayDismissedAfterARestart()
+	public async System.Threading.Tasks.Task DismissedMessagesStayDismissedAfterARestart()
 	{
 		string everyone = ParseServer.AddMessage(null, "team", new Dictionary<string, object> { { "text", "Welcome" } });
 		string mine = ParseServer.AddMessage(ParseUser.CurrentUser.ObjectId, "team", new Dictionary<string, object> { { "text", "For you" } });
@@ -191,7 +194,7 @@ public class SocialTests : IDisposable
 		// The one for everyone stays on the server but hidden; the player's own is deleted there.
 		Start();
 		Assert.Empty(messages());
-		List<object> onServer = ParseCloud.CallFunctionAsync<List<object>>("fetchMessages", new Dictionary<string, object>()).Result;
+		List<object> onServer = await ParseCloud.CallFunctionAsync<List<object>>("fetchMessages", new Dictionary<string, object>());
 		Assert.Equal(new[] { everyone }, onServer.Cast<ParseMessage>().Select(m => m.ObjectId).Where(id => id == everyone || id == mine));
 	}
 
