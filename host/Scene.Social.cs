@@ -10,13 +10,12 @@ namespace Host
 		public GameObject GooglePlayPanel { get; private set; }
 		private FacebookTextureQuadController m_playerPicture;
 
-		// The managers; the player's picture is asked for each time the login completes.
+		// The managers (GooglePlayServicesManager is among the systems); the player's picture is asked for each time the login completes.
 		private void BuildSocialSystems(GameObject root)
 		{
 			FacebookManager facebook = Obj("FacebookManager", root).Add<FacebookManager>();
 			Obj("FacebookAppRequestFetcher", root).Add<FacebookAppRequestFetcher>();
 			Obj("DownloadedTextureCache", root).Add<DownloadedTextureCache>();
-			Obj("GooglePlayServicesManager", root).Add<GooglePlayServicesManager>();
 			Obj("ParseConfigManager", root).Add<ParseConfigManager>();
 			GameObject messages = Obj("ParseMessageManager", root);
 			messages.Add<ParseMessageManager>(("m_dismissedMessages", messages.Add<PlayerPrefsParseMessageList>()));
