@@ -91,6 +91,7 @@ namespace Host
 			Obj("CrossPromotionManager", root).Add<CrossPromotionManager>(("m_crossPromoDelayConfigString", "CROSS_PROMO_DELAY_MINUTES"));
 			Obj("EventSaleManager", root).Add<EventSaleManager>(("m_eventPopupsToShow", new GameObject[0]), ("m_minTimeConfigKey", "EVENT_SALE_MIN_MINUTES_BETWEEN"));
 			BuildSettingsSystems(root);
+			BuildSocialSystems(root);
 		}
 
 		private static AssetVersionCatalogue.BuiltInAsset BuiltIn(string identifier, string resource)
