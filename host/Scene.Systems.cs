@@ -95,6 +95,8 @@ namespace Host
 			Obj("IAPAttribution", root).Add<IAPAttribution>(("m_onFirstPurchaseReference", "first_purchase"), ("m_onPurchaseReference", "purchase"));
 			BuildConnectionErrorBanner(Obj("ConnectionErrorMessageBanner", root));
 			Obj("EventSaleManager", root).Add<EventSaleManager>(("m_eventPopupsToShow", new GameObject[0]), ("m_minTimeConfigKey", "EVENT_SALE_MIN_MINUTES_BETWEEN"));
+			BuildSettingsSystems(root);
+			BuildSocialSystems(root);
 		}
 
 		private static AssetVersionCatalogue.BuiltInAsset BuiltIn(string identifier, string resource)
@@ -102,14 +104,14 @@ namespace Host
 			return new AssetVersionCatalogue.BuiltInAsset { m_identifier = identifier, m_asset = Resources.Load<TextAsset>(resource), m_versionNumber = 1 };
 		}
 
-		// The unique id is also the text code: the automatic choice loads texts by the unique id.
-		private static LanguagePackSelection.LanguageTypeSelection Language(string id, string gameCode, SystemLanguage system)
+		// A language: the unique id saved as the choice, and the code its levels and texts are found by.
+		private static LanguagePackSelection.LanguageTypeSelection Language(string id, string code, SystemLanguage system)
 		{
 			return new LanguagePackSelection.LanguageTypeSelection
 			{
 				m_uniqueIdentifier = id,
-				m_gameLanguageCode = gameCode,
-				m_textLanguageCode = id,
+				m_gameLanguageCode = code,
+				m_textLanguageCode = code,
 				m_fromSystemLanguage = system,
 				m_extendedLanguageCode = "",
 				m_availableInRelease = true,
