@@ -29,16 +29,23 @@ public class CoinsTests : IDisposable
 		Directory.Delete(m_data, true);
 	}
 
-	// A fresh install of the build for the store, once the backend has sent its catalogue and the coin wallet.
-	private void Start(string store, bool online = true)
+	// A fresh install of the build for the store ("webgl": the web build, whose store is Facebook's), once the
+	// backend has sent its catalogue and the coin wallet; the web player logs in to Facebook when asked.
+	private void Start(string store, bool online = true, bool facebookLogin = true)
 	{
 		GoogleIAB.TestReset();
 		AmazonIapV2Impl.TestReset();
+		Facebook.Unity.FB.LogOut();
 		Scene.Build(new HostOptions { DataDir = m_data, Store = store == "webgl" ? "googleplay" : store, Platform = store == "webgl" ? "webgl" : "android" });
-		EngineLoop.RunUntilIdle();
+		EngineLoop.RunUntilIdle(1f);
 		if (online)
 		{
 			Until(() => Spitfire.CommerceMethods.GetProductWithName("coins_small") != null && Spitfire.CommerceMethods.CoinWalletAvailable());
+		}
+		if (store == "webgl" && facebookLogin)
+		{
+			Shell.Tap("FacebookLogin");
+			Until(() => IAPOffers.Instance.HasReceivedItemData() && IAPOffers.Instance.GetMainCurrencyType() == "USD");
 		}
 	}
 
@@ -79,9 +86,10 @@ public class CoinsTests : IDisposable
 		.Where(r => r.Key.StartsWith("api/commerce/purchase") && r.Value.Contains("\"receipt\"")).Select(r => r.Value).ToList();
 
 	[Theory]
-	[InlineData("googleplay", "$0.99")]
-	[InlineData("amazon", "US$ 0.99")]
-	public void PaidPurchaseCreditsSavesVerifiesAttributesAndClosesTheShop(string store, string price)
+	[InlineData("googleplay", "$0.99", "trackEvent pur4se revenue 0.99 USD transaction GPA.")]
+	[InlineData("amazon", "US$ 0.99", "trackEvent pur4se revenue 0.99 USD transaction ")]
+	[InlineData("webgl", "$0.99", "trackEvent pur4se revenue 0.99 USD")]
+	public void PaidPurchaseCreditsSavesVerifiesAttributesAndClosesTheShop(string store, string price, string attribution)
 	{
 		Start(store);
 		Assert.Equal(100, Coins);
@@ -98,11 +106,11 @@ public class CoinsTests : IDisposable
 		Until(() => Spitfire.CommerceMethods.AvailableCoins == 200 && ReceiptsSent.Count == 1);
 		Assert.Contains("\"name\":\"coins_small\"", ReceiptsSent[0]);
 		Assert.Contains(Adjust.Told, t => t.StartsWith("trackEvent fp1st1"));
-		Assert.Contains(Adjust.Told, t => t.StartsWith("trackEvent pur4se revenue 0.99 USD transaction "));
+		Assert.Contains(Adjust.Told, t => t.StartsWith(attribution));
 
 		// The coins are in the save: a restart with the backend down still has them.
 		Server.StandInServer.Down = true;
-		Start(store, false);
+		Start(store, false, false);
 		Assert.False(Spitfire.CommerceMethods.CoinWalletAvailable());
 		Assert.Equal(200, Coins);
 	}
@@ -110,6 +118,7 @@ public class CoinsTests : IDisposable
 	[Theory]
 	[InlineData("googleplay")]
 	[InlineData("amazon")]
+	[InlineData("webgl")]
 	public void UnpaidPurchaseChangesNothingAndLeavesTheStoreFreeForTheNext(string store)
 	{
 		Start(store);
@@ -149,7 +158,7 @@ public class CoinsTests : IDisposable
 	public void ShopWithoutStoreDataShowsTheConnectionBannerInstead()
 	{
 		// The web build's store answers only once the player is logged in to Facebook.
-		Start("webgl");
+		Start("webgl", facebookLogin: false);
 		Assert.False(IAPOffers.Instance.HasReceivedItemData());
 		GameObject banner = Fields.Get<GameObject>(ConnectionErrorMessageBanner.Instance, "m_messageHierarchy");
 		Assert.False(banner.activeSelf);

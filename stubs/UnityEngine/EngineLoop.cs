@@ -31,6 +31,7 @@ namespace UnityEngine
 		internal static readonly HashSet<Animation> s_animations = new HashSet<Animation>();
 		internal static int s_building;
 		private static bool s_backPending;
+		private static bool s_guiPressed;
 
 		public static IReadOnlyList<string> GuiDrawn { get; private set; } = new string[0];
 		public static event Action<string> Notice;
@@ -112,6 +113,7 @@ namespace UnityEngine
 			SendToStarted("LateUpdate");
 			Array.ForEach(Object.FindObjectsOfType<Camera>(), c => c.Render());
 			GUILayout.s_drawn.Clear();
+			s_guiPressed = GUILayout.s_press != null;
 			SendToStarted("OnGUI");
 			GuiDrawn = GUILayout.s_drawn.ToArray();
 			GUILayout.s_press = null;
@@ -156,7 +158,7 @@ namespace UnityEngine
 		}
 
 		private static bool Busy => s_coroutines.Count > 0 || s_invokes.Count > 0 || s_animations.Count > 0 || s_pendingDestroys.Count > 0
-			|| s_backPending || GUILayout.s_press != null || s_behaviours.Exists(mb => !mb.m_started && CanRun(mb));
+			|| s_backPending || GUILayout.s_press != null || s_guiPressed || s_behaviours.Exists(mb => !mb.m_started && CanRun(mb));
 
 		public static bool RunUntilIdle(float maxSeconds = 10f)
 		{
@@ -211,6 +213,7 @@ namespace UnityEngine
 			s_animations.Clear();
 			s_building = 0;
 			s_backPending = false;
+			s_guiPressed = false;
 			Input.s_back = false;
 			GUILayout.s_press = null;
 			GuiDrawn = new string[0];
