@@ -60,8 +60,7 @@ namespace Host
 			Obj("LanguagePackSelection", root).Add<LanguagePackSelection>(
 				("m_languages", new[] { english, Language("fr", "fr", SystemLanguage.French) }),
 				("m_defaultLanguage", english));
-			ThemeCollection themes = ScriptableObject.CreateInstance<ThemeCollection>().Set("m_themesInCollection", new UnlockableTheme[0]);
-			Obj("ThemeManager", root).Add<ThemeManager>(("m_builtInCollection", themes));
+			Obj("ThemeManager", root).Add<ThemeManager>(("m_builtInCollection", Resources.Load<ThemeCollection>(ThemesAsset)));
 			Obj("AudioMuteController", root).Add<AudioMuteController>();
 			BuildChipsetTest(Obj("GFXChipsetDetection", root));
 
@@ -72,6 +71,7 @@ namespace Host
 			Obj("InterruptionManager", root).Add<InterruptionManager>();
 			Obj("NewSessionDetector", root).Add<NewSessionDetector>();
 			Obj("GameState", root).Add<GameState>();
+			Obj("AnalyticsInterface", root).Add<AnalyticsInterface>(("m_productionApiKey", "wordfill-amplitude"), ("m_developmentApiKey", "wordfill-amplitude-dev"));
 
 			// The consumers GameData hands the AppConfig sections to.
 			Obj("PurchaseHooks", root).Add<PurchaseHooks>();

@@ -73,6 +73,7 @@ namespace Host
 
 			Systems = Obj("Systems");
 			BuildSystems(Systems);
+			BuildThemes();
 			BuildLoadingScreen(Obj("LoadingScreen"));
 		}
 
