@@ -12,8 +12,10 @@ public class ThemeTests : IDisposable
 {
 	private readonly string m_data = Path.Combine(Path.GetTempPath(), "wordfill-tests", Guid.NewGuid().ToString("N"));
 
+	// The backend account these tests spent from is not left to other tests.
 	public void Dispose()
 	{
+		Server.StandInServer.Reset();
 		EngineLoop.Reset();
 		Directory.Delete(m_data, true);
 	}
