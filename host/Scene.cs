@@ -74,6 +74,7 @@ namespace Host
 
 			Systems = Obj("Systems");
 			BuildSystems(Systems);
+			BuildThemes();
 			BuildLoadingScreen(Obj("LoadingScreen"));
 		}
 
