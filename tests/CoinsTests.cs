@@ -151,7 +151,8 @@ public class CoinsTests : IDisposable
 		GoogleIAB.TestPayNextPurchase();
 		Tap("3");
 		Assert.Contains("purchaseProduct coins_medium_sale", GoogleIAB.Told);
-		Assert.Equal(310, Coins);
+		// The 90 coins were taken locally only: the backend's wallet, refreshed after the receipt, has its 100 plus 300.
+		Until(() => Coins == 400);
 	}
 
 	[Fact]
