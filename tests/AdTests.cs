@@ -1,0 +1,129 @@
+using System;
+using System.IO;
+using System.Linq;
+using Host;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using ObvoTec;
+using UnityEngine;
+using Xunit;
+using ZalviZo;
+
+// Ads (issue 6): the interstitial asked for and shown after a completed level as AppConfig says, its interval
+// counters, and the rewarded-video offer when the coin shop closes.
+public class AdTests : IDisposable
+{
+	private readonly string m_data = Path.Combine(Path.GetTempPath(), "wordfill-tests", Guid.NewGuid().ToString("N"));
+
+	private const string AdUnit = "android-interstitial-level-complete";
+	private const string IntervalKey = "adinterval_level_complete_interval";
+
+	public void Dispose()
+	{
+		EngineLoop.Reset();
+		Directory.Delete(m_data, true);
+	}
+
+	private void Start()
+	{
+		GoogleIAB.TestReset();
+		Scene.Build(new HostOptions { DataDir = m_data });
+		EngineLoop.RunUntilIdle();
+	}
+
+	private static void Tap(string name)
+	{
+		Shell.Tap(name);
+		EngineLoop.RunUntilIdle();
+	}
+
+	private void OpenFirstLevel()
+	{
+		Start();
+		Tap("PLAY");
+		Tap("Pack");
+		Tap("Level");
+	}
+
+	// What the debug menu's "Complete current level and move on" does: the board fills itself in and the game
+	// finds it solved.
+	private static void CompleteLevel()
+	{
+		BoardManager.Instance.GetCurrentLoadedBoard().Complete(true);
+		EngineLoop.RunUntilIdle();
+	}
+
+	private static string[] MoPubSince(int from) => MoPub.Told.Skip(from).ToArray();
+
+	private static JObject Counters(string key) => JObject.Parse(PlayerPrefs.GetString(key));
+
+	[Fact]
+	public void ACompletedLevelAsksForTheConfiguredInterstitialShowsItAndCountsIt()
+	{
+		OpenFirstLevel();
+		// An ad already loaded in an earlier test's run is not asked for again.
+		string[] load = AdSupport.Interstitial.IsPlacementReady("level_complete") ? new string[0]
+			: new[] { "requestInterstitialAd " + AdUnit, "interstitial loaded " + AdUnit };
+		int told = MoPub.Told.Count;
+		int events = Amplitude.Told.Count;
+
+		CompleteLevel();
+
+		Assert.Equal(load.Concat(new[] { "showInterstitialAd " + AdUnit, "interstitial shown " + AdUnit, "interstitial dismissed " + AdUnit }), MoPubSince(told));
+		string[] logged = Amplitude.Told.Skip(events).Select(e => e.Split(' ')[1]).ToArray();
+		Assert.Contains("OnShowInterstitial", logged);
+		Assert.Contains("OnInterstitial", logged);
+		Assert.NotNull(SaveDataManager.Instance.GetSaveDataModel().InterstitialLastShownAt);
+		JObject counters = Counters(IntervalKey);
+		Assert.Equal(0u, (uint)counters["tickCount"]);
+		Assert.True((uint)counters["todayImpressionCount"] >= 1);
+		Assert.False(AdSupport.Interstitial.IsPlacementReady("level_complete"));
+	}
+
+	// The maker's config decides: here true only while no interstitial was shown in the last ten minutes.
+	[Fact]
+	public void NoInterstitialIsShownWhileTheConfigSaysFalse()
+	{
+		OpenFirstLevel();
+		GameConfigDataIG config = Fields.Get<GameConfigDataIG>(GameData.Instance, "m_inGameGameConfig");
+		config.m_gameConclusionData.First(p => p.m_keyName == "SHOULD_SHOW_INTERSTITIAL").m_eligibilityConclusion =
+			JsonConvert.DeserializeObject<EligibilityConclusionString>("{\"m_default\":\"false\",\"m_listOfResults\":[{\"m_value\":\"true\"," +
+				"\"m_eligibiltyConditions\":[{\"m_conditionType\":\"Time passed since last Interstitial\",\"m_genericInt\":[600]}]}]}");
+		AppConfiguration.Instance.LoadAppConfiguration(config.m_gameConclusionData);
+		CompleteLevel();
+		uint impressions = (uint)Counters(IntervalKey)["todayImpressionCount"];
+		int told = MoPub.Told.Count;
+
+		CompleteLevel();
+
+		Assert.Equal(new[] { "requestInterstitialAd " + AdUnit, "interstitial loaded " + AdUnit }, MoPubSince(told));
+		Assert.Equal(impressions, (uint)Counters(IntervalKey)["todayImpressionCount"]);
+		Assert.True(AdSupport.Interstitial.IsPlacementReady("level_complete"));
+	}
+
+	[Fact]
+	public void AnIntervalCountsTicksAndImpressionsAcrossSessionsAndDays()
+	{
+		Start();
+		AdInterval interval = AdInterval.Create("test");
+		interval.Tick();
+		interval.Tick();
+		interval.Shown();
+		interval.Tick();
+		Assert.Equal((1u, 3u, 3u, 1u), (interval.TickCount, interval.SessionTickCount, interval.TotalTickCount, interval.TodayImpressionCount));
+		Assert.Equal(DateTime.Now.Date, interval.LastImpressionDate.Date);
+
+		// The next launch loads the saved counters; only the session's ticks start again.
+		interval = AdInterval.Create("test");
+		Assert.Equal((1u, 0u, 3u, 1u), (interval.TickCount, interval.SessionTickCount, interval.TotalTickCount, interval.TodayImpressionCount));
+
+		// Today's impressions start again on the first launch of another day.
+		JObject saved = Counters("adinterval_test");
+		saved["todayImpressionCountDateString"] = DateTime.Now.AddDays(-1).ToString();
+		PlayerPrefs.SetString("adinterval_test", saved.ToString());
+		interval = AdInterval.Create("test");
+		Assert.Equal((1u, 3u, 0u), (interval.TickCount, interval.TotalTickCount, interval.TodayImpressionCount));
+		interval.Shown();
+		Assert.Equal(1u, interval.TodayImpressionCount);
+	}
+}
