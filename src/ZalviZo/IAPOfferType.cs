@@ -51,6 +51,10 @@ namespace ZalviZo
 				}
 				return parsedPrice;
 			}
+			else if(FacebookProduct != null)
+			{
+				return FacebookProduct.GetPriceForCurrencyCode();
+			}
 			
 			return 0;
             
@@ -88,9 +92,9 @@ namespace ZalviZo
 						try
 						{
 							System.Globalization.RegionInfo r = new System.Globalization.RegionInfo(cultureInfo.LCID);
-							if(!m_cultureMap.ContainsKey(r.CurrencySymbol))
+							if(!m_cultureMap.ContainsKey(r.ISOCurrencySymbol))
 							{
-								m_cultureMap.Add(r.CurrencySymbol, cultureInfo);
+								m_cultureMap.Add(r.ISOCurrencySymbol, cultureInfo);
 							}
 						}
 						catch
