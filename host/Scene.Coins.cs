@@ -19,10 +19,11 @@ namespace Host
 			return button.gameObject;
 		}
 
-		// The coin shop: a tile per coin pack under a one-column layout, and a close button.
+		// The coin shop: a tile per coin pack under a one-column layout, and a close button (closing offers a video).
 		private static GameObject HardCurrencyPopupPrefab()
 		{
 			GameObject pack = CoinPackPrefab();
+			GameObject videoOffer = VideoOfferPopupPrefab();
 			return Prefab(() =>
 			{
 				GameObject root = Obj("HardCurrencyPopup");
@@ -38,7 +39,7 @@ namespace Host
 					("m_horizontalAlignment", FixedLayout.HorizontalAlignment.Centre), ("m_verticalAlignment", FixedLayout.VerticalAlignment.Middle));
 				UIPopUp popup = root.Add<UIPopUp>();
 				root.Add<HardCurrencyPopup>(("m_popup", popup), ("m_dismissButton", close), ("m_packPrefab", pack), ("m_packTransformParent", packs.transform),
-					("m_loadingSpinHierarchy", spinner));
+					("m_loadingSpinHierarchy", spinner), ("m_popupToShowOnClose", videoOffer));
 				return root;
 			});
 		}

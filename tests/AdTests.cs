@@ -101,6 +101,27 @@ public class AdTests : IDisposable
 		Assert.True(AdSupport.Interstitial.IsPlacementReady("level_complete"));
 	}
 
+	private static string CloseCoinShop()
+	{
+		Tap("CoinButton");
+		Assert.Equal("HardCurrencyPopup(Clone)", Shell.OpenPopup().name);
+		Tap("CloseButton");
+		return Shell.OpenPopup()?.name;
+	}
+
+	[Fact]
+	public void ClosingTheCoinShopOffersAVideoOnlyWhileOneIsAvailable()
+	{
+		Start();
+		Assert.Equal("VideoOfferPopup(Clone)", CloseCoinShop());
+
+		// A build whose AdColony names no zones has no video to offer.
+		Scene.Build(new HostOptions { DataDir = m_data });
+		((AdColonyManager)UnityEngine.Object.FindObjectOfType(typeof(AdColonyManager))).Set("m_adColonyConfigKey_adZones_android", "");
+		EngineLoop.RunUntilIdle();
+		Assert.Null(CloseCoinShop());
+	}
+
 	[Fact]
 	public void AnIntervalCountsTicksAndImpressionsAcrossSessionsAndDays()
 	{
