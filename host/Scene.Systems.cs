@@ -96,6 +96,7 @@ namespace Host
 			Obj("EventSaleManager", root).Add<EventSaleManager>(("m_eventPopupsToShow", new GameObject[0]), ("m_minTimeConfigKey", "EVENT_SALE_MIN_MINUTES_BETWEEN"));
 			BuildSettingsSystems(root);
 			BuildSocialSystems(root);
+			BuildAds(Obj("Ads", root));
 		}
 
 		private static AssetVersionCatalogue.BuiltInAsset BuiltIn(string identifier, string resource)
