@@ -33,6 +33,8 @@ namespace Host
 			BuildProfile profile = Profile();
 			Obj("BuildConfig", root).Add<BuildConfig>(("m_selectedBuildProfile", profile), ("m_allAvailableBuildProfiles", new[] { profile }));
 			Obj("VersionNumber", root).Add<VersionNumber>(("m_versionNumber", VersionMajor), ("m_versionNumberMinor", VersionMinor));
+			// The phone has this build installed; the backend client reports its version name.
+			AndroidJavaObject.versionName = VersionUtils.GetVersionString(VersionMajor, VersionMinor);
 			Obj("DebugLogDelegator", root).Add<DebugLogDelegator>();
 			Obj("DebugPanel", root).Add<DebugPanel>(("m_buttonSize", new Vector2(200f, 80f)));
 			Obj("SystemLoader", root).Add<SystemLoader>();

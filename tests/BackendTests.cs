@@ -1,0 +1,138 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using Host;
+using Newtonsoft.Json.Linq;
+using Server;
+using Spitfire;
+using UnityEngine;
+using Xunit;
+
+// The backend client (issue 4) as the started game uses it, against the stand-in server on loopback.
+public class BackendTests : IDisposable
+{
+	private readonly string m_data = Path.Combine(Path.GetTempPath(), "wordfill-tests", Guid.NewGuid().ToString("N"));
+
+	public BackendTests()
+	{
+		StandInServer.Reset();
+	}
+
+	public void Dispose()
+	{
+		StandInServer.Down = false;
+		EngineLoop.Reset();
+		Directory.Delete(m_data, true);
+	}
+
+	// Starts the game and waits until it has signed in and loaded its wallet.
+	private void Start()
+	{
+		Scene.Build(new HostOptions { DataDir = m_data });
+		EngineLoop.Frame();
+		Until(() => CommerceMethods.CoinWalletAvailable());
+	}
+
+	// Frames in step with real time, so that the server's answers arrive, until done.
+	private static void Until(Func<bool> done)
+	{
+		Stopwatch clock = Stopwatch.StartNew();
+		while (!done() && clock.ElapsedMilliseconds < 10000)
+		{
+			EngineLoop.Frame();
+			Thread.Sleep(10);
+		}
+		Assert.True(done());
+	}
+
+	// The backend paths the server was asked for since the given count of requests.
+	private static List<string> Paths(int from = 0)
+	{
+		return StandInServer.Received().Skip(from).Select(r => r.Key.Substring("api/".Length)).ToList();
+	}
+
+	private static long UserIdSent(string path)
+	{
+		return (long)JObject.Parse(StandInServer.Received().Last(r => r.Key == "api/" + path).Value)["userId"];
+	}
+
+	[Fact]
+	public void AFirstStartRegistersTheDeviceLogsInAndLoadsCatalogueAndWallet()
+	{
+		Start();
+
+		Assert.Equal(new[] { "user/device", "user/autoRegister", "user/login", "game/common/settings", "commerce/readDetails", "commerce/getBalance" }, Paths());
+		Assert.True(UserMethods.LoggedIn);
+		Assert.NotEqual(0, UserMethods.Player.userId);
+		Assert.Equal(UserMethods.Player.userId, UserIdSent("commerce/getBalance"));
+		Assert.Equal(100, CommerceMethods.AvailableCoins);
+		Assert.Equal(100, SaveDataManager.Instance.GetSaveDataModel().GetHardCurrency());
+		Assert.Equal(10, CommerceMethods.GetProductWithName("hint").prices[0].amount);
+	}
+
+	[Fact]
+	public void ARestartLogsInTheKeptUserAndAUserTheServerForgotRegistersAgain()
+	{
+		Start();
+		long first = UserMethods.Player.userId;
+
+		int count = StandInServer.Received().Count;
+		Start();
+		Assert.Equal("user/login", Paths(count)[0]);
+		Assert.DoesNotContain("user/autoRegister", Paths(count));
+		Assert.Equal(first, UserMethods.Player.userId);
+
+		StandInServer.Reset();
+		Start();
+		Assert.Equal(new[] { "user/login", "user/device", "user/autoRegister", "user/login" }, Paths().Take(4));
+		Assert.True(UserMethods.LoggedIn);
+		Assert.NotEqual(first, UserMethods.Player.userId);
+		Assert.Equal(UserMethods.Player.userId, UserIdSent("commerce/getBalance"));
+	}
+
+	[Fact]
+	public void APurchaseMadeWhileTheServerIsDownIsSentAfterTheNextLogin()
+	{
+		Start();
+		StandInServer.Down = true;
+		Scene.Build(new HostOptions { DataDir = m_data });
+		EngineLoop.RunUntilIdle();
+		Assert.False(UserMethods.LoggedIn);
+		Assert.False(CommerceMethods.CoinWalletAvailable());
+
+		// The catalogue kept from the last run still names the product; the purchase is settled later.
+		bool? paid = null;
+		CommerceMethods.PurchaseProduct(CommerceMethods.GetProductWithName("hint"), "1", success => paid = success);
+		Assert.True(paid);
+		// It is tried, and kept.
+		Shell.Wait(1f);
+
+		StandInServer.Down = false;
+		int count = StandInServer.Received().Count;
+		Assert.DoesNotContain("commerce/purchase", Paths());
+		Start();
+		List<string> sent = Paths(count);
+		Assert.True(sent.IndexOf("user/login") < sent.IndexOf("commerce/purchase"));
+		Until(() => CommerceMethods.AvailableCoins == 90);
+		Assert.Single(Paths(), "commerce/purchase");
+	}
+
+	[Fact]
+	public void AServerErrorReachesTheReceiver()
+	{
+		Start();
+		bool? paid = null;
+		CommerceMethods.PurchaseProduct(CommerceMethods.GetProductWithName("theme_1"), "1", success => paid = success);
+		Until(() => paid != null);
+		Assert.False(paid);
+
+		paid = null;
+		CommerceMethods.PurchaseProduct(CommerceMethods.GetProductWithName("hint"), "1", success => paid = success);
+		Until(() => paid != null);
+		Assert.True(paid);
+		Until(() => CommerceMethods.AvailableCoins == 90);
+	}
+}
