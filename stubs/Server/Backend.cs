@@ -51,6 +51,7 @@ namespace Server
 			{
 				lock (s_accounts) status = Answer(path, JObject.Parse(data), out reply);
 			}
+			UnityEngine.Debug.Log("[Server] " + path + " " + status + " " + ((string)reply["message"] ?? (string)reply["status"]));
 			StandInServer.Reply(context, status, "application/json", reply.ToString());
 		}
 
