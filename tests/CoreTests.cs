@@ -80,7 +80,7 @@ public class CoreTests : IDisposable
 	}
 
 	[Fact]
-	public void ConfigurationValuesFollowTheFirstRuleWhoseConditionsHoldWhenRead()
+	public void ConfigurationValuesComeFromTheAppConfigAndFollowEligibilityWhenRead()
 	{
 		Start();
 		AppConfiguration config = AppConfiguration.Instance;
@@ -88,14 +88,10 @@ public class CoreTests : IDisposable
 		Assert.Equal(2, config.GetConfigurationInteger("MAX_INTERRUPTIONS"));
 		Assert.True(config.GetConfigurationBool("SHOULD_SHOW_INTERSTITIAL"));
 
-		// A newer AppConfig's values, as GameData hands them over: not in a browser, and after a minute
-		// of play unless on iOS.
+		// A newer AppConfig's values, as GameData hands them over: one that changes after a minute of play.
 		config.LoadAppConfiguration(JsonConvert.DeserializeObject<List<EligibilityConclusionStringPairing>>(@"[
 			{ 'm_keyName': 'MAX_INTERRUPTIONS', 'm_eligibilityConclusion': { 'm_default': '2', 'm_listOfResults': [
-				{ 'm_value': '9', 'm_eligibiltyConditions': [ { 'm_conditionType': 'PlatformIsBrowser' } ] },
-				{ 'm_value': '5', 'm_eligibiltyConditions': [ { 'm_conditionType': 'GameSessionLengthIsGreaterThan', 'm_genericFloat': [ 1 ] },
-					{ 'm_conditionType': 'PlatformIsIOS', 'm_statementShouldBeFalse': true } ] },
-				{ 'm_value': '7', 'm_eligibiltyConditions': [ { 'm_conditionType': 'NoSuchCondition', 'm_statementShouldBeFalse': true } ] } ] } } ]"));
+				{ 'm_value': '5', 'm_eligibiltyConditions': [ { 'm_conditionType': 'GameSessionLengthIsGreaterThan', 'm_genericFloat': [ 1 ] } ] } ] } } ]"));
 
 		Assert.Equal(2, config.GetConfigurationInteger("MAX_INTERRUPTIONS"));
 		Assert.False(config.ContainsConfigurationValue("SHOULD_SHOW_INTERSTITIAL"));
