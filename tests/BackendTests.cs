@@ -28,10 +28,17 @@ public class BackendTests : IDisposable
 		Directory.Delete(m_data, true);
 	}
 
+	// Starts the game (the billing plugin's listeners go with the last scene).
+	private void Build()
+	{
+		GoogleIAB.TestReset();
+		Scene.Build(new HostOptions { DataDir = m_data });
+	}
+
 	// Starts the game and waits until it has signed in and loaded its wallet.
 	private void Start()
 	{
-		Scene.Build(new HostOptions { DataDir = m_data });
+		Build();
 		EngineLoop.Frame();
 		Until(() => CommerceMethods.CoinWalletAvailable());
 	}
@@ -48,15 +55,27 @@ public class BackendTests : IDisposable
 		Assert.True(done());
 	}
 
-	// The backend paths the server was asked for since the given count of requests.
+	// The backend paths the server was asked for since the given count of requests; analytics events
+	// (errors logged by earlier tests' scenes among them) are left out.
 	private static List<string> Paths(int from = 0)
 	{
-		return StandInServer.Received().Skip(from).Select(r => r.Key.Substring("api/".Length)).ToList();
+		return StandInServer.Received().Skip(from).Select(r => r.Key.Substring("api/".Length)).Where(p => p != "game/common/events").ToList();
 	}
 
-	private static long UserIdSent(string path)
+	private static JObject FirstSent(string path)
+	{
+		return JObject.Parse(StandInServer.Received().First(r => r.Key == "api/" + path).Value);
+	}
+
+	private static long UserIdLastSent(string path)
 	{
 		return (long)JObject.Parse(StandInServer.Received().Last(r => r.Key == "api/" + path).Value)["userId"];
+	}
+
+	private static void Tap(string name)
+	{
+		Shell.Tap(name);
+		EngineLoop.RunUntilIdle();
 	}
 
 	[Fact]
@@ -67,7 +86,7 @@ public class BackendTests : IDisposable
 		Assert.Equal(new[] { "user/device", "user/autoRegister", "user/login", "game/common/settings", "commerce/readDetails", "commerce/getBalance" }, Paths());
 		Assert.True(UserMethods.LoggedIn);
 		Assert.NotEqual(0, UserMethods.Player.userId);
-		Assert.Equal(UserMethods.Player.userId, UserIdSent("commerce/getBalance"));
+		Assert.Equal(UserMethods.Player.userId, UserIdLastSent("commerce/getBalance"));
 		Assert.Equal(100, CommerceMethods.AvailableCoins);
 		Assert.Equal(100, SaveDataManager.Instance.GetSaveDataModel().GetHardCurrency());
 		Assert.Equal(10, CommerceMethods.GetProductWithName("hint").prices[0].amount);
@@ -90,7 +109,29 @@ public class BackendTests : IDisposable
 		Assert.Equal(new[] { "user/login", "user/device", "user/autoRegister", "user/login" }, Paths().Take(4));
 		Assert.True(UserMethods.LoggedIn);
 		Assert.NotEqual(first, UserMethods.Player.userId);
-		Assert.Equal(UserMethods.Player.userId, UserIdSent("commerce/getBalance"));
+		Assert.Equal(UserMethods.Player.userId, UserIdLastSent("commerce/getBalance"));
+	}
+
+	[Fact]
+	public void LevelStartAndCompleteReachTheServer()
+	{
+		Start();
+		Tap("PLAY");
+		Tap("Pack");
+		Tap("Level");
+		Until(() => Paths().Contains("game/genius/levelStarted"));
+		// The debug menu's "Complete current level and move on".
+		BoardManager.Instance.GetCurrentLoadedBoard().Complete(true);
+		// Answered, the persisted requests are dropped.
+		Until(() => Paths().Contains("game/genius/levelCompleted") && Directory.GetFiles(Path.Combine(m_data, "spitfire"), "request_*").Length == 0);
+
+		JObject started = FirstSent("game/genius/levelStarted");
+		JObject completed = FirstSent("game/genius/levelCompleted");
+		Assert.Equal(new object[] { 1, 0, 100 }, new object[] { (int)started["pack"], (int)started["levelInPack"], (int)started["hintsBalance"] });
+		Assert.Equal(new object[] { 1, 0, 100 }, new object[] { (int)completed["pack"], (int)completed["levelInPack"], (int)completed["hintsBalance"] });
+		Assert.Equal(UserMethods.Player.userId, (long)completed["userId"]);
+		// The complete sequence ends (and gives input back).
+		EngineLoop.RunUntilIdle();
 	}
 
 	[Fact]
@@ -98,7 +139,7 @@ public class BackendTests : IDisposable
 	{
 		Start();
 		StandInServer.Down = true;
-		Scene.Build(new HostOptions { DataDir = m_data });
+		Build();
 		EngineLoop.RunUntilIdle();
 		Assert.False(UserMethods.LoggedIn);
 		Assert.False(CommerceMethods.CoinWalletAvailable());

@@ -24,6 +24,7 @@ public class CoreTests : IDisposable
 
 	private Scene Start(string data = null)
 	{
+		GoogleIAB.TestReset();
 		Scene scene = Scene.Build(new HostOptions { DataDir = data ?? m_data });
 		EngineLoop.RunUntilIdle();
 		return scene;
@@ -169,28 +170,22 @@ public class CoreTests : IDisposable
 		EngineLoop.RunUntilIdle();
 	}
 
+	// Reuse of whole objects after their parent has gone is PlayTests' (the board's tiles).
 	[Fact]
-	public void ThePoolHandsBackTheWholeObjectItWasGivenAfterItsParentIsGone()
+	public void ThePoolHandsAnObjectOutOnceHoweverOftenReturnedAndDestroysWhatItDidNotMake()
 	{
 		Scene scene = Start();
 		GameObject prefab = Fields.Get<GameObject>(scene.CategorySelectScreen.GetComponent<CategoryGroupSpawner>(), "m_categoryGroupPrefab");
 		PoolManager pool = PoolManager.Instance;
-		GameObject parent = new GameObject("Parent");
 		GameObject header = pool.GetFromPool(prefab);
-		header.transform.parent = parent.transform;
-
 		pool.ReturnToPool(header);
-		UnityEngine.Object.Destroy(parent);
-		EngineLoop.Frame();
+		pool.ReturnToPool(header);
 		Assert.False(header.activeSelf);
 
 		Assert.Same(header, pool.GetFromPool(prefab));
 		Assert.True(header.activeSelf);
-		CategoryGroupHeaderView view = header.GetComponent<CategoryGroupHeaderView>();
-		Assert.Same(header, Fields.Get<Transform>(view, "m_groupTransform").parent.gameObject);
 		Assert.NotSame(header, pool.GetFromPool(prefab));
 
-		// What the pool did not make is not kept.
 		GameObject stranger = new GameObject("Stranger");
 		pool.ReturnToPool(stranger);
 		EngineLoop.Frame();
