@@ -101,41 +101,39 @@ public class CoreTests : IDisposable
 		Assert.Equal(5, config.GetConfigurationInteger("MAX_INTERRUPTIONS"));
 	}
 
+	// Choosing a language is SettingsTests'.
 	[Fact]
-	public void NamedTextsComeFromTheChosenLanguageOrTheBaseTexts()
+	public void NamedTextsFallBackToTheBaseTextsAndAnUnknownNameToItself()
 	{
 		Start();
 		LanguageProvider texts = LanguageProvider.Instance;
 		// English has no texts of its own: the base texts are loaded.
 		Assert.Equal("Your daily gift is ready!", texts.GetNamedTextImmediate("daily_gift_ready_title"));
 		Assert.Equal("no_such_text", texts.GetNamedTextImmediate("no_such_text"));
-
-		LanguagePackSelection languages = LanguagePackSelection.Instance;
-		languages.SetLanguage(languages.GetSupportedLanguages().First(l => l.m_uniqueIdentifier == "fr"));
-		Assert.Equal("Votre cadeau du jour est prêt !", texts.GetNamedTextImmediate("daily_gift_ready_title"));
-		Assert.Equal("fr", SaveDataManager.Instance.GetSaveDataModel().GetLanguageSelection());
 	}
 
 	[Fact]
 	public void PopupsStackAndTheTopOneIsDismissedFirst()
 	{
-		Start();
-		GameObject prefab = TwoOptionPopupPrefab();
+		Scene scene = Start();
+		GameObject quitPopup = Fields.Get<GameObject>(scene.StartScreen.GetComponentInChildren<StartScreenBackButton>(), "m_quitGamePopup");
 		List<string> told = new List<string>();
 		UIPopupManager popups = UIPopupManager.Instance;
 
-		popups.DisplayPopup(prefab, Popup("quit_title", told));
-		popups.DisplayPopup(prefab, Popup("support_email_subject", told));
+		Tap("LANGUAGE");
+		popups.DisplayPopup(quitPopup, Popup("quit_title", told));
+		popups.DisplayPopup(quitPopup, Popup("support_email_subject", told));
 		EngineLoop.RunUntilIdle();
 		// Each popup's Start found its data: its title is the named text it was given.
 		Assert.Equal(new[] { "QUIT GAME?", "WORD PUZZLE SUPPORT" }, popups.GetComponentsInChildren<GenericTwoOptionPopup>().Select(Title));
+		Assert.Equal(new[] { "PositiveButton [QUIT]", "NegativeButton [CANCEL]" }, Shell.Reachable().Select(Shell.Label));
 		Assert.Equal("WORD PUZZLE SUPPORT", Title(Shell.OpenPopup().GetComponent<GenericTwoOptionPopup>()));
-		Assert.Equal(new[] { "Yes [QUIT]", "No [CANCEL]" }, Shell.Reachable().Select(Shell.Label));
 
-		Tap("No");
-		Assert.True(popups.IsCurrentlyShowingPopup);
+		Tap("CANCEL");
 		Assert.Equal("QUIT GAME?", Title(Shell.OpenPopup().GetComponent<GenericTwoOptionPopup>()));
-		Tap("Yes");
+		Tap("QUIT");
+		Assert.Equal("LanguagePopup(Clone)", Shell.OpenPopup().name);
+		Tap("X");
 		Assert.False(popups.IsCurrentlyShowingPopup);
 		Assert.Null(Shell.OpenPopup());
 		// A popup is gone before its button's action runs.
@@ -148,20 +146,6 @@ public class CoreTests : IDisposable
 	{
 		return new GenericTwoOptionPopup.GenericTwoOptionPopupData(title, "quit_body", "quit_yes", "quit_no",
 			() => told.Add(title + " yes"), () => told.Add(title + " no")) { PopupDismissedCallback = p => told.Add(title + " dismissed") };
-	}
-
-	private static GameObject TwoOptionPopupPrefab()
-	{
-		return Scene.Prefab(() =>
-		{
-			GameObject root = Scene.Obj("TwoOptionPopup");
-			tk2dUIItem yes = Scene.Button(root, "Yes", 300f, 120f);
-			tk2dUIItem no = Scene.Button(root, "No", 300f, 120f);
-			root.Add<GenericTwoOptionPopup>(("m_title", Scene.Text(root, "Title")), ("m_body", Scene.Text(root, "Body")),
-				("m_positive", Scene.Text(yes.gameObject, "Label")), ("m_negative", Scene.Text(no.gameObject, "Label")),
-				("m_positiveButton", yes), ("m_negativeButton", no));
-			return root;
-		});
 	}
 
 	private static void Tap(string name)
