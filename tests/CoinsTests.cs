@@ -1,0 +1,192 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using com.adjust.sdk;
+using com.amazon.device.iap.cpt;
+using Host;
+using UnityEngine;
+using Xunit;
+using ZalviZo;
+
+// Coins (issue 10): the counter, the coin shop and buying coins through each store.
+public class CoinsTests : IDisposable
+{
+	private readonly string m_data = Path.Combine(Path.GetTempPath(), "wordfill-tests", Guid.NewGuid().ToString("N"));
+
+	public CoinsTests()
+	{
+		Server.StandInServer.Reset();
+		Server.StandInServer.Down = false;
+	}
+
+	public void Dispose()
+	{
+		Server.StandInServer.Down = false;
+		EngineLoop.Reset();
+		Directory.Delete(m_data, true);
+	}
+
+	// A fresh install of the build for the store ("webgl": the web build, whose store is Facebook's), once the
+	// backend has sent its catalogue and the coin wallet; the web player logs in to Facebook when asked.
+	private void Start(string store, bool online = true, bool facebookLogin = true)
+	{
+		GoogleIAB.TestReset();
+		AmazonIapV2Impl.TestReset();
+		Facebook.Unity.FB.LogOut();
+		Scene.Build(new HostOptions { DataDir = m_data, Store = store == "webgl" ? "googleplay" : store, Platform = store == "webgl" ? "webgl" : "android" });
+		EngineLoop.RunUntilIdle(1f);
+		if (online)
+		{
+			Until(() => Spitfire.CommerceMethods.GetProductWithName("coins_small") != null && Spitfire.CommerceMethods.CoinWalletAvailable());
+		}
+		if (store == "webgl" && facebookLogin)
+		{
+			Shell.Tap("FacebookLogin");
+			Until(() => IAPOffers.Instance.HasReceivedItemData() && IAPOffers.Instance.GetMainCurrencyType() == "USD");
+		}
+	}
+
+	// Frames until the condition holds, in step with real time, since backend answers come over HTTP.
+	private static void Until(Func<bool> done)
+	{
+		Stopwatch clock = Stopwatch.StartNew();
+		while (!done())
+		{
+			Assert.True(clock.Elapsed < TimeSpan.FromSeconds(10), "timed out");
+			EngineLoop.Frame();
+			Thread.Sleep(5);
+		}
+		EngineLoop.RunUntilIdle();
+	}
+
+	private static void Tap(string name)
+	{
+		Shell.Tap(name);
+		EngineLoop.RunUntilIdle();
+	}
+
+	private static int Coins => SaveDataManager.Instance.GetSaveDataModel().GetHardCurrency();
+	private static bool ShopOpen => UIPopupManager.Instance.IsCurrentlyShowingPopup;
+	private static string[] Labels => Shell.Reachable().Select(Shell.Label).ToArray();
+
+	private static void PayNext(string store)
+	{
+		switch (store)
+		{
+			case "googleplay": GoogleIAB.TestPayNextPurchase(); break;
+			case "amazon": AmazonIapV2Impl.TestPayNextPurchase(); break;
+			default: Facebook.Unity.FB.Canvas.NextPayPaid = true; break;
+		}
+	}
+
+	private static List<string> ReceiptsSent => Server.StandInServer.Received()
+		.Where(r => r.Key.StartsWith("api/commerce/purchase") && r.Value.Contains("\"receipt\"")).Select(r => r.Value).ToList();
+
+	[Theory]
+	[InlineData("googleplay", "$0.99", "trackEvent pur4se revenue 0.99 USD transaction GPA.")]
+	[InlineData("amazon", "US$ 0.99", "trackEvent pur4se revenue 0.99 USD transaction ")]
+	[InlineData("webgl", "$0.99", "trackEvent pur4se revenue 0.99 USD")]
+	public void PaidPurchaseCreditsSavesVerifiesAttributesAndClosesTheShop(string store, string price, string attribution)
+	{
+		Start(store);
+		Assert.Equal(100, Coins);
+		Tap("CoinButton");
+		Assert.True(ShopOpen);
+		Assert.Equal(new[] { "CloseButton [X]", "Pack [100 COINS | " + price + "]", "Pack [300 COINS | " + price.Replace("0.99", "1.99") + "]",
+			"Pack [1000 COINS | " + price.Replace("0.99", "3.99") + "]" }, Labels);
+
+		Adjust.Told.Clear();
+		PayNext(store);
+		Tap("Pack");
+		Assert.Equal(200, Coins);
+		Assert.False(ShopOpen);
+		Until(() => Spitfire.CommerceMethods.AvailableCoins == 200 && ReceiptsSent.Count == 1);
+		Assert.Contains("\"name\":\"coins_small\"", ReceiptsSent[0]);
+		Assert.Contains(Adjust.Told, t => t.StartsWith("trackEvent fp1st1"));
+		Assert.Contains(Adjust.Told, t => t.StartsWith(attribution));
+
+		// The coins are in the save: a restart with the backend down still has them.
+		Server.StandInServer.Down = true;
+		Start(store, false, false);
+		Assert.False(Spitfire.CommerceMethods.CoinWalletAvailable());
+		Assert.Equal(200, Coins);
+	}
+
+	[Theory]
+	[InlineData("googleplay")]
+	[InlineData("amazon")]
+	[InlineData("webgl")]
+	public void UnpaidPurchaseChangesNothingAndLeavesTheStoreFreeForTheNext(string store)
+	{
+		Start(store);
+		Tap("CoinButton");
+		int adjustEvents = Adjust.Told.Count;
+
+		Tap("Pack");
+		Assert.Equal(100, Coins);
+		Assert.True(ShopOpen);
+		Assert.False(IAPOffers.Instance.IsPurchaseInProgress());
+		Assert.Null(GameObject.Find("PurchaseInProgress(Clone)"));
+		Assert.Equal(adjustEvents, Adjust.Told.Count);
+		Assert.Empty(ReceiptsSent);
+
+		PayNext(store);
+		Tap("Pack");
+		Assert.Equal(200, Coins);
+		Assert.False(ShopOpen);
+	}
+
+	[Fact]
+	public void ATileOnSaleShowsBothPricesAndBuysTheSaleProductForThePacksCoins()
+	{
+		// AppConfig's sale of the 300 pack runs while the player has fewer than 20 coins.
+		Start("googleplay");
+		SaveDataManager.Instance.GetSaveDataModel().PredictLocalHardCurrencyChange(-90, null);
+		Tap("CoinButton");
+		Assert.Equal(new[] { "CloseButton [X]", "Pack [100 COINS | $0.99]", "Pack [300 COINS | $1.99 | $0.99]", "Pack [1000 COINS | $3.99]" }, Labels);
+
+		GoogleIAB.TestPayNextPurchase();
+		Tap("3");
+		Assert.Contains("purchaseProduct coins_medium_sale", GoogleIAB.Told);
+		// The 90 coins were taken locally only: the backend's wallet, refreshed after the receipt, has its 100 plus 300.
+		Until(() => Coins == 400);
+	}
+
+	[Fact]
+	public void ShopWithoutStoreDataShowsTheConnectionBannerInstead()
+	{
+		// The web build's store answers only once the player is logged in to Facebook.
+		Start("webgl", facebookLogin: false);
+		Assert.False(IAPOffers.Instance.HasReceivedItemData());
+		GameObject banner = Fields.Get<GameObject>(ConnectionErrorMessageBanner.Instance, "m_messageHierarchy");
+		Assert.False(banner.activeSelf);
+
+		Shell.Tap("CoinButton");
+		EngineLoop.Frame();
+		Assert.False(ShopOpen);
+		Assert.True(banner.activeSelf);
+		Assert.Empty(UnityEngine.Object.FindObjectsOfType<HardCurrencyPack>());
+	}
+
+	[Fact]
+	public void CounterShowsTheCoinsAndRampsToANewCount()
+	{
+		Start("googleplay");
+		tk2dTextMesh counter = GameObject.Find("CoinButton").GetComponentInChildren<tk2dTextMesh>();
+		Assert.Equal("100", counter.text);
+
+		SaveDataManager.Instance.GetSaveDataModel().PredictLocalHardCurrencyChange(200, null);
+		List<int> shown = new List<int>();
+		for (int i = 0; i < 60; i++)
+		{
+			EngineLoop.Frame();
+			shown.Add(int.Parse(counter.text));
+		}
+		Assert.Equal(300, shown.Last());
+		Assert.Contains(shown, n => n > 100 && n < 300);
+		Assert.Equal(shown.OrderBy(n => n), shown);
+	}
+}
