@@ -165,8 +165,9 @@ public class BackendTests : IDisposable
 	public void AServerErrorReachesTheReceiver()
 	{
 		Start();
+		// A theme of 200 coins, more than the wallet holds: the server answers an error.
 		bool? paid = null;
-		CommerceMethods.PurchaseProduct(CommerceMethods.GetProductWithName("theme_1"), "1", success => paid = success);
+		CommerceMethods.PurchaseProduct(CommerceMethods.GetProductWithName("theme_3"), "1", success => paid = success);
 		Until(() => paid != null);
 		Assert.False(paid);
 
