@@ -32,6 +32,9 @@ namespace Host
 		public static Scene Build(HostOptions options)
 		{
 			EngineLoop.Reset();
+			// The store plugins' listeners end with the app they were registered in.
+			GoogleIAB.TestReset();
+			com.amazon.device.iap.cpt.AmazonIapV2Impl.TestReset();
 			string url = Server.StandInServer.Start();
 			Server.UrlMap.Set(BackendHost, url + "api/");
 			Server.UrlMap.Set(GraphHost, url + "graph/");
