@@ -27,13 +27,13 @@ public class BoardTemplateTests
 	[Fact]
 	public void GridPlacesWordsAcrossAndDownWithCrossingsHiddenWordsAndEdges()
 	{
-		var cow = W("cow", 0, 0, false);
-		cow.m_shown[2] = true;
-		var hidden = W("dog", 1, 2, true);
+		var qxw = W("qxw", 0, 0, false);
+		qxw.m_shown[2] = true;
+		var hidden = W("vyv", 1, 2, true);
 		hidden.m_hidden = true;
-		var cat = W("cat", 0, 0, true);
-		cat.m_shown[2] = true;
-		var grid = Board(4, 3, cat, cow, hidden, W("tea", 2, 0, false), W("ear", 2, 1, true)).GetGridRepresentation();
+		var qzt = W("qzt", 0, 0, true);
+		qzt.m_shown[2] = true;
+		var grid = Board(4, 3, qzt, qxw, hidden, W("tja", 2, 0, false), W("jkq", 2, 1, true)).GetGridRepresentation();
 
 		Assert.Equal(new[] { 4, 3 }, new[] { grid.GetLength(0), grid.GetLength(1) });
 		Assert.Equal(new[] { 0, 1 }, grid[0, 0].m_wordIndex);
@@ -58,9 +58,9 @@ public class BoardTemplateTests
 	[Fact]
 	public void SplitWordsMarkTheEndOfEachPartButNotTheLastLetter()
 	{
-		var across = W("icecream", 0, 0, true);
+		var across = W("qzvxkwjb", 0, 0, true);
 		across.m_splitDescription = "3,5";
-		var down = W("ivy", 0, 0, false);
+		var down = W("qyz", 0, 0, false);
 		down.m_splitDescription = "1,2";
 		var grid = Board(8, 3, across, down).GetGridRepresentation();
 
@@ -75,12 +75,12 @@ public class BoardTemplateTests
 	public void WordKeepsItsSolutionOutOfPlainSightAndCanBeSetAgain()
 	{
 		var w = new BoardTemplate.Word();
-		w.SetWord("goose", "xxxxx");
-		Assert.Equal("goose", w.GetWord());
-		Assert.DoesNotContain("goose", w.m_extraData);
+		w.SetWord("qzvxk", "xxxxx");
+		Assert.Equal("qzvxk", w.GetWord());
+		Assert.DoesNotContain("qzvxk", w.m_extraData);
 		Assert.Equal(5, w.m_extraData.Length);
-		w.SetWord("swan", "xxxx");
-		Assert.Equal("swan", w.GetWord());
+		w.SetWord("zvqk", "xxxx");
+		Assert.Equal("zvqk", w.GetWord());
 	}
 
 	[Fact]
@@ -88,17 +88,17 @@ public class BoardTemplateTests
 	{
 		string Sum(int width, string word, int x, int y, bool along)
 		{
-			return Board(width, 4, W("cat", 0, 0, true), W(word, x, y, along)).GetChecksum();
+			return Board(width, 4, W("qzt", 0, 0, true), W(word, x, y, along)).GetChecksum();
 		}
 
-		var baseline = Sum(4, "cow", 0, 0, false);
-		Assert.Equal(baseline, Sum(4, "cow", 0, 0, false));
-		Assert.NotEqual(baseline, Sum(5, "cow", 0, 0, false));
-		Assert.NotEqual(baseline, Sum(4, "cod", 0, 0, false));
-		Assert.NotEqual(baseline, Sum(4, "cow", 1, 0, false));
-		Assert.NotEqual(baseline, Sum(4, "cow", 0, 1, false));
-		Assert.NotEqual(baseline, Sum(4, "cow", 0, 0, true));
-		Assert.NotEqual(baseline, Board(4, 4, W("cow", 0, 0, false), W("cat", 0, 0, true)).GetChecksum());
+		var baseline = Sum(4, "qxw", 0, 0, false);
+		Assert.Equal(baseline, Sum(4, "qxw", 0, 0, false));
+		Assert.NotEqual(baseline, Sum(5, "qxw", 0, 0, false));
+		Assert.NotEqual(baseline, Sum(4, "qxv", 0, 0, false));
+		Assert.NotEqual(baseline, Sum(4, "qxw", 1, 0, false));
+		Assert.NotEqual(baseline, Sum(4, "qxw", 0, 1, false));
+		Assert.NotEqual(baseline, Sum(4, "qxw", 0, 0, true));
+		Assert.NotEqual(baseline, Board(4, 4, W("qxw", 0, 0, false), W("qzt", 0, 0, true)).GetChecksum());
 	}
 
 	[Theory]
@@ -115,10 +115,10 @@ public class BoardTemplateTests
 		"<crossword-compiler xmlns=\"http://crossword.info/xml/crossword-compiler\">" +
 		"<rectangular-puzzle xmlns=\"http://crossword.info/xml/rectangular-puzzle\"><metadata/><crossword>" +
 		"<grid width=\"8\" height=\"3\">" +
-		"<cell x=\"1\" y=\"1\" solution=\"I\"/><cell x=\"1\" y=\"2\" solution=\"V\"/><cell x=\"1\" y=\"3\" solution=\"Y\"/>" +
-		"<cell x=\"2\" y=\"1\" solution=\"C\"/><cell x=\"2\" y=\"2\" type=\"block\"/>" +
+		"<cell x=\"1\" y=\"1\" solution=\"Q\"/><cell x=\"1\" y=\"2\" solution=\"Y\"/><cell x=\"1\" y=\"3\" solution=\"Z\"/>" +
+		"<cell x=\"2\" y=\"1\" solution=\"Z\"/><cell x=\"2\" y=\"2\" type=\"block\"/>" +
 		"</grid>" +
-		"<word id=\"1\" x=\"1-8\" y=\"1\" solution=\"ICE CREAM\"/>" +
+		"<word id=\"1\" x=\"1-8\" y=\"1\" solution=\"QZV XKWJB\"/>" +
 		"<word id=\"2\" x=\"1\" y=\"1-3\"/>" +
 		"</crossword></rectangular-puzzle></crossword-compiler>";
 
@@ -137,8 +137,8 @@ public class BoardTemplateTests
 
 		var words = bt.GetWords();
 		Assert.Equal((8, 3, "IcePic", "en"), (bt.m_width, bt.m_height, bt.m_imageReference, bt.m_languageIdentifier));
-		Assert.Equal(("icecream", true, 0, 0, "3,5"), (words[0].GetWord(), words[0].m_along, words[0].m_startLocation.m_x, words[0].m_startLocation.m_y, words[0].m_splitDescription));
-		Assert.Equal(("ivy", false, 0, 0, ""), (words[1].GetWord(), words[1].m_along, words[1].m_startLocation.m_x, words[1].m_startLocation.m_y, words[1].m_splitDescription));
+		Assert.Equal(("qzvxkwjb", true, 0, 0, "3,5"), (words[0].GetWord(), words[0].m_along, words[0].m_startLocation.m_x, words[0].m_startLocation.m_y, words[0].m_splitDescription));
+		Assert.Equal(("qyz", false, 0, 0, ""), (words[1].GetWord(), words[1].m_along, words[1].m_startLocation.m_x, words[1].m_startLocation.m_y, words[1].m_splitDescription));
 		Assert.All(words, w => Assert.Equal(w.GetWord().Length, w.m_shown.Length));
 		Assert.All(words, w => Assert.DoesNotContain(true, w.m_shown));
 	}

@@ -38,11 +38,11 @@ public class SaveDataTests : IDisposable
 	{
 		var model = new SaveDataModel();
 		var group = Named<BoardGroup>("AnimalsPack1");
-		var board = Board("AnimalsPack1Board1_d1", "cow");
+		var board = Board("AnimalsPack1Board1_d1", "qxw");
 
 		var progress = model.GetLevelProgress(group, board);
 		Assert.Equal(board.GetChecksum(), progress.BoardChecksum);
-		Assert.Same(progress, model.GetLevelProgress(group, Board("ANIMALSPACK1BOARD1", "pig")));
+		Assert.Same(progress, model.GetLevelProgress(group, Board("ANIMALSPACK1BOARD1", "zzq")));
 		Assert.NotSame(progress, model.GetLevelProgress(Named<BoardGroup>("AnimalsPack2"), board));
 		Assert.Contains("\"animalspack1_[animalspack1board1]\"", JsonConvert.SerializeObject(model));
 	}
@@ -57,8 +57,8 @@ public class SaveDataTests : IDisposable
 			"\"animalspack1_[animalspack1board2:en-us\":{\"Complete\":false,\"TimeSpent\":7}}}");
 		var group = Named<BoardGroup>("AnimalsPack1");
 
-		Assert.Equal(2, model.GetLevelProgress(group, Board("AnimalsPack1Board1", "cow")).TimeSpent);
-		Assert.Equal(7, model.GetLevelProgress(group, Board("AnimalsPack1Board2", "cat")).TimeSpent);
+		Assert.Equal(2, model.GetLevelProgress(group, Board("AnimalsPack1Board1", "qxw")).TimeSpent);
+		Assert.Equal(7, model.GetLevelProgress(group, Board("AnimalsPack1Board2", "qzt")).TimeSpent);
 		Assert.Equal(1, model.GetNumberOfLevelsCompleted());
 	}
 }
