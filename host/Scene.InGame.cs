@@ -17,6 +17,8 @@ namespace Host
 			InputKeyboard keyboard = BuildKeyboard(Obj("Keyboard", screen, new Vector3(0f, -650f, 0f)));
 			GameObject display = Obj("BoardDisplay", screen, new Vector3(0f, 200f, 0f));
 			global::InGameScreen inGame = screen.Add<global::InGameScreen>(("m_foregroundFader", fader));
+			CoinButton(screen);
+			BuildHintButton(screen);
 
 			// Scene singletons sit on objects that are always active.
 			BoardManager = Obj("BoardManager");

@@ -87,14 +87,15 @@ namespace Host
 			Obj("PurchaseHooks", root).Add<PurchaseHooks>();
 			BuildStore(Obj("IAPOffers", root));
 			Obj("CurrencyManager", root).Add<CurrencyManager>(("m_hardCurrencyPopup", HardCurrencyPopupPrefab()));
-			Obj("DailyGiftManager", root).Add<DailyGiftManager>(
+			Obj("DailyGiftManager", root).Add<DailyGiftManager>(("m_dailyGiftPopup", DailyGiftPopupPrefab()),
 				("m_namedTextDailyGiftTitle", "daily_gift_ready_title"), ("m_namedTextDailyGiftOffsetBy12Title", "daily_gift_ready_title"),
 				("m_namedTextDailyGiftBody", "daily_gift_ready_body"), ("m_namedTextDailyGiftOffsetBy12Body", "daily_gift_ready_body"));
 			Obj("Achievements", root).Add<Achievements>();
 			Obj("CrossPromotionManager", root).Add<CrossPromotionManager>(("m_crossPromoDelayConfigString", "CROSS_PROMO_DELAY_MINUTES"));
 			Obj("IAPAttribution", root).Add<IAPAttribution>(("m_onFirstPurchaseReference", "first_purchase"), ("m_onPurchaseReference", "purchase"));
 			BuildConnectionErrorBanner(Obj("ConnectionErrorMessageBanner", root));
-			Obj("EventSaleManager", root).Add<EventSaleManager>(("m_eventPopupsToShow", new GameObject[0]), ("m_minTimeConfigKey", "EVENT_SALE_MIN_MINUTES_BETWEEN"));
+			Obj("EventSaleManager", root).Add<EventSaleManager>(("m_eventPopupsToShow", SalePopupPrefabs()), ("m_minTimeConfigKey", "EVENT_SALE_MIN_MINUTES_BETWEEN"));
+			BuildGifts();
 		}
 
 		private static AssetVersionCatalogue.BuiltInAsset BuiltIn(string identifier, string resource)

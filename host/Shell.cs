@@ -47,10 +47,13 @@ namespace Host
 				case "resume":
 					EngineLoop.Pause(false);
 					break;
+				case "age":
+					Scene.AgeSave(double.Parse(arg, CultureInfo.InvariantCulture));
+					break;
 				case "quit":
 					return false;
 				default:
-					Console.WriteLine("commands: show, tap N|NAME|X,Y, solve, back, gui LABEL, wait SECONDS, pause, resume, quit");
+					Console.WriteLine("commands: show, tap N|NAME|X,Y, solve, back, gui LABEL, wait SECONDS, age HOURS, pause, resume, quit");
 					return true;
 			}
 			Settle();

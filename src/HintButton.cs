@@ -128,7 +128,8 @@ public class HintButton : MonoBehaviour {
 			// While an offer is active, the offer's own product is bought.
 			TorroVel.CommerceProduct product = Spitfire.CommerceMethods.GetProductWithName(GetProductId());
 	
-		if(product != null) {
+		// A hint is bought only for a selected word, the one it fills.
+		if(product != null && Singleton<BoardManager>.Instance.GetLoadedBoard().HasSelectedWord()) {
 				
 				Spitfire.CommerceMethods.PurchaseProduct(product, "1", (bool success) => {
 			

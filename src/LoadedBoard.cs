@@ -180,6 +180,11 @@ public class LoadedBoard : MonoBehaviour
 		return m_loadedTemplate;
 	}
 
+	public bool HasSelectedWord()
+	{
+		return m_selectedWord != null;
+	}
+
 	/// <summary>
 	/// Fills every square as if by hint. OnLevelComplete fires only when moveOn is set.
 	/// </summary>
