@@ -407,6 +407,7 @@ namespace ZalviZo
 				}
 				
 				Spitfire.CommerceMethods.VerifyCoinsInAppPurchase( m_currentMagProduct, verificationString, VerifySuccess, contextData, IAPOffers.Instance.GetMainCurrencyType() );
+				Singleton<SaveDataManager>.Instance.GetSaveDataModel().IncreaseSpentDollars( (float)offer.GetPrice() );
 				
 				m_purchaseInProgress = false;
 				
