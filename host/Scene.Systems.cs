@@ -96,6 +96,7 @@ namespace Host
 			BuildConnectionErrorBanner(Obj("ConnectionErrorMessageBanner", root));
 			Obj("EventSaleManager", root).Add<EventSaleManager>(("m_eventPopupsToShow", SalePopupPrefabs()), ("m_minTimeConfigKey", "EVENT_SALE_MIN_MINUTES_BETWEEN"));
 			BuildSettingsSystems(root);
+			BuildSocialSystems(root);
 			BuildGifts();
 		}
 

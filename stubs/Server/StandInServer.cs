@@ -35,7 +35,8 @@ namespace Server
 		{
 			Routes["api/"] = Backend.Handle;
 			Routes["content/"] = ServeFile;
-			Routes["graph/"] = GraphProducts.Handle;
+			// Graph: a payment product asked for by its URL ("?id=<url>"), else the player's paths.
+			Routes["graph/"] = (context, path, body) => (path.Length == 0 ? (Route)GraphProducts.Handle : Graph.Handle)(context, path, body);
 		}
 
 		public static string BaseUrl
