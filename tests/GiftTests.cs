@@ -137,20 +137,18 @@ public class GiftTests : IDisposable
 		// The last gift's kind loses 20: a draw between the cheaper hint and the coin bonus.
 		Assert.Equal(new[] { Gift.CoinBonusFromPurchase, Gift.HintCostLower }, Enumerable.Range(0, 40).Select(_ => Choose()).Distinct().OrderBy(g => g));
 
-		// A player who has bought something gets the coin bonus.
-		Tap("CoinButton");
-		GoogleIAB.TestPayNextPurchase();
-		Tap("Pack");
-		Claim(Gift.CoinBonusFromPurchase);
-
-		Claim(Gift.Coins);
-
 		// A player who has used three hints gets cheaper hints.
 		for (int i = 0; i < 3; i++)
 		{
 			Save.AddUsedHint();
 		}
 		Claim(Gift.HintCostLower);
+
+		// A player who has bought something gets the coin bonus (the cheaper hint, the last gift, loses 20).
+		Tap("CoinButton");
+		GoogleIAB.TestPayNextPurchase();
+		Tap("Pack");
+		Claim(Gift.CoinBonusFromPurchase);
 	}
 
 	[Fact]
