@@ -1,4 +1,4 @@
-// Stands in for the Graph API paths the game calls over raw HTTP under "graph/": the player's pending app requests and profile pictures.
+// Stands in for the Graph API paths the game calls over raw HTTP under "graph/": the player's pending app requests and profile pictures (payment products: GraphProducts).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -42,6 +42,11 @@ namespace Server
 		{
 			string method = context.Request.HttpMethod;
 			string[] parts = path.Split('/');
+			if (path.Length == 0 && context.Request.QueryString["id"] != null)
+			{
+				GraphProducts.Handle(context, path, body);
+				return;
+			}
 			if (method == "GET" && path == "me/apprequests")
 			{
 				AccessToken token = AccessToken.CurrentAccessToken;

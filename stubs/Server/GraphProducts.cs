@@ -4,14 +4,14 @@ using Newtonsoft.Json.Linq;
 
 namespace Server
 {
-	// The products are the "facebookProducts" of backend.json (product URL -> title and prices); any other
-	// URL is not an object Graph knows.
+	// Graph.Handle hands it "?id=<url>". The products are the "facebookProducts" of backend.json (product URL
+	// -> title and prices); any other URL is not an object Graph knows.
 	public static class GraphProducts
 	{
 		public static void Handle(HttpListenerContext context, string path, string body)
 		{
 			string url = context.Request.QueryString["id"];
-			JObject product = path.Length == 0 && url != null ? (JObject)Backend.Data["facebookProducts"]?[url] : null;
+			JObject product = (JObject)Backend.Data["facebookProducts"]?[url];
 			if (product == null)
 			{
 				JObject error = new JObject { ["message"] = "(#803) Some of the aliases you requested do not exist: " + url, ["type"] = "OAuthException", ["code"] = 803 };
@@ -20,7 +20,6 @@ namespace Server
 			}
 			JObject answer = new JObject
 			{
-				["id"] = "og" + (uint)url.GetHashCode(),
 				["url"] = url,
 				["type"] = "og:product",
 				["title"] = product["title"],

@@ -35,8 +35,7 @@ namespace Server
 		{
 			Routes["api/"] = Backend.Handle;
 			Routes["content/"] = ServeFile;
-			// Graph: a payment product asked for by its URL ("?id=<url>"), else the player's paths.
-			Routes["graph/"] = (context, path, body) => (path.Length == 0 ? (Route)GraphProducts.Handle : Graph.Handle)(context, path, body);
+			Routes["graph/"] = Graph.Handle;
 		}
 
 		public static string BaseUrl
