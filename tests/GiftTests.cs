@@ -26,6 +26,8 @@ public class GiftTests : IDisposable
 	{
 		Server.StandInServer.Down = false;
 		EngineLoop.Reset();
+		// The backend forgets the player, whose coins the next test's login would find.
+		Server.StandInServer.Reset();
 		Directory.Delete(m_data, true);
 	}
 

@@ -22,6 +22,8 @@ public class HintTests : IDisposable
 	public void Dispose()
 	{
 		EngineLoop.Reset();
+		// The backend forgets the player, whose coins the next test's login would find.
+		Server.StandInServer.Reset();
 		Directory.Delete(m_data, true);
 	}
 
