@@ -367,7 +367,7 @@ public class AssetVersionCatalogue : Singleton<AssetVersionCatalogue>
             }
 
             // Remove any old versions
-            if (toRemove != null)
+            if (toRemove != null && shouldAdd)
             {
                 UnloadAsset(toRemove, false, false);
             }

@@ -109,6 +109,7 @@ public class GameData : Singleton<GameData>,  LoadableSystem
 				Singleton<GameState>.Instance.OnNewLevelsDownloaded();
 			}
 		}
+		m_firstLoad = false;
 
 		DownloadableAsset appConfig = Singleton<AssetVersionCatalogue>.Instance.GetAssetFromName("AppConfig");
 		if(appConfig != null && appConfig.FileVersion > m_appDataVersion)
