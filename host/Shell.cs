@@ -44,10 +44,13 @@ namespace Host
 				case "resume":
 					EngineLoop.Pause(false);
 					break;
+				case "publish":
+					Parse.ParseServer.PublishAssets();
+					break;
 				case "quit":
 					return false;
 				default:
-					Console.WriteLine("commands: show, tap N|NAME, back, gui LABEL, wait SECONDS, pause, resume, quit");
+					Console.WriteLine("commands: show, tap N|NAME, back, gui LABEL, wait SECONDS, pause, resume, publish, quit");
 					return true;
 			}
 			Settle();

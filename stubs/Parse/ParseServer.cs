@@ -25,19 +25,43 @@ namespace Parse
 				return reader.ReadToEnd();
 		}
 
-		// The store, with the downloadable assets of assets.json loaded on first use.
+		// The store; no downloadable assets are listed until an update is published.
 		static Dictionary<string, Dictionary<string, JObject>> Classes
 		{
-			get
-			{
-				if (s_classes == null)
+			get { return s_classes = s_classes ?? new Dictionary<string, Dictionary<string, JObject>>(); }
+		}
+
+		// Host and test hook: the content team publishes the update of assets.json; its downloadable assets are listed.
+		public static void PublishAssets()
+		{
+			lock (s_lock)
+				foreach (JObject asset in ParseCodec.Parse(DataFile("assets.json")))
 				{
-					s_classes = new Dictionary<string, Dictionary<string, JObject>>();
-					foreach (JObject asset in ParseCodec.Parse(DataFile("assets.json")))
-						Store("DownloadableAsset", (string)asset["objectId"], asset);
+					Debug.Log("[Parse] Published " + asset["fileIdentifier"] + " version " + asset["fileVersion"]);
+					Store("DownloadableAsset", (string)asset["objectId"], asset);
 				}
-				return s_classes;
+		}
+
+		// Test hook: sets fields (wire form) of a listed downloadable asset, a new one for a new id, as the content team would.
+		public static void SetAsset(string objectId, string fieldsJson)
+		{
+			lock (s_lock)
+			{
+				JObject fields = (JObject)ParseCodec.Parse(fieldsJson);
+				Dictionary<string, JObject> table;
+				JObject listed;
+				if (Classes.TryGetValue("DownloadableAsset", out table) && table.TryGetValue(objectId, out listed))
+					listed.Merge(fields);
+				else
+					Store("DownloadableAsset", objectId, fields);
 			}
+		}
+
+		// Test hook: no downloadable assets listed, as before any update was published.
+		public static void ResetAssets()
+		{
+			lock (s_lock)
+				Classes.Remove("DownloadableAsset");
 		}
 
 		static string Store(string className, string objectId, JObject fields)
