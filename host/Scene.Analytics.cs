@@ -27,7 +27,7 @@ namespace Host
 				("m_onFirstLevelCompleteReference", FirstLevelCompleteEvent), ("m_onTenthLevelCompleteReference", TenthLevelCompleteEvent));
 
 			root.GetComponentInChildren<CrossPromotionManager>().Set("m_crossPromoPopup", CrossPromoPopupPrefab());
-			root.GetComponentInChildren<GameState>().Set("m_newLevelsPopup", NewLevelsPopupPrefab());
+			root.GetComponentInChildren<GameState>().Set("m_newLevelsPopup", MessagePopupPrefab("NewLevelsPopup", "NEW LEVELS HAVE ARRIVED!"));
 			BuildCrossPromoTile(Obj("CrossPromoTile", StartScreen, new Vector3(0f, -500f, 0f)));
 		}
 
@@ -59,40 +59,11 @@ namespace Host
 				Text(press.gameObject, "Label", "PLAY FOR FREE");
 				root.Add<DisplayCrossPromotedGame>(("m_activateHierarchy", promoted), ("m_typeToShow", DisplayCrossPromotedGame.TypeToShow.Popup),
 					("m_largeRenderer", large), ("m_bannerRenderer", banner), ("m_pressItem", press));
-				CloseButton(root, "CLOSE");
+				tk2dUIItem close = Button(root, "CloseButton", 300f, 120f);
+				Text(close.gameObject, "Label", "CLOSE");
+				root.Add<PopupCloseButton>(("m_button", close), ("m_popup", root.Add<UIPopUp>()));
 				return root;
 			});
-		}
-
-		private static GameObject NewLevelsPopupPrefab()
-		{
-			return Prefab(() =>
-			{
-				GameObject root = Obj("NewLevelsPopup");
-				Sprite(root, "Background", 900f, 600f);
-				Text(root, "Message", "NEW LEVELS HAVE ARRIVED!");
-				CloseButton(root, "OK");
-				return root;
-			});
-		}
-
-		private static void CloseButton(GameObject popup, string label)
-		{
-			tk2dUIItem close = Button(popup, "CloseButton", 300f, 120f);
-			Text(close.gameObject, "Label", label);
-			popup.Add<PopupDismissButton>(("m_button", close), ("m_popup", popup.Add<UIPopUp>()));
-		}
-	}
-
-	// A popup's close button: the click wiring the engine's editor gives it, to the popup it belongs to.
-	public class PopupDismissButton : MonoBehaviour
-	{
-		[SerializeField] private tk2dUIItem m_button;
-		[SerializeField] private UIPopUp m_popup;
-
-		private void Awake()
-		{
-			m_button.OnClick += m_popup.DismissPopup;
 		}
 	}
 }
