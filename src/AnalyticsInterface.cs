@@ -331,7 +331,7 @@ public class AnalyticsInterface : ZalviZo.Singleton<AnalyticsInterface>
 
         // Unlike AddLevelDetailsToData, this dereferences boardGroup without a null check. It
         // therefore requires a board group to be selected when a level completes.
-        Spitfire.BrainworksMethods.LevelCompleted(GetPackIndex(categoryGroup, boardGroup), boardGroup.IndexOf(languageCode, boardTemplate), SaveDataManager.Instance.GetSaveDataModel().GetHardCurrency(), Spitfire.SpitfireUtils.GetPhoneLocale(), hintsUsed, timeSpent, eventData);
+        Spitfire.BrainworksMethods.LevelCompleted(GetPackIndex(categoryGroup, boardGroup), boardGroup.IndexOf(languageCode, boardTemplate), SaveDataManager.Instance.GetSaveDataModel().GetHardCurrency(), Spitfire.SpitfireUtils.GetPhoneLocale(), hintsUsed, timeSpent * 1000, eventData);
         Amplitude.Instance.logEvent("OnLevelComplete", eventData);
 
         if (boardTemplate != null)
