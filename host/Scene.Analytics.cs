@@ -7,7 +7,7 @@ namespace Host
 {
 	public partial class Scene
 	{
-		// The Adjust events the attribution milestones name, with this app's event codes.
+		// The Adjust events the install milestones name; the purchase ones are IAPAttribution's.
 		public const string FirstLaunchEvent = "first_launch";
 		public const string FirstLevelCompleteEvent = "first_level_complete";
 		public const string TenthLevelCompleteEvent = "tenth_level_complete";
@@ -18,10 +18,12 @@ namespace Host
 		private void BuildAnalytics(GameObject root)
 		{
 			Obj("AnalyticsInterface", root).Add<AnalyticsInterface>(("m_productionApiKey", "wordfill-amplitude"), ("m_developmentApiKey", "wordfill-amplitude-dev"));
-			Obj("AttributionManager", root).Add<AttributionManager>(("m_appTokenAndroid", "wordfilladjust"), ("m_enableFacebookAttribution", true), ("m_events", new List<AttributionEvent> {
+			Obj("AttributionManager", root).Add<AttributionManager>(("m_appTokenAndroid", "wordfill-adjust"), ("m_enableFacebookAttribution", true), ("m_events", new List<AttributionEvent> {
 				new AttributionEvent { Name = FirstLaunchEvent, EventCode_GooglePlay = "fl1st0" },
 				new AttributionEvent { Name = FirstLevelCompleteEvent, FacebookAttributionEvent = true, EventCode_GooglePlay = "lv1cm0" },
 				new AttributionEvent { Name = TenthLevelCompleteEvent, FacebookAttributionEvent = true, EventCode_GooglePlay = "lv10c0" },
+				new AttributionEvent { Name = "first_purchase", EventCode_GooglePlay = "fp1st1" },
+				new AttributionEvent { Name = "purchase", EventCode_GooglePlay = "pur4se" },
 			}));
 			Obj("WordFillAttribution", root).Add<WordFillAttribution>(("m_onFirstLaunchReference", FirstLaunchEvent),
 				("m_onFirstLevelCompleteReference", FirstLevelCompleteEvent), ("m_onTenthLevelCompleteReference", TenthLevelCompleteEvent));

@@ -163,7 +163,7 @@ public class AnalyticsTests : IDisposable
 	{
 		int adjust = Adjust.Told.Count;
 		Start();
-		Assert.Equal(new[] { "start wordfilladjust Production", "trackEvent fl1st0" }, Adjust.Told.Skip(adjust));
+		Assert.Equal(new[] { "start wordfill-adjust Production", "trackEvent fl1st0" }, Adjust.Told.Skip(adjust));
 
 		Tap("PLAY");
 		Tap("Pack");
@@ -189,7 +189,7 @@ public class AnalyticsTests : IDisposable
 		adjust = Adjust.Told.Count;
 		Start();
 		Assert.True(SystemLoader.Instance.IsInitialised());
-		Assert.Equal(new[] { "start wordfilladjust Production" }, Adjust.Told.Skip(adjust));
+		Assert.Equal(new[] { "start wordfill-adjust Production" }, Adjust.Told.Skip(adjust));
 	}
 
 	[Fact]
