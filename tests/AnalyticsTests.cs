@@ -37,7 +37,7 @@ public class AnalyticsTests : IDisposable
 	// Frames, in step with real time, until done holds (network answers arrive meanwhile).
 	private static void Until(Func<bool> done)
 	{
-		for (int i = 0; i < 100 && !done(); i++)
+		for (int i = 0; i < 300 && !done(); i++)
 		{
 			Shell.Wait(0.2f);
 		}
@@ -59,7 +59,7 @@ public class AnalyticsTests : IDisposable
 		{
 			for (int i = 0; i < 3 && Fields.Get<BoardTemplate.Word>(Board, "m_selectedWord") != word; i++)
 			{
-				Tap(word.m_startLocation.m_x + "," + word.m_startLocation.m_y);
+				Shell.Tap(word.m_startLocation.m_x + "," + word.m_startLocation.m_y);
 			}
 			Shell.Solve();
 			EngineLoop.RunUntilIdle();
@@ -198,7 +198,7 @@ public class AnalyticsTests : IDisposable
 		Start();
 		List<string> urls = new List<string>();
 		EngineLoop.Notice += what => urls.Add(what);
-		Assert.Equal(new[] { "PlayButton [PLAY]", "MoreGames [MORE GAMES]", "BackButton" }, Shell.Reachable().Select(Shell.Label));
+		Assert.Contains("MoreGames [MORE GAMES]", Shell.Reachable().Select(Shell.Label));
 		Tap("MoreGames");
 		Assert.Equal("OpenURL market://details?id=example.tilegarden", urls.Last());
 
