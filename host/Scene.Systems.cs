@@ -74,12 +74,6 @@ namespace Host
 			Obj("NewSessionDetector", root).Add<NewSessionDetector>();
 			Obj("GameState", root).Add<GameState>();
 			// What a played level reports to and asks after it is complete.
-			Obj("AnalyticsInterface", root).Add<AnalyticsInterface>(("m_productionApiKey", "wordfill-amplitude"), ("m_developmentApiKey", "wordfill-amplitude-dev"));
-			Obj("AttributionManager", root).Add<AttributionManager>(("m_appTokenAndroid", "wordfill-adjust"), ("m_events", new[] {
-				new AttributionEvent { Name = "first_purchase", EventCode_GooglePlay = "fp1st1" },
-				new AttributionEvent { Name = "purchase", EventCode_GooglePlay = "pur4se" },
-			}));
-			Obj("WordFillAttribution", root).Add<WordFillAttribution>();
 			Obj("RateGame", root).Add<RateGame>(("m_rateGamePopup", MessagePopupPrefab("RateGamePopup", "ENJOYING THE PUZZLES?")), ("m_firstShowAfterLevel", 5), ("m_showAfterNumberOfLevels", 10));
 			Obj("ShowNotificationOnboarding", root).Add<ShowNotificationOnboarding>();
 			Obj("GooglePlayServicesManager", root).Add<GooglePlayServicesManager>();
@@ -100,6 +94,7 @@ namespace Host
 			BuildSocialSystems(root);
 			BuildAds(Obj("Ads", root));
 			BuildGifts();
+			BuildAnalytics(root);
 		}
 
 		private static AssetVersionCatalogue.BuiltInAsset BuiltIn(string identifier, string resource)

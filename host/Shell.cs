@@ -50,10 +50,13 @@ namespace Host
 				case "age":
 					Scene.AgeSave(double.Parse(arg, CultureInfo.InvariantCulture));
 					break;
+				case "publish":
+					Parse.ParseServer.PublishAssets();
+					break;
 				case "quit":
 					return false;
 				default:
-					Console.WriteLine("commands: show, tap N|NAME|X,Y, solve, back, gui LABEL, wait SECONDS, age HOURS, pause, resume, quit");
+					Console.WriteLine("commands: show, tap N|NAME|X,Y, solve, back, gui LABEL, wait SECONDS, age HOURS, pause, resume, publish, quit");
 					return true;
 			}
 			Settle();

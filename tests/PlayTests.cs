@@ -24,6 +24,8 @@ public class PlayTests : IDisposable
 		GoogleIAB.TestReset();
 		Scene.Build(new HostOptions { DataDir = m_data });
 		EngineLoop.RunUntilIdle();
+		// The cross-promotion popup (the analytics issue) waits its delay from now, so it stays out of these boards.
+		Save.SetTimeOfEvent("CROSS_PROMOTE", System.DateTime.UtcNow);
 	}
 
 	private static void Tap(string name)
