@@ -84,9 +84,9 @@ public class InterruptionManager : Singleton<InterruptionManager>
 						Singleton<SaveDataManager>.Instance.GetSaveDataModel().SetTimeOfEvent(i.m_timerReference, DateTime.UtcNow);
 					}
 
-					// The check runs after the count is raised, so with a limit of 2 three popups
-					// can show before it stops.
-					if(interruptionsShown > maxInterruptions && maxInterruptions != 0)
+					// The check runs after the count is raised, so with a limit of 2 the pass stops
+					// once two popups have shown.
+					if(interruptionsShown >= maxInterruptions && maxInterruptions != 0)
 					{
 						break;
 					}
