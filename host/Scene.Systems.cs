@@ -60,8 +60,7 @@ namespace Host
 			Obj("LanguagePackSelection", root).Add<LanguagePackSelection>(
 				("m_languages", new[] { english, Language("fr", "fr", SystemLanguage.French) }),
 				("m_defaultLanguage", english));
-			ThemeCollection themes = ScriptableObject.CreateInstance<ThemeCollection>().Set("m_themesInCollection", new UnlockableTheme[0]);
-			Obj("ThemeManager", root).Add<ThemeManager>(("m_builtInCollection", themes));
+			Obj("ThemeManager", root).Add<ThemeManager>(("m_builtInCollection", Resources.Load<ThemeCollection>(ThemesAsset)));
 			Obj("AudioMuteController", root).Add<AudioMuteController>();
 			BuildChipsetTest(Obj("GFXChipsetDetection", root));
 
@@ -72,18 +71,32 @@ namespace Host
 			Obj("InterruptionManager", root).Add<InterruptionManager>();
 			Obj("NewSessionDetector", root).Add<NewSessionDetector>();
 			Obj("GameState", root).Add<GameState>();
+			// What a played level reports to and asks after it is complete.
+			Obj("AnalyticsInterface", root).Add<AnalyticsInterface>(("m_productionApiKey", "wordfill-amplitude"), ("m_developmentApiKey", "wordfill-amplitude-dev"));
+			Obj("AttributionManager", root).Add<AttributionManager>(("m_appTokenAndroid", "wordfill-adjust"), ("m_events", new[] {
+				new AttributionEvent { Name = "first_purchase", EventCode_GooglePlay = "fp1st1" },
+				new AttributionEvent { Name = "purchase", EventCode_GooglePlay = "pur4se" },
+			}));
+			Obj("WordFillAttribution", root).Add<WordFillAttribution>();
+			Obj("RateGame", root).Add<RateGame>(("m_rateGamePopup", MessagePopupPrefab("RateGamePopup", "ENJOYING THE PUZZLES?")), ("m_firstShowAfterLevel", 5), ("m_showAfterNumberOfLevels", 10));
+			Obj("ShowNotificationOnboarding", root).Add<ShowNotificationOnboarding>();
+			Obj("GooglePlayServicesManager", root).Add<GooglePlayServicesManager>();
 
 			// The consumers GameData hands the AppConfig sections to.
 			Obj("PurchaseHooks", root).Add<PurchaseHooks>();
 			BuildStore(Obj("IAPOffers", root));
-			Obj("CurrencyManager", root).Add<CurrencyManager>();
+			Obj("CurrencyManager", root).Add<CurrencyManager>(("m_hardCurrencyPopup", HardCurrencyPopupPrefab()));
 			Obj("DailyGiftManager", root).Add<DailyGiftManager>(
 				("m_namedTextDailyGiftTitle", "daily_gift_ready_title"), ("m_namedTextDailyGiftOffsetBy12Title", "daily_gift_ready_title"),
 				("m_namedTextDailyGiftBody", "daily_gift_ready_body"), ("m_namedTextDailyGiftOffsetBy12Body", "daily_gift_ready_body"));
 			Obj("Achievements", root).Add<Achievements>();
 			Obj("CrossPromotionManager", root).Add<CrossPromotionManager>(("m_crossPromoDelayConfigString", "CROSS_PROMO_DELAY_MINUTES"));
+			Obj("IAPAttribution", root).Add<IAPAttribution>(("m_onFirstPurchaseReference", "first_purchase"), ("m_onPurchaseReference", "purchase"));
+			BuildConnectionErrorBanner(Obj("ConnectionErrorMessageBanner", root));
 			Obj("EventSaleManager", root).Add<EventSaleManager>(("m_eventPopupsToShow", new GameObject[0]), ("m_minTimeConfigKey", "EVENT_SALE_MIN_MINUTES_BETWEEN"));
 			BuildSessions(root);
+			BuildSettingsSystems(root);
+			BuildSocialSystems(root);
 		}
 
 		private static AssetVersionCatalogue.BuiltInAsset BuiltIn(string identifier, string resource)
@@ -91,14 +104,14 @@ namespace Host
 			return new AssetVersionCatalogue.BuiltInAsset { m_identifier = identifier, m_asset = Resources.Load<TextAsset>(resource), m_versionNumber = 1 };
 		}
 
-		// The unique id is also the text code: the automatic choice loads texts by the unique id.
-		private static LanguagePackSelection.LanguageTypeSelection Language(string id, string gameCode, SystemLanguage system)
+		// A language: the unique id saved as the choice, and the code its levels and texts are found by.
+		private static LanguagePackSelection.LanguageTypeSelection Language(string id, string code, SystemLanguage system)
 		{
 			return new LanguagePackSelection.LanguageTypeSelection
 			{
 				m_uniqueIdentifier = id,
-				m_gameLanguageCode = gameCode,
-				m_textLanguageCode = id,
+				m_gameLanguageCode = code,
+				m_textLanguageCode = code,
 				m_fromSystemLanguage = system,
 				m_extendedLanguageCode = "",
 				m_availableInRelease = true,
@@ -118,7 +131,7 @@ namespace Host
 					("m_failureTextUnverified", "payment_unverified"), ("m_failureTextUnknownError", "payment_unknown_error"),
 					("m_failureTextWaitForUpdate", "payment_wait_for_update")));
 			}
-			go.Add<IAPOffers>(("m_providers", providers));
+			go.Add<IAPOffers>(("m_providers", providers), ("m_purchaseInProgressPrefab", PurchaseInProgressPrefab()));
 		}
 
 		// SetLOD reads the colour a camera draws into a render texture; this phone draws it right.

@@ -40,6 +40,7 @@ namespace Host
 			Directory.CreateDirectory(options.DataDir);
 			Application.persistentDataPath = options.DataDir;
 			Application.platform = options.Platform == "webgl" ? RuntimePlatform.WebGLPlayer : RuntimePlatform.Android;
+			Application.systemLanguage = options.Language;
 			PlayerPrefs.Reload();
 
 			Scene scene = new Scene { Options = options, ServerUrl = url };
@@ -73,6 +74,7 @@ namespace Host
 
 			Systems = Obj("Systems");
 			BuildSystems(Systems);
+			BuildThemes();
 			BuildLoadingScreen(Obj("LoadingScreen"));
 		}
 

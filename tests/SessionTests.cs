@@ -15,6 +15,11 @@ public class SessionTests : IDisposable
 {
 	private readonly string m_data = Path.Combine(Path.GetTempPath(), "wordfill-tests", Guid.NewGuid().ToString("N"));
 
+	public SessionTests()
+	{
+		Server.StandInServer.Reset();
+	}
+
 	public void Dispose()
 	{
 		EngineLoop.Reset();
@@ -68,11 +73,22 @@ public class SessionTests : IDisposable
 	}
 
 	[Fact]
-	public void InterruptionsShowInTheirOrderOneAtATime()
+	public void InterruptionsShowInTheirOrderOneAtATimeUpToTheLimit()
 	{
+		// Under 20 coins with a level complete the coin sale shows; the limit is 2 popups a pass.
 		Start(oldPlayer: true, levelsComplete: 2);
+		Save.PredictLocalHardCurrencyChange(10 - Save.GetHardCurrency(), null);
 
 		ToTheMenus();
+		Assert.Equal(new[] { "CoinSalePopup" }, Popups);
+		Tap("CloseButton");
+		Assert.Equal(new[] { "DailyGiftPopup" }, Popups);
+		Tap("CloseButton");
+		Assert.Empty(Popups);
+		Assert.Equal(DateTime.MinValue, Save.GetTimeOfEvent("CROSS_PROMOTE"));
+
+		// Back to the categories: the sale waits 240 minutes, the daily gift is still due.
+		Back();
 		Assert.Equal(new[] { "DailyGiftPopup" }, Popups);
 		Tap("CloseButton");
 		Assert.Equal(new[] { "CrossPromoPopup" }, Popups);
@@ -101,20 +117,6 @@ public class SessionTests : IDisposable
 		Save.SetTimeOfEvent("CROSS_PROMOTE", DateTime.UtcNow.AddMinutes(-721));
 		Pause(false);
 		Assert.Equal(new[] { "CrossPromoPopup" }, Popups);
-	}
-
-	[Fact]
-	public void APassStopsAtTheConfiguredNumberOfPopups()
-	{
-		Start(oldPlayer: true, levelsComplete: 2);
-		GameConfigDataIG config = Fields.Get<GameConfigDataIG>(GameData.Instance, "m_inGameGameConfig");
-		config.m_gameConclusionData.Find(p => p.m_keyName == "MAX_INTERRUPTIONS").m_eligibilityConclusion.SetDefault("1");
-
-		ToTheMenus();
-		Assert.Equal(new[] { "DailyGiftPopup" }, Popups);
-		Tap("CloseButton");
-		Assert.Empty(Popups);
-		Assert.Equal(DateTime.MinValue, Save.GetTimeOfEvent("CROSS_PROMOTE"));
 	}
 
 	[Fact]
@@ -179,7 +181,7 @@ public class SessionTests : IDisposable
 	public void WithFewerCoinsTheWordRuleNamesAWordOfTheCurrentLevel()
 	{
 		Start(levelsComplete: 1);
-		Save.PredictLocalHardCurrencyChange(-50, null);
+		Save.PredictLocalHardCurrencyChange(50 - Save.GetHardCurrency(), null);
 		Pause(true);
 
 		BoardGroup pack = GameData.Instance.GetAllCategoryGroups()[0].BoardGroups[0];

@@ -35,6 +35,7 @@ namespace Server
 		{
 			Routes["api/"] = Backend.Handle;
 			Routes["content/"] = ServeFile;
+			Routes["graph/"] = Graph.Handle;
 		}
 
 		public static string BaseUrl
@@ -122,9 +123,13 @@ namespace Server
 				{
 					Handle(context);
 				}
-				catch (Exception e)
+				catch (Exception e) when (httpListener.IsListening)
 				{
 					Reply(context, 500, "text/plain", e.ToString());
+				}
+				catch (Exception)
+				{
+					return;
 				}
 			}
 		}
