@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using Host;
 using Newtonsoft.Json;
 using Prime31;
@@ -34,6 +35,12 @@ public class SessionTests : IDisposable
 	{
 		Scene.Build(new HostOptions { DataDir = m_data });
 		EngineLoop.RunUntilIdle();
+		// The coins are the backend wallet's once it has answered.
+		for (DateTime end = DateTime.UtcNow.AddSeconds(10); !Spitfire.CommerceMethods.CoinWalletAvailable(); Thread.Sleep(5))
+		{
+			Assert.True(DateTime.UtcNow < end, "no wallet");
+			EngineLoop.Frame();
+		}
 		if (oldPlayer)
 		{
 			Save.Set("m_firstBootTime", new SerializableDateTime { Date = DateTime.UtcNow.AddHours(-2) });
