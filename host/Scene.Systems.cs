@@ -33,6 +33,8 @@ namespace Host
 			BuildProfile profile = Profile();
 			Obj("BuildConfig", root).Add<BuildConfig>(("m_selectedBuildProfile", profile), ("m_allAvailableBuildProfiles", new[] { profile }));
 			Obj("VersionNumber", root).Add<VersionNumber>(("m_versionNumber", VersionMajor), ("m_versionNumberMinor", VersionMinor));
+			// The phone has this build installed; the backend client reports its version name.
+			AndroidJavaObject.versionName = VersionUtils.GetVersionString(VersionMajor, VersionMinor);
 			Obj("DebugLogDelegator", root).Add<DebugLogDelegator>();
 			Obj("DebugPanel", root).Add<DebugPanel>(("m_buttonSize", new Vector2(200f, 80f)));
 			Obj("SystemLoader", root).Add<SystemLoader>();
@@ -86,17 +88,19 @@ namespace Host
 			Obj("PurchaseHooks", root).Add<PurchaseHooks>();
 			BuildStore(Obj("IAPOffers", root));
 			Obj("CurrencyManager", root).Add<CurrencyManager>(("m_hardCurrencyPopup", HardCurrencyPopupPrefab()));
-			Obj("DailyGiftManager", root).Add<DailyGiftManager>(
+			Obj("DailyGiftManager", root).Add<DailyGiftManager>(("m_dailyGiftPopup", DailyGiftPopupPrefab()),
 				("m_namedTextDailyGiftTitle", "daily_gift_ready_title"), ("m_namedTextDailyGiftOffsetBy12Title", "daily_gift_ready_title"),
 				("m_namedTextDailyGiftBody", "daily_gift_ready_body"), ("m_namedTextDailyGiftOffsetBy12Body", "daily_gift_ready_body"));
 			Obj("Achievements", root).Add<Achievements>();
 			Obj("CrossPromotionManager", root).Add<CrossPromotionManager>(("m_crossPromoDelayConfigString", "CROSS_PROMO_DELAY_MINUTES"));
 			Obj("IAPAttribution", root).Add<IAPAttribution>(("m_onFirstPurchaseReference", "first_purchase"), ("m_onPurchaseReference", "purchase"));
 			BuildConnectionErrorBanner(Obj("ConnectionErrorMessageBanner", root));
-			Obj("EventSaleManager", root).Add<EventSaleManager>(("m_eventPopupsToShow", new GameObject[0]), ("m_minTimeConfigKey", "EVENT_SALE_MIN_MINUTES_BETWEEN"));
+			Obj("EventSaleManager", root).Add<EventSaleManager>(("m_eventPopupsToShow", SalePopupPrefabs()), ("m_minTimeConfigKey", "EVENT_SALE_MIN_MINUTES_BETWEEN"));
 			BuildSessions(root);
 			BuildSettingsSystems(root);
 			BuildSocialSystems(root);
+			BuildAds(Obj("Ads", root));
+			BuildGifts();
 		}
 
 		private static AssetVersionCatalogue.BuiltInAsset BuiltIn(string identifier, string resource)

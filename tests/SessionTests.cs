@@ -43,7 +43,7 @@ public class SessionTests : IDisposable
 		}
 		if (oldPlayer)
 		{
-			Save.Set("m_firstBootTime", new SerializableDateTime { Date = DateTime.UtcNow.AddHours(-2) });
+			Scene.AgeSave(2);
 		}
 		BoardGroup pack = GameData.Instance.GetAllCategoryGroups()[0].BoardGroups[0];
 		for (int i = 0; i < levelsComplete; i++)
@@ -87,17 +87,16 @@ public class SessionTests : IDisposable
 		Save.PredictLocalHardCurrencyChange(10 - Save.GetHardCurrency(), null);
 
 		ToTheMenus();
-		Assert.Equal(new[] { "CoinSalePopup" }, Popups);
+		Assert.Equal(new[] { "OfferCoinPackPopup" }, Popups);
 		Tap("CloseButton");
 		Assert.Equal(new[] { "DailyGiftPopup" }, Popups);
+		Tap("ClaimButton");
 		Tap("CloseButton");
 		Assert.Empty(Popups);
 		Assert.Equal(DateTime.MinValue, Save.GetTimeOfEvent("CROSS_PROMOTE"));
 
-		// Back to the categories: the sale waits 240 minutes, the daily gift is still due.
+		// Back to the categories: the sale and the claimed gift have shown, the next pass reaches the cross-promotion.
 		Back();
-		Assert.Equal(new[] { "DailyGiftPopup" }, Popups);
-		Tap("CloseButton");
 		Assert.Equal(new[] { "CrossPromoPopup" }, Popups);
 		Assert.True(DateTime.UtcNow - Save.GetTimeOfEvent("CROSS_PROMOTE") < TimeSpan.FromMinutes(1));
 		Tap("CloseButton");

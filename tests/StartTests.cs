@@ -37,7 +37,8 @@ public class StartTests : IDisposable
 		EngineLoop.RunUntilIdle();
 	}
 
-	private static string[] Labels => Shell.Reachable().Select(Shell.Label).ToArray();
+	// The coin button (the coins issue) is on these screens too; its count is not what these tests check.
+	private static string[] Labels => Shell.Reachable().Select(Shell.Label).Where(l => !l.StartsWith("CoinButton")).ToArray();
 
 	[Fact]
 	public void BootLoadsEverySystemThenShowsTheStartScreen()
