@@ -90,6 +90,7 @@ namespace Host
 			Obj("IAPAttribution", root).Add<IAPAttribution>(("m_onFirstPurchaseReference", "first_purchase"), ("m_onPurchaseReference", "purchase"));
 			BuildConnectionErrorBanner(Obj("ConnectionErrorMessageBanner", root));
 			Obj("EventSaleManager", root).Add<EventSaleManager>(("m_eventPopupsToShow", SalePopupPrefabs()), ("m_minTimeConfigKey", "EVENT_SALE_MIN_MINUTES_BETWEEN"));
+			BuildSessions(root);
 			BuildSettingsSystems(root);
 			BuildSocialSystems(root);
 			BuildAds(Obj("Ads", root));
