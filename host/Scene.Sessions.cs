@@ -1,22 +1,15 @@
-// Sessions: the local notification scheduler, and a plain cross-promotion popup until the scene has its own.
+// Sessions: the local notification scheduler.
 using UnityEngine;
 
 namespace Host
 {
 	public partial class Scene
 	{
-		// The scheduler reads the quiet hours from the AppConfig keys named here. Without its popup the
-		// cross-promotion shows nothing; the plain one has a title and a close button.
+		// The scheduler reads the quiet hours from the AppConfig keys named here.
 		private void BuildSessions(GameObject root)
 		{
 			Obj("LocalNotificationScheduler", root).Add<LocalNotificationScheduler>(
 				("m_doNotDisturbHourStart", "NOTIFICATION_DO_NOT_DISTURB_START_HOURS"), ("m_doNotDisturbHourEnd", "NOTIFICATION_DO_NOT_DISTURB_END_HOURS"));
-
-			CrossPromotionManager crossPromotion = root.GetComponentInChildren<CrossPromotionManager>();
-			if (Fields.Get<GameObject>(crossPromotion, "m_crossPromoPopup") == null)
-			{
-				crossPromotion.Set("m_crossPromoPopup", MessagePopupPrefab("CrossPromoPopup", "MORE GAMES"));
-			}
 		}
 	}
 }
