@@ -5,7 +5,7 @@ using UnityEngine;
 namespace Host
 {
 	// Scene.Build(options) makes the whole scene; each screen, popup and prefab has its builder in
-	// Scene.Screens.cs and Scene.Prefabs.cs (popups: a Scene.Popups.cs), the scene-wide systems are in
+	// Scene.Screens.cs, Scene.Prefabs.cs or the Scene.<Area>.cs of its issue, the scene-wide systems are in
 	// Scene.Systems.cs. A builder makes objects with the helpers below and sets serialized fields by
 	// name (Fields.Set); the engine wakes everything once Build has made it.
 	public partial class Scene

@@ -51,7 +51,7 @@ namespace com.amazon.device.iap.cpt
 
 		public static void TestPayNextPurchase() => s_payNext = true;
 
-		// A fresh plugin with no listeners and no receipts, for tests that rebuild the scene.
+		// A fresh plugin with no listeners and no receipts, for a rebuilt scene (a restart of the app).
 		public static void TestReset()
 		{
 			Instance = new AmazonIapV2Impl();

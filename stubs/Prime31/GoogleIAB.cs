@@ -8,7 +8,7 @@ using UnityEngine;
 
 // The store answers a frame later. Its catalogue is GoogleIABPrices.json (sku -> priceAmountMicros, priceCurrencyCode).
 // A purchase is not paid unless a test called TestPayNextPurchase first; a paid purchase is held until consumed.
-// The plugin's listeners are static and outlive a scene, so tests that rebuild the scene call TestReset.
+// The plugin's listeners are static and outlive a scene, so a rebuilt scene (a restart of the app) calls TestReset.
 public static class GoogleIAB
 {
 	public static readonly List<string> Told = new List<string>();
