@@ -26,6 +26,7 @@ namespace Host
 				Console.WriteLine("[Engine] " + what);
 				quit |= what == "Quit";
 			};
+			Server.Backend.StateFile = System.IO.Path.Combine(options.DataDir, "StandInServer.json");
 			Scene.Build(options);
 			Shell.Settle();
 

@@ -6,6 +6,7 @@ using System.Net;
 using System.Security.Cryptography;
 using System.Text;
 using System.Web;
+using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
 namespace Server
@@ -30,6 +31,9 @@ namespace Server
 		static long s_lastUserId;
 		static JObject s_data;
 
+		// Where the accounts are kept between runs of the host, as a server keeps them (null: in memory only).
+		public static string StateFile;
+
 		public static void Reset()
 		{
 			lock (s_accounts) s_accounts.Clear();
@@ -49,7 +53,22 @@ namespace Server
 			}
 			else
 			{
-				lock (s_accounts) status = Answer(path, JObject.Parse(data), out reply);
+				lock (s_accounts)
+				{
+					if (StateFile != null && s_accounts.Count == 0 && File.Exists(StateFile))
+					{
+						foreach (Account kept in JsonConvert.DeserializeObject<List<Account>>(File.ReadAllText(StateFile)))
+						{
+							s_accounts[kept.userId] = kept;
+							s_lastUserId = Math.Max(s_lastUserId, kept.userId);
+						}
+					}
+					status = Answer(path, JObject.Parse(data), out reply);
+					if (StateFile != null)
+					{
+						File.WriteAllText(StateFile, JsonConvert.SerializeObject(s_accounts.Values));
+					}
+				}
 			}
 			UnityEngine.Debug.Log("[Server] " + path + " " + status + " " + ((string)reply["message"] ?? (string)reply["status"]));
 			StandInServer.Reply(context, status, "application/json", reply.ToString());
