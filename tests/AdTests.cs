@@ -8,6 +8,7 @@ using ObvoTec;
 using UnityEngine;
 using Xunit;
 using ZalviZo;
+using static TestSteps;
 
 // Ads (issue 6): the interstitial asked for and shown after a completed level as AppConfig says, its interval
 // counters, and the rewarded-video offer when the coin shop closes.
@@ -28,12 +29,6 @@ public class AdTests : IDisposable
 	{
 		GoogleIAB.TestReset();
 		Scene.Build(new HostOptions { DataDir = m_data });
-		EngineLoop.RunUntilIdle();
-	}
-
-	private static void Tap(string name)
-	{
-		Shell.Tap(name);
 		EngineLoop.RunUntilIdle();
 	}
 

@@ -9,6 +9,7 @@ using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
 using ZalviZo;
+using static TestSteps;
 
 // Analytics, attribution, cross-promotion and content updates (issue 15), through the booted game.
 public class AnalyticsTests : IDisposable
@@ -25,12 +26,6 @@ public class AnalyticsTests : IDisposable
 	private void Start()
 	{
 		Scene.Build(new HostOptions { DataDir = m_data });
-		EngineLoop.RunUntilIdle();
-	}
-
-	private static void Tap(string name)
-	{
-		Shell.Tap(name);
 		EngineLoop.RunUntilIdle();
 	}
 

@@ -10,6 +10,7 @@ using Server;
 using Spitfire;
 using UnityEngine;
 using Xunit;
+using static TestSteps;
 
 // The backend client (issue 4) as the started game uses it, against the stand-in server on loopback.
 public class BackendTests : IDisposable
@@ -70,12 +71,6 @@ public class BackendTests : IDisposable
 	private static long UserIdLastSent(string path)
 	{
 		return (long)JObject.Parse(StandInServer.Received().Last(r => r.Key == "api/" + path).Value)["userId"];
-	}
-
-	private static void Tap(string name)
-	{
-		Shell.Tap(name);
-		EngineLoop.RunUntilIdle();
 	}
 
 	[Fact]

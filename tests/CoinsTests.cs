@@ -10,6 +10,7 @@ using Host;
 using UnityEngine;
 using Xunit;
 using ZalviZo;
+using static TestSteps;
 
 // Coins (issue 10): the counter, the coin shop and buying coins through each store.
 public class CoinsTests : IDisposable
@@ -47,25 +48,6 @@ public class CoinsTests : IDisposable
 			Shell.Tap("FacebookLogin");
 			Until(() => IAPOffers.Instance.HasReceivedItemData() && IAPOffers.Instance.GetMainCurrencyType() == "USD");
 		}
-	}
-
-	// Frames until the condition holds, in step with real time, since backend answers come over HTTP.
-	private static void Until(Func<bool> done)
-	{
-		Stopwatch clock = Stopwatch.StartNew();
-		while (!done())
-		{
-			Assert.True(clock.Elapsed < TimeSpan.FromSeconds(10), "timed out");
-			EngineLoop.Frame();
-			Thread.Sleep(5);
-		}
-		EngineLoop.RunUntilIdle();
-	}
-
-	private static void Tap(string name)
-	{
-		Shell.Tap(name);
-		EngineLoop.RunUntilIdle();
 	}
 
 	private static int Coins => SaveDataManager.Instance.GetSaveDataModel().GetHardCurrency();

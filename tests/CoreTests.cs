@@ -9,6 +9,7 @@ using Newtonsoft.Json;
 using UnityEngine;
 using Xunit;
 using ZalviZo;
+using static TestSteps;
 
 // The maker's core classes (issue 3) as the booted game uses them: system loading, configuration,
 // named texts, popups, the pool and the encrypted save file.
@@ -146,12 +147,6 @@ public class CoreTests : IDisposable
 	{
 		return new GenericTwoOptionPopup.GenericTwoOptionPopupData(title, "quit_body", "quit_yes", "quit_no",
 			() => told.Add(title + " yes"), () => told.Add(title + " no")) { PopupDismissedCallback = p => told.Add(title + " dismissed") };
-	}
-
-	private static void Tap(string name)
-	{
-		Shell.Tap(name);
-		EngineLoop.RunUntilIdle();
 	}
 
 	// Reuse of whole objects after their parent has gone is PlayTests' (the board's tiles).

@@ -6,6 +6,7 @@ using Host;
 using UnityEngine;
 using Xunit;
 using ZalviZo;
+using static TestSteps;
 
 // The debug menu (issue 17): drawn only in a debug build, blocks input while open, completes all levels
 // but the last, completes the level in play.
@@ -27,12 +28,6 @@ public class DebugTests : IDisposable
 	private void Start(bool debug)
 	{
 		Scene.Build(new HostOptions { DataDir = m_data, Debug = debug });
-		EngineLoop.RunUntilIdle();
-	}
-
-	private static void Tap(string name)
-	{
-		Shell.Tap(name);
 		EngineLoop.RunUntilIdle();
 	}
 

@@ -9,6 +9,7 @@ using Xunit;
 using Prime31;
 using ZalviZo;
 using Gift = DailyGiftManager.GiftRewardType;
+using static TestSteps;
 
 // The daily gift and event sales (issue 11): the gift offered when due, chosen by AppConfig's rules, and what each
 // kind gives; a sale's popup shown while its conditions hold, once per its wait. Times are set in the game's save.
@@ -43,19 +44,6 @@ public class GiftTests : IDisposable
 		}
 	}
 
-	// Frames until the condition holds, in step with real time, since backend answers come over HTTP.
-	private static void Until(Func<bool> done)
-	{
-		Stopwatch clock = Stopwatch.StartNew();
-		while (!done())
-		{
-			Assert.True(clock.Elapsed < TimeSpan.FromSeconds(10), "timed out");
-			EngineLoop.Frame();
-			Thread.Sleep(5);
-		}
-		EngineLoop.RunUntilIdle();
-	}
-
 	// Runs the action, then frames until the backend has sent the coin wallet again.
 	private static void UntilWalletRefreshed(Action action)
 	{
@@ -65,12 +53,6 @@ public class GiftTests : IDisposable
 		action();
 		Until(() => refreshed > 0);
 		Spitfire.CommerceMethods.CoinWalletRefreshedEvent -= count;
-	}
-
-	private static void Tap(string name)
-	{
-		Shell.Tap(name);
-		EngineLoop.RunUntilIdle();
 	}
 
 	private static SaveDataModel Save => SaveDataManager.Instance.GetSaveDataModel();

@@ -8,6 +8,7 @@ using Host;
 using UnityEngine;
 using Xunit;
 using ZalviZo;
+using static TestSteps;
 
 // Hints (issue 9): the hint button buys a hint from the backend for its coin cost and fills a square of the selected word.
 public class HintTests : IDisposable
@@ -37,25 +38,6 @@ public class HintTests : IDisposable
 		Tap("PLAY");
 		Tap("Pack");
 		Tap("Level");
-	}
-
-	// Frames until the condition holds, in step with real time, since backend answers come over HTTP.
-	private static void Until(Func<bool> done)
-	{
-		Stopwatch clock = Stopwatch.StartNew();
-		while (!done())
-		{
-			Assert.True(clock.Elapsed < TimeSpan.FromSeconds(10), "timed out");
-			EngineLoop.Frame();
-			Thread.Sleep(5);
-		}
-		EngineLoop.RunUntilIdle();
-	}
-
-	private static void Tap(string name)
-	{
-		Shell.Tap(name);
-		EngineLoop.RunUntilIdle();
 	}
 
 	private static SaveDataModel Save => SaveDataManager.Instance.GetSaveDataModel();

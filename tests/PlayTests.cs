@@ -6,6 +6,7 @@ using Host;
 using UnityEngine;
 using Xunit;
 using ZalviZo;
+using static TestSteps;
 
 // Playing a level (issue 8): select words, type, take back, complete, next board, pack reward, progress kept.
 // The right letters come from the game itself: the letter each square is checked against (BoardTile.GetLetter).
@@ -26,12 +27,6 @@ public class PlayTests : IDisposable
 		EngineLoop.RunUntilIdle();
 		// The cross-promotion popup (the analytics issue) waits its delay from now, so it stays out of these boards.
 		Save.SetTimeOfEvent("CROSS_PROMOTE", System.DateTime.UtcNow);
-	}
-
-	private static void Tap(string name)
-	{
-		Shell.Tap(name);
-		EngineLoop.RunUntilIdle();
 	}
 
 	private static string ActiveScreen => UIScreenManager.Instance.ActiveScreen.name;

@@ -9,6 +9,7 @@ using Prime31;
 using UnityEngine;
 using Xunit;
 using ZalviZo;
+using static TestSteps;
 
 // Sessions (issue 14): interruption popups in order, with their waits and limit; a new session after a
 // long pause; local notifications scheduled on pause and cancelled on resume.
@@ -50,12 +51,6 @@ public class SessionTests : IDisposable
 		{
 			Save.MarkLevelComplete(pack, pack.GetBoard(GameState.Instance.GetGameDataLanguageCode(), i));
 		}
-	}
-
-	private static void Tap(string name)
-	{
-		Shell.Tap(name);
-		EngineLoop.RunUntilIdle();
 	}
 
 	// Back to the menus: the category screen, then a pack's levels; each runs the interruptions.

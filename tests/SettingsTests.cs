@@ -6,6 +6,7 @@ using Host;
 using UnityEngine;
 using Xunit;
 using ZalviZo;
+using static TestSteps;
 
 // Settings (issue 13): language, sound, support e-mail, rating prompt, quitting and back navigation.
 public class SettingsTests : IDisposable
@@ -28,12 +29,6 @@ public class SettingsTests : IDisposable
 	private void Start(SystemLanguage phone = SystemLanguage.English)
 	{
 		Scene.Build(new HostOptions { DataDir = m_data, Language = phone });
-		EngineLoop.RunUntilIdle();
-	}
-
-	private static void Tap(string name)
-	{
-		Shell.Tap(name);
 		EngineLoop.RunUntilIdle();
 	}
 
@@ -154,6 +149,7 @@ public class SettingsTests : IDisposable
 	public void SupportMailCarriesUserCoinsVersionAndDevice()
 	{
 		Start();
+		Until(() => Spitfire.UserMethods.LoggedIn);
 		Tap("SupportButton");
 
 		string url = m_told.Single(t => t.StartsWith("OpenURL "));

@@ -11,6 +11,7 @@ using Parse;
 using UnityEngine;
 using Xunit;
 using ZalviZo;
+using static TestSteps;
 
 // Facebook, Google Play Games and Parse (issue 16): login states, the picture, app requests, achievements,
 // messages and config.
@@ -40,12 +41,6 @@ public class SocialTests : IDisposable
 			EngineLoop.Frame();
 			Thread.Sleep(5);
 		}
-		EngineLoop.RunUntilIdle();
-	}
-
-	private static void Tap(string name)
-	{
-		Shell.Tap(name);
 		EngineLoop.RunUntilIdle();
 	}
 

@@ -5,6 +5,7 @@ using Host;
 using UnityEngine;
 using Xunit;
 using ZalviZo;
+using static TestSteps;
 
 // The start (issue 7): boot to the start screen, browse categories, packs and levels, keep the save.
 public class StartTests : IDisposable
@@ -24,12 +25,6 @@ public class StartTests : IDisposable
 	}
 
 	private static string ActiveScreen => UIScreenManager.Instance.ActiveScreen.name;
-
-	private static void Tap(string name)
-	{
-		Shell.Tap(name);
-		EngineLoop.RunUntilIdle();
-	}
 
 	private static void Back()
 	{
