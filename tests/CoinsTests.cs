@@ -83,7 +83,8 @@ public class CoinsTests : IDisposable
 		Adjust.Told.Clear();
 		PayNext(store);
 		Tap("Pack");
-		Assert.Equal(200, Coins);
+		// The web store's payment is checked by Parse calls that answer on their own threads.
+		Until(() => Coins == 200);
 		Assert.False(ShopOpen);
 		Until(() => Spitfire.CommerceMethods.AvailableCoins == 200 && ReceiptsSent.Count == 1);
 		Assert.Contains("\"name\":\"coins_small\"", ReceiptsSent[0]);
@@ -117,7 +118,8 @@ public class CoinsTests : IDisposable
 
 		PayNext(store);
 		Tap("Pack");
-		Assert.Equal(200, Coins);
+		// The web store's payment is checked by Parse calls that answer on their own threads.
+		Until(() => Coins == 200);
 		Assert.False(ShopOpen);
 	}
 

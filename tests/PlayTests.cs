@@ -263,11 +263,7 @@ public class PlayTests : IDisposable
 		Tap("Level");
 		Assert.Same(animals.BoardGroups[0].GetBoard(Language, 2), Template);
 		// The backend has signed the player in and sent its catalogue, with the reward product.
-		for (int i = 0; i < 20 && Spitfire.CommerceMethods.GetProductWithName("coins_pack_reward") == null; i++)
-		{
-			Shell.Wait(0.5f);
-		}
-		Assert.True(Spitfire.CommerceMethods.CoinWalletAvailable());
+		Until(() => Spitfire.CommerceMethods.GetProductWithName("coins_pack_reward") != null && Spitfire.CommerceMethods.CoinWalletAvailable());
 		int coins = Save.GetHardCurrency();
 
 		SolveBoard();
