@@ -27,7 +27,6 @@ public class AdTests : IDisposable
 
 	private void Start()
 	{
-		GoogleIAB.TestReset();
 		Scene.Build(new HostOptions { DataDir = m_data });
 		EngineLoop.RunUntilIdle();
 	}

@@ -32,7 +32,6 @@ public class BackendTests : IDisposable
 	// Starts the game (the billing plugin's listeners go with the last scene).
 	private void Build()
 	{
-		GoogleIAB.TestReset();
 		Scene.Build(new HostOptions { DataDir = m_data });
 	}
 

@@ -34,8 +34,6 @@ public class CoinsTests : IDisposable
 	// backend has sent its catalogue and the coin wallet; the web player logs in to Facebook when asked.
 	private void Start(string store, bool online = true, bool facebookLogin = true)
 	{
-		GoogleIAB.TestReset();
-		AmazonIapV2Impl.TestReset();
 		Facebook.Unity.FB.LogOut();
 		Scene.Build(new HostOptions { DataDir = m_data, Store = store == "webgl" ? "googleplay" : store, Platform = store == "webgl" ? "webgl" : "android" });
 		EngineLoop.RunUntilIdle(1f);

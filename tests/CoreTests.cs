@@ -25,7 +25,6 @@ public class CoreTests : IDisposable
 
 	private Scene Start(string data = null)
 	{
-		GoogleIAB.TestReset();
 		Scene scene = Scene.Build(new HostOptions { DataDir = data ?? m_data });
 		EngineLoop.RunUntilIdle();
 		return scene;

@@ -35,7 +35,6 @@ public class GiftTests : IDisposable
 	// A fresh install, once the backend has sent its catalogue and the coin wallet (unless it is down).
 	private void Start()
 	{
-		GoogleIAB.TestReset();
 		Scene.Build(new HostOptions { DataDir = m_data });
 		EngineLoop.RunUntilIdle();
 		if (!Server.StandInServer.Down)

@@ -31,7 +31,6 @@ public class HintTests : IDisposable
 	// The first level of a fresh install, once the backend has sent its catalogue and the coin wallet.
 	private void OpenFirstLevel()
 	{
-		GoogleIAB.TestReset();
 		Scene.Build(new HostOptions { DataDir = m_data });
 		EngineLoop.RunUntilIdle();
 		Until(() => Spitfire.CommerceMethods.GetProductWithName("hint") != null && Spitfire.CommerceMethods.CoinWalletAvailable());

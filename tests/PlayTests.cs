@@ -22,7 +22,6 @@ public class PlayTests : IDisposable
 
 	private void Start()
 	{
-		GoogleIAB.TestReset();
 		Scene.Build(new HostOptions { DataDir = m_data });
 		EngineLoop.RunUntilIdle();
 		// The cross-promotion popup (the analytics issue) waits its delay from now, so it stays out of these boards.

@@ -31,7 +31,6 @@ public class ThemeTests : IDisposable
 	// the product catalogue and the coin wallet.
 	private void Restart()
 	{
-		GoogleIAB.TestReset();
 		Scene.Build(new HostOptions { DataDir = m_data });
 		EngineLoop.RunUntilIdle();
 		WaitFor(Spitfire.CommerceMethods.CoinWalletAvailable);
