@@ -48,7 +48,7 @@ namespace Host
 		// The interruption popup: the promoted game's banner and picture, a button to its store page, and close.
 		private static GameObject CrossPromoPopupPrefab()
 		{
-			return Prefab(() =>
+			return PopupPrefab(() =>
 			{
 				GameObject root = Obj("CrossPromoPopup");
 				Sprite(root, "Background", 900f, 1300f);
@@ -63,7 +63,8 @@ namespace Host
 					("m_largeRenderer", large), ("m_bannerRenderer", banner), ("m_pressItem", press));
 				tk2dUIItem close = Button(root, "CloseButton", 300f, 120f);
 				Text(close.gameObject, "Label", "CLOSE");
-				root.Add<PopupCloseButton>(("m_button", close), ("m_popup", root.Add<UIPopUp>()));
+				root.Add<UIPopUp>();
+				OnClick(close, root, "DismissPopup");
 				return root;
 			});
 		}

@@ -24,7 +24,7 @@ namespace Host
 		{
 			GameObject pack = CoinPackPrefab();
 			GameObject videoOffer = VideoOfferPopupPrefab();
-			return Prefab(() =>
+			return PopupPrefab(() =>
 			{
 				GameObject root = Obj("HardCurrencyPopup");
 				Sprite(root, "Background", 1000f, 1600f);
@@ -48,7 +48,7 @@ namespace Host
 		// price (old and new while a sale runs), the sale countdown, and the best-value and popular banners.
 		private static GameObject CoinPackPrefab()
 		{
-			return Prefab(() =>
+			return PopupPrefab(() =>
 			{
 				GameObject root = Obj("CoinPack");
 				tk2dUIItem buy = Button(root, "Pack", 900f, 300f);

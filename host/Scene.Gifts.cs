@@ -22,7 +22,7 @@ namespace Host
 		// coin bonus on purchases or cheaper hints) and a close button.
 		private static GameObject DailyGiftPopupPrefab()
 		{
-			return Prefab(() =>
+			return PopupPrefab(() =>
 			{
 				GameObject root = Obj("DailyGiftPopup");
 				Sprite(root, "Background", 900f, 1200f);
@@ -74,7 +74,7 @@ namespace Host
 		// A coin pack on sale: its coins, old and new price, the time left, a buy button and a close button.
 		private static GameObject OfferCoinPackPopupPrefab()
 		{
-			return Prefab(() =>
+			return PopupPrefab(() =>
 			{
 				GameObject root = Obj("OfferCoinPackPopup");
 				Sprite(root, "Background", 900f, 1200f);
@@ -85,7 +85,7 @@ namespace Host
 				tk2dUIItem buy = Button(root, "BuyButton", 400f, 150f);
 				Text(buy.gameObject, "Label", "BUY");
 				UIPopUp popup = root.Add<UIPopUp>();
-				SaleCloseButton(root, popup);
+				SaleCloseButton(root);
 				root.Add<OfferCoinPackPopup>(("m_popup", popup), ("m_uiItem", buy), ("m_coinTextMesh", coins), ("m_timer", countdown),
 					("m_namedTextString", "coins_amount"));
 				return root;
@@ -96,7 +96,7 @@ namespace Host
 		// close button.
 		private static GameObject WallpaperSalePopupPrefab(string name, string title)
 		{
-			return Prefab(() =>
+			return PopupPrefab(() =>
 			{
 				GameObject root = Obj(name);
 				Sprite(root, "Background", 900f, 1200f);
@@ -108,7 +108,7 @@ namespace Host
 				tk2dUIItem buy = Button(offer, "BuyButton", 400f, 150f);
 				Text(buy.gameObject, "Label", "BUY");
 				UIPopUp popup = root.Add<UIPopUp>();
-				SaleCloseButton(root, popup);
+				SaleCloseButton(root);
 				root.Add<UnlockAllThemesDisplay>(("m_unlockAllThemesHierarchy", offer), ("m_popup", popup), ("m_buttonItem", buy),
 					("m_countdownTimerDisplay", countdown), ("m_originalIAPReference", "word_all_wallpapers"));
 				return root;
@@ -128,12 +128,12 @@ namespace Host
 			return countdown.Add<CountdownTimerDisplay>(("m_counterTextMesh", Text(timer, "Text")), ("m_enableHierarchy", timer));
 		}
 
-		private static void SaleCloseButton(GameObject root, UIPopUp popup)
+		private static void SaleCloseButton(GameObject root)
 		{
 			tk2dUIItem close = Button(root, "CloseButton", 120f, 120f);
 			close.transform.localPosition = new Vector3(380f, 520f, 0f);
 			Text(close.gameObject, "Label", "X");
-			root.Add<PopupCloseButton>(("m_button", close), ("m_popup", popup));
+			OnClick(close, root, "DismissPopup");
 		}
 
 		// The hint button: the hint's coin cost, or while a cheaper-hint gift runs the old cost and the offer cost

@@ -224,28 +224,24 @@ namespace Host
 		// A popup with a message and a button that closes it.
 		public static GameObject MessagePopupPrefab(string name, string message)
 		{
-			return Prefab(() =>
+			return MessagePopupPrefab(name, message, root => { });
+		}
+
+		// The same, with more made under its root.
+		public static GameObject MessagePopupPrefab(string name, string message, System.Action<GameObject> more)
+		{
+			return PopupPrefab(() =>
 			{
 				GameObject root = Obj(name);
 				Sprite(root, "Background", 900f, 600f);
 				Text(root, "Message", message);
 				tk2dUIItem close = Button(root, "CloseButton", 300f, 120f);
 				Text(close.gameObject, "Label", "OK");
-				root.Add<PopupCloseButton>(("m_button", close), ("m_popup", root.Add<UIPopUp>()));
+				root.Add<UIPopUp>();
+				OnClick(close, root, "DismissPopup");
+				more(root);
 				return root;
 			});
-		}
-	}
-
-	// A button that dismisses the popup it belongs to: the click wiring a scene gives a popup's close button.
-	public class PopupCloseButton : MonoBehaviour
-	{
-		[SerializeField] private tk2dUIItem m_button;
-		[SerializeField] private UIPopUp m_popup;
-
-		private void Awake()
-		{
-			m_button.OnClick += m_popup.DismissPopup;
 		}
 	}
 }

@@ -1,4 +1,4 @@
-// Settings on the start screen (sound, language, support e-mail, quitting) and their popups.
+// Settings on the start screen (sound, language, support e-mail, quitting), the rating prompt and their popups.
 using UnityEngine;
 using ZalviZo;
 
@@ -13,8 +13,16 @@ namespace Host
 
 		private void BuildSettingsSystems(GameObject root)
 		{
-			Obj("CustomerServiceEmailManager", root).Add<CustomerServiceEmailManager>(("m_customerServiceEmail", SupportAddress),
+			GameObject support = Obj("CustomerServiceEmailManager", root);
+			support.Add<CustomerServiceEmailManager>(("m_customerServiceEmail", SupportAddress),
 				("m_subjectText", "support_email_subject"), ("m_bodyText", "support_email_body"));
+			// What a played level asks after it is complete: the rating prompt, whose second button writes to support.
+			Obj("RateGame", root).Add<RateGame>(("m_rateGamePopup", MessagePopupPrefab("RateGamePopup", "ENJOYING THE PUZZLES?", popup =>
+			{
+				tk2dUIItem mail = Button(popup, "SupportButton", 300f, 120f);
+				Text(mail.gameObject, "Label", "SUPPORT");
+				OnClick(mail, support, "CreateSupportEmailFromRateGamePopup");
+			})), ("m_firstShowAfterLevel", 5), ("m_showAfterNumberOfLevels", 10));
 		}
 
 		// The sound toggle, the language and support buttons, and the back button that asks before quitting.
@@ -32,7 +40,7 @@ namespace Host
 
 			tk2dUIItem language = Button(screen, "LanguageButton", 160f, 160f);
 			Text(language.gameObject, "Label", "LANGUAGE");
-			language.gameObject.Add<ShowPopupButton>(("m_uiItem", language), ("m_popup", LanguagePopupPrefab()));
+			OnClick(language, LanguagePopupPrefab(), "DisplayPopup");
 
 			tk2dUIItem support = Button(screen, "SupportButton", 160f, 160f);
 			Text(support.gameObject, "Label", "SUPPORT");
@@ -47,7 +55,7 @@ namespace Host
 		// One button per language, marked while its language is the selected one, and a close button.
 		private static GameObject LanguagePopupPrefab()
 		{
-			return Prefab(() =>
+			return PopupPrefab(() =>
 			{
 				GameObject root = Obj("LanguagePopup");
 				Sprite(root, "Background", 900f, 1000f);
@@ -66,7 +74,8 @@ namespace Host
 				}
 				tk2dUIItem close = Button(root, "CloseButton", 120f, 120f);
 				Text(close.gameObject, "Label", "X");
-				root.Add<PopupCloseButton>(("m_button", close), ("m_popup", root.Add<UIPopUp>()));
+				root.Add<UIPopUp>();
+				OnClick(close, root, "DismissPopup");
 				return root;
 			});
 		}
@@ -74,7 +83,7 @@ namespace Host
 		// Title, question and the two answers, filled in by the popup from the keys it is shown with.
 		private static GameObject QuitPopupPrefab()
 		{
-			return Prefab(() =>
+			return PopupPrefab(() =>
 			{
 				GameObject root = Obj("QuitPopup");
 				Sprite(root, "Background", 900f, 700f);
@@ -82,22 +91,11 @@ namespace Host
 				tk2dTextMesh body = Text(root, "Body");
 				tk2dUIItem positive = Button(root, "PositiveButton", 350f, 150f);
 				tk2dUIItem negative = Button(root, "NegativeButton", 350f, 150f);
+				negative.gameObject.Add<AndroidBackButtonShortcut>();
 				root.Add<GenericTwoOptionPopup>(("m_title", title), ("m_body", body), ("m_positive", Text(positive.gameObject, "Label")),
 					("m_negative", Text(negative.gameObject, "Label")), ("m_positiveButton", positive), ("m_negativeButton", negative));
 				return root;
 			});
-		}
-	}
-
-	// A button that shows a popup: the click wiring a scene gives it.
-	public class ShowPopupButton : MonoBehaviour
-	{
-		[SerializeField] private tk2dUIItem m_uiItem;
-		[SerializeField] private GameObject m_popup;
-
-		private void Awake()
-		{
-			m_uiItem.OnClick += () => UIPopupManager.Instance.DisplayPopup(m_popup);
 		}
 	}
 }

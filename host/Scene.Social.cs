@@ -9,11 +9,14 @@ namespace Host
 		public GameObject FacebookPanel { get; private set; }
 		public GameObject GooglePlayPanel { get; private set; }
 		private FacebookTextureQuadController m_playerPicture;
+		private tk2dUIItem m_facebookLogin, m_facebookLogout;
 
 		// The managers (GooglePlayServicesManager is among the systems); the player's picture is asked for each time the login completes.
 		private void BuildSocialSystems(GameObject root)
 		{
 			FacebookManager facebook = Obj("FacebookManager", root).Add<FacebookManager>();
+			OnClick(m_facebookLogin, facebook.gameObject, "FacebookLogin");
+			OnClick(m_facebookLogout, facebook.gameObject, "FacebookLogout");
 			Obj("FacebookAppRequestFetcher", root).Add<FacebookAppRequestFetcher>();
 			Obj("DownloadedTextureCache", root).Add<DownloadedTextureCache>();
 			Obj("ParseConfigManager", root).Add<ParseConfigManager>();
@@ -35,17 +38,15 @@ namespace Host
 		{
 			FacebookPanel = Obj("Facebook", screen, new Vector3(0f, -400f, 0f));
 			GameObject loggedOut = Obj("LoggedOut", FacebookPanel, false);
-			tk2dUIItem login = Button(loggedOut, "FacebookLogin", 600f, 120f);
-			Text(login.gameObject, "Label", "LOG IN WITH FACEBOOK");
-			login.OnClick += () => FacebookManager.Instance.FacebookLogin();
+			m_facebookLogin = Button(loggedOut, "FacebookLogin", 600f, 120f);
+			Text(m_facebookLogin.gameObject, "Label", "LOG IN WITH FACEBOOK");
 			GameObject loggingIn = Obj("LoggingIn", FacebookPanel, false);
 			Text(loggingIn, "Label", "CONNECTING...");
 			GameObject loggedIn = Obj("LoggedIn", FacebookPanel, false);
 			GameObject picture = Obj("PlayerPicture", loggedIn, new Vector3(-360f, 0f, 0f));
 			m_playerPicture = picture.Add<FacebookTextureQuadController>(("m_renderer", picture.Add<MeshRenderer>(("sharedMaterial", new Material { name = "PlayerPicture" }))));
-			tk2dUIItem logout = Button(loggedIn, "FacebookLogout", 600f, 120f);
-			Text(logout.gameObject, "Label", "LOG OUT OF FACEBOOK");
-			logout.OnClick += () => FacebookManager.Instance.FacebookLogout();
+			m_facebookLogout = Button(loggedIn, "FacebookLogout", 600f, 120f);
+			Text(m_facebookLogout.gameObject, "Label", "LOG OUT OF FACEBOOK");
 			FacebookPanel.Add<FacebookStateSelection>(("m_showIfLoggedIn", loggedIn), ("m_showIfLoggedOut", loggedOut),
 				("m_showIfLoggingIn", loggingIn));
 

@@ -73,8 +73,7 @@ namespace Host
 			Obj("InterruptionManager", root).Add<InterruptionManager>();
 			Obj("NewSessionDetector", root).Add<NewSessionDetector>();
 			Obj("GameState", root).Add<GameState>();
-			// What a played level reports to and asks after it is complete.
-			Obj("RateGame", root).Add<RateGame>(("m_rateGamePopup", MessagePopupPrefab("RateGamePopup", "ENJOYING THE PUZZLES?")), ("m_firstShowAfterLevel", 5), ("m_showAfterNumberOfLevels", 10));
+			// What a played level reports to after it is complete; the rating prompt is with the settings.
 			Obj("ShowNotificationOnboarding", root).Add<ShowNotificationOnboarding>();
 			Obj("GooglePlayServicesManager", root).Add<GooglePlayServicesManager>();
 

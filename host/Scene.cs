@@ -51,12 +51,13 @@ namespace Host
 			return scene;
 		}
 
+		// Popups are on a layer of their own, seen by a UI camera of its own.
+		public const int PopupLayer = 5;
+
 		private void BuildObjects()
 		{
-			GameObject camera = Obj("UICamera");
-			camera.Add<Camera>(("orthographicSize", 960f));
-			camera.Add<tk2dCamera>();
-			camera.Add<tk2dUICamera>();
+			UICamera("UICamera", 1 << 0);
+			UICamera("PopupCamera", 1 << PopupLayer);
 
 			// The screens exist before their content, since buttons and back handlers point at them.
 			ScreenManager = Obj("UIScreenManager");
@@ -73,12 +74,21 @@ namespace Host
 			StatusBar = Obj("StatusBar");
 			BuildStatusBar(StatusBar);
 			PopupManager = Obj("UIPopupManager");
+			PopupManager.layer = PopupLayer;
 			PopupManager.Add<ZalviZo.UIPopupManager>();
 
 			Systems = Obj("Systems");
 			BuildSystems(Systems);
 			BuildThemes();
 			BuildLoadingScreen(Obj("LoadingScreen"));
+		}
+
+		private static void UICamera(string name, int layers)
+		{
+			GameObject camera = Obj(name);
+			camera.Add<Camera>(("orthographicSize", 960f), ("cullingMask", layers));
+			camera.Add<tk2dCamera>();
+			camera.Add<tk2dUICamera>();
 		}
 
 		// Screens are built inactive; UIScreenManager shows one at a time.
@@ -132,6 +142,21 @@ namespace Host
 		public static GameObject Prefab(System.Func<GameObject> build)
 		{
 			return EngineLoop.BuildPrefab(build);
+		}
+
+		// A popup's prefab, and one a popup shows inside itself, is on the popups' layer.
+		public static GameObject PopupPrefab(System.Func<GameObject> build)
+		{
+			GameObject prefab = Prefab(build);
+			LayerHelpers.SetLayerInChildren(PopupLayer, prefab.transform);
+			return prefab;
+		}
+
+		// The click wiring a scene gives an item: the method called on the target's components.
+		public static void OnClick(tk2dUIItem item, GameObject target, string method)
+		{
+			item.sendMessageTarget = target;
+			item.SendMessageOnClickMethodName = method;
 		}
 	}
 

@@ -197,13 +197,16 @@ namespace Host
 			}
 		}
 
-		// Active items that take input, in scene order; while a popup is open only the popup's.
+		// Active items a tap reaches, in scene order: the item, its collider and the UI camera that sees its
+		// layer are enabled.
 		public static List<tk2dUIItem> Reachable()
 		{
-			GameObject popup = OpenPopup();
-			IEnumerable<GameObject> roots = popup != null ? new[] { popup } : Roots();
-			return roots.SelectMany(r => r.GetComponentsInChildren<tk2dUIItem>())
-				.Where(i => i.enabled && InputLayerInterface.Instance.IsInputAllowed(i)).ToList();
+			return Roots().SelectMany(r => r.GetComponentsInChildren<tk2dUIItem>()).Where(i =>
+			{
+				Collider collider = i.GetComponent<Collider>();
+				tk2dCamera camera = tk2dCamera.CameraForLayer(i.gameObject.layer);
+				return i.enabled && collider != null && collider.enabled && camera != null && camera.GetComponent<tk2dUICamera>().enabled;
+			}).ToList();
 		}
 
 		// The top popup: the last active child of the popup manager.

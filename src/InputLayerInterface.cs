@@ -1,8 +1,9 @@
 using UnityEngine;
 using System.Collections.Generic;
 
-// Blocks tk2d UI input, either everywhere or per collider. Both are counted, so each disable
-// needs its own enable and overlapping users don't unblock each other.
+// Blocks tk2d UI input, either everywhere, per layer (the items a UI camera sees) or per collider,
+// by turning the UI cameras and colliders off. All three are counted, so each disable needs its own
+// enable and overlapping users don't unblock each other.
 public class InputLayerInterface
 {
 	private static InputLayerInterface s_instance;
@@ -20,11 +21,13 @@ public class InputLayerInterface
 	}
 
 	private int m_allLayersDisabled;
+	private Dictionary<tk2dUICamera, int> m_disabledLayers = new Dictionary<tk2dUICamera, int>();
 	private Dictionary<Collider, int> m_disabledColliders = new Dictionary<Collider, int>();
 
 	public void DisableAllLayers()
 	{
 		m_allLayersDisabled++;
+		ApplyLayers();
 	}
 
 	public void EnableAllLayers()
@@ -33,13 +36,34 @@ public class InputLayerInterface
 		{
 			m_allLayersDisabled--;
 		}
+		ApplyLayers();
+	}
+
+	public void DisableLayer(tk2dUICamera layer)
+	{
+		Count(m_disabledLayers, layer, 1);
+		ApplyLayers();
+	}
+
+	public void EnableLayer(tk2dUICamera layer)
+	{
+		Count(m_disabledLayers, layer, -1);
+		ApplyLayers();
+	}
+
+	// A UI camera takes input while neither all layers nor its own are disabled.
+	private void ApplyLayers()
+	{
+		foreach (tk2dUICamera layer in Object.FindObjectsOfType<tk2dUICamera>())
+		{
+			layer.enabled = m_allLayersDisabled == 0 && !m_disabledLayers.ContainsKey(layer);
+		}
 	}
 
 	public void DisableCollider(Collider collider, bool debug)
 	{
-		int count;
-		m_disabledColliders.TryGetValue(collider, out count);
-		m_disabledColliders[collider] = count + 1;
+		int count = Count(m_disabledColliders, collider, 1);
+		collider.enabled = false;
 		if (debug)
 		{
 			DebugLog.Log("[InputLayerInterface] Disabled " + collider.name + " (" + (count + 1) + ")");
@@ -48,17 +72,10 @@ public class InputLayerInterface
 
 	public void EnableCollider(Collider collider, bool debug)
 	{
-		int count;
-		if (m_disabledColliders.TryGetValue(collider, out count))
+		int count = Count(m_disabledColliders, collider, -1);
+		if (count == 1)
 		{
-			if (count > 1)
-			{
-				m_disabledColliders[collider] = count - 1;
-			}
-			else
-			{
-				m_disabledColliders.Remove(collider);
-			}
+			collider.enabled = true;
 		}
 		if (debug)
 		{
@@ -66,14 +83,19 @@ public class InputLayerInterface
 		}
 	}
 
-	// What a tap on a tk2dUIItem asks before it is delivered.
-	public bool IsInputAllowed(tk2dUIItem item)
+	// Adds by to the key's count, dropping the key at zero; the count before.
+	private static int Count<T>(Dictionary<T, int> counts, T key, int by)
 	{
-		if (m_allLayersDisabled > 0)
+		int count;
+		counts.TryGetValue(key, out count);
+		if (count + by > 0)
 		{
-			return false;
+			counts[key] = count + by;
 		}
-		Collider collider = item.GetComponent<Collider>();
-		return collider == null || !m_disabledColliders.ContainsKey(collider);
+		else
+		{
+			counts.Remove(key);
+		}
+		return count;
 	}
 }

@@ -50,7 +50,7 @@ public class DebugTests : IDisposable
 	}
 
 	[Fact]
-	public void ThePanelBlocksInputWhileOpenAndCloseGivesItBack()
+	public void ThePanelBlocksTapsAndBackWhileOpenAndCloseGivesThemBack()
 	{
 		Start(true);
 		Assert.Equal(new[] { "[DEBUG]" }, EngineLoop.GuiDrawn);
@@ -61,6 +61,9 @@ public class DebugTests : IDisposable
 		Assert.Empty(Shell.Reachable());
 		Tap("PLAY");
 		Assert.Equal("StartScreen", ActiveScreen);
+		EngineLoop.PressBack();
+		EngineLoop.RunUntilIdle();
+		Assert.False(UIPopupManager.Instance.IsCurrentlyShowingPopup);
 
 		Gui("CLOSE");
 		Assert.Equal(new[] { "[DEBUG]" }, EngineLoop.GuiDrawn);

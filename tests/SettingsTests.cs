@@ -119,17 +119,12 @@ public class SettingsTests : IDisposable
 		Start();
 		int first = Fields.Get<int>(RateGame.Instance, "m_firstShowAfterLevel");
 		int every = Fields.Get<int>(RateGame.Instance, "m_showAfterNumberOfLevels");
-		string language = GameState.Instance.GetGameDataLanguageCode();
-		var boards = GameData.Instance.GetAllCategoryGroups().SelectMany(c => c.BoardGroups)
-			.SelectMany(g => Enumerable.Range(0, 3).Select(i => (pack: g, board: g.GetBoard(language, i)))).Take(first + every).ToList();
+		var boards = Boards(first + every);
 		Assert.Equal(first + every, boards.Count);
 		List<int> shownAt = new List<int>();
-		// Each level completed as the end of the level-complete sequence reports it.
 		foreach (var level in boards)
 		{
-			Save.MarkLevelComplete(level.pack, level.board);
-			RateGame.Instance.OnLevelComplete();
-			EngineLoop.RunUntilIdle();
+			CompleteLevel(level.pack, level.board);
 			if (Popup == "RateGamePopup")
 			{
 				shownAt.Add(Save.GetNumberOfLevelsCompleted());
@@ -143,6 +138,22 @@ public class SettingsTests : IDisposable
 		RateGame.Instance.OnLevelComplete();
 		EngineLoop.RunUntilIdle();
 		Assert.Null(Popup);
+	}
+
+	// The first count boards of the language, pack by pack.
+	private static List<(BoardGroup pack, BoardTemplate board)> Boards(int count)
+	{
+		string language = GameState.Instance.GetGameDataLanguageCode();
+		return GameData.Instance.GetAllCategoryGroups().SelectMany(c => c.BoardGroups)
+			.SelectMany(g => Enumerable.Range(0, 3).Select(i => (g, g.GetBoard(language, i)))).Take(count).ToList();
+	}
+
+	// A level completed as the end of the level-complete sequence reports it.
+	private static void CompleteLevel(BoardGroup pack, BoardTemplate board)
+	{
+		Save.MarkLevelComplete(pack, board);
+		RateGame.Instance.OnLevelComplete();
+		EngineLoop.RunUntilIdle();
 	}
 
 	[Fact]
@@ -178,5 +189,35 @@ public class SettingsTests : IDisposable
 		Back();
 		Tap("QUIT");
 		Assert.Contains("Quit", m_told);
+	}
+
+	[Fact]
+	public void BackWithAPopupOpenActsOnThatPopupAlone()
+	{
+		Start();
+		Back();
+		Assert.Equal("QuitPopup", Popup);
+		Back();
+		Assert.Null(Popup);
+
+		Tap("LANGUAGE");
+		Back();
+		Assert.Equal("LanguagePopup", Popup);
+		Assert.Equal(1, UIPopupManager.Instance.transform.childCount);
+		Tap("X");
+
+		Tap("PLAY");
+		Tap("Pack");
+		Tap("Level");
+		foreach (var level in Boards(Fields.Get<int>(RateGame.Instance, "m_firstShowAfterLevel")))
+		{
+			CompleteLevel(level.pack, level.board);
+		}
+		Assert.Equal("RateGamePopup", Popup);
+		Back();
+		Assert.Equal("InGame", ActiveScreen);
+		Assert.Equal("RateGamePopup", Popup);
+		Tap("SUPPORT");
+		Assert.Contains(m_told, t => t.StartsWith("OpenURL mailto:" + Scene.SupportAddress));
 	}
 }

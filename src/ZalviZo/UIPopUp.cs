@@ -13,5 +13,11 @@ namespace ZalviZo
 		{
 			Singleton<UIPopupManager>.Instance.DismissPopup(this);
 		}
+
+		// Called on the prefab: a button in the scene that shows this popup names it as its click target.
+		public void DisplayPopup()
+		{
+			Singleton<UIPopupManager>.Instance.DisplayPopup(gameObject);
+		}
 	}
 }

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 namespace ZalviZo
 {
 	// Shows popup prefabs as a stack under this object: a new popup goes on top of any showing
-	// one, and dismissing the top one uncovers the one below.
+	// one, and dismissing the top one uncovers the one below. What a popup covers takes no input.
 	public class UIPopupManager : Singleton<UIPopupManager>
 	{
 		private class ShownPopup
@@ -42,6 +42,7 @@ namespace ZalviZo
 			}
 			data.Prefab = prefab;
 			shown.m_popup.Data = data;
+			LockInputUnder(m_popups.Count, true);
 			m_popups.Add(shown);
 			DebugLog.Log("[UIPopupManager] Display " + prefab.name);
 
@@ -79,7 +80,12 @@ namespace ZalviZo
 		// dismissed this one stays.
 		private void Dismiss(ShownPopup shown)
 		{
+			bool top = m_popups.IndexOf(shown) == m_popups.Count - 1;
 			m_popups.Remove(shown);
+			if (top)
+			{
+				LockInputUnder(m_popups.Count, false);
+			}
 			UIPopupData data = shown.m_popup.Data;
 			DebugLog.Log("[UIPopupManager] Dismiss " + data.Prefab.name);
 
@@ -94,6 +100,43 @@ namespace ZalviZo
 					data.PopupDismissedCallback(shown.m_popup);
 				}
 			});
+		}
+
+		// Under the popup at this place in the stack: the popup below it, or for the first one every
+		// input layer but the popups' own (the layer of this object).
+		private void LockInputUnder(int index, bool locked)
+		{
+			if (index > 0)
+			{
+				foreach (Collider collider in m_popups[index - 1].m_instance.GetComponentsInChildren<Collider>(true))
+				{
+					if (locked)
+					{
+						InputLayerInterface.Instance.DisableCollider(collider, false);
+					}
+					else
+					{
+						InputLayerInterface.Instance.EnableCollider(collider, false);
+					}
+				}
+				return;
+			}
+			tk2dCamera popupCamera = tk2dCamera.CameraForLayer(gameObject.layer);
+			foreach (tk2dUICamera layer in FindObjectsOfType<tk2dUICamera>())
+			{
+				if (layer.gameObject == popupCamera.gameObject)
+				{
+					continue;
+				}
+				if (locked)
+				{
+					InputLayerInterface.Instance.DisableLayer(layer);
+				}
+				else
+				{
+					InputLayerInterface.Instance.EnableLayer(layer);
+				}
+			}
 		}
 	}
 }

@@ -1,6 +1,7 @@
-// Stands in for UnityEngine.GameObject: components, hierarchy activation and cloning.
+// Stands in for UnityEngine.GameObject: components, hierarchy activation, SendMessage and cloning.
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 
 namespace UnityEngine
 {
@@ -169,6 +170,19 @@ namespace UnityEngine
 			foreach (Transform child in transform.m_children)
 			{
 				child.gameObject.Collect(found, includeInactive);
+			}
+		}
+
+		// Calls the named method on each behaviour that has it, with the value where the method takes one.
+		public void SendMessage(string methodName, object value)
+		{
+			foreach (MonoBehaviour mb in GetComponents<MonoBehaviour>())
+			{
+				MethodInfo m = MonoBehaviour.FindMethod(mb.GetType(), methodName);
+				if (m != null)
+				{
+					mb.Send(methodName, m.GetParameters().Length == 0 ? new object[0] : new[] { value });
+				}
 			}
 		}
 

@@ -2,18 +2,25 @@
 using System;
 using UnityEngine;
 
-// A tap (the host's, or SimulateClick from the game) raises OnDown, OnUp and OnClick in that order.
+// A tap (the host's, or SimulateClick from the game) raises OnDown, OnUp and OnClick in that order, then sends
+// the click's method name, set in the scene, to the target object with the item.
 public class tk2dUIItem : MonoBehaviour
 {
 	public event Action OnDown;
 	public event Action OnUp;
 	public event Action OnClick;
+	public GameObject sendMessageTarget;
+	public string SendMessageOnClickMethodName = "";
 
 	public void SimulateClick()
 	{
 		OnDown?.Invoke();
 		OnUp?.Invoke();
 		OnClick?.Invoke();
+		if (sendMessageTarget != null && SendMessageOnClickMethodName.Length > 0)
+		{
+			sendMessageTarget.SendMessage(SendMessageOnClickMethodName, this);
+		}
 	}
 }
 
