@@ -125,11 +125,13 @@ public class SaveDataModel {
   }
 
   /// <summary>
-  /// After loading, merges entries that differ only by language into one key, so progress carries
-  /// across language settings.
+  /// After loading, shows the saved coins on the counter, and merges entries that differ only by
+  /// language into one key, so progress carries across language settings.
   /// </summary>
   [ OnDeserialized ]
   internal void OnDeserializingMethod(StreamingContext context) {
+
+    m_hardCurrencySmartCounter.Set(GetHardCurrency(), true, null);
 
     Dictionary<string, BoardTemplateProgress> fixedBoardDict = new Dictionary<string, BoardTemplateProgress>();
 
@@ -550,7 +552,7 @@ public class SaveDataModel {
     } else {
       m_cachedCoins += predictionChange;
     }
-    m_hardCurrencySmartCounter.Set(GetHardCurrency() + predictionChange, false, fromLocation);
+    m_hardCurrencySmartCounter.Set(m_cachedCoins, false, fromLocation);
     Spitfire.CommerceMethods.LocalPredictCoinChange(predictionChange);
   }
 }

@@ -154,6 +154,17 @@ public class CoinsTests : IDisposable
 	}
 
 	[Fact]
+	public void ARestartWithTheBackendDownShowsTheSavedCoinsOnTheCounter()
+	{
+		Start("googleplay");
+		SaveDataManager.Instance.GetSaveDataModel().PredictLocalHardCurrencyChange(-10, null);
+		SaveDataManager.Instance.Save();
+		Server.StandInServer.Down = true;
+		Start("googleplay", false);
+		Assert.Equal("90", GameObject.Find("CoinButton").GetComponentInChildren<tk2dTextMesh>().text);
+	}
+
+	[Fact]
 	public void CounterShowsTheCoinsAndRampsToANewCount()
 	{
 		Start("googleplay");

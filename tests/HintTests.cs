@@ -23,17 +23,18 @@ public class HintTests : IDisposable
 	public void Dispose()
 	{
 		EngineLoop.Reset();
+		Server.StandInServer.Down = false;
 		// The backend forgets the player, whose coins the next test's login would find.
 		Server.StandInServer.Reset();
 		Directory.Delete(m_data, true);
 	}
 
-	// The first level of a fresh install, once the backend has sent its catalogue and the coin wallet.
-	private void OpenFirstLevel()
+	// The first level, once the backend has sent its catalogue and the coin wallet (offline: once the catalogue kept from the last run is read).
+	private void OpenFirstLevel(bool online = true)
 	{
 		Scene.Build(new HostOptions { DataDir = m_data });
 		EngineLoop.RunUntilIdle();
-		Until(() => Spitfire.CommerceMethods.GetProductWithName("hint") != null && Spitfire.CommerceMethods.CoinWalletAvailable());
+		Until(() => Spitfire.CommerceMethods.GetProductWithName("hint") != null && (Spitfire.CommerceMethods.CoinWalletAvailable() || !online));
 		Tap("PLAY");
 		Tap("Pack");
 		Tap("Level");
@@ -121,6 +122,20 @@ public class HintTests : IDisposable
 		Assert.Equal(BoardTile.BoardTileState.Unfilled, open[2].GetState());
 		Assert.Equal(80, Coins);
 		Assert.Equal(2, Save.GetNumberHintsUsed());
+	}
+
+	[Fact]
+	public void WithTheBackendDownTheCounterShowsTheCoinsLeftAfterAHint()
+	{
+		OpenFirstLevel();
+		Server.StandInServer.Down = true;
+		OpenFirstLevel(false);
+		Select(Board.GetLoadedTemplate().GetWords().First(w => Open(w).Count >= 1));
+
+		Tap("HintButton");
+		Assert.False(Spitfire.CommerceMethods.CoinWalletAvailable());
+		Assert.Equal(90, Coins);
+		Assert.Equal("90", GameObject.Find("CoinButton").GetComponentInChildren<tk2dTextMesh>().text);
 	}
 
 	[Fact]

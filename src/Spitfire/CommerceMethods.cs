@@ -60,8 +60,8 @@ namespace Spitfire
 			predictedCoinChange += delta;
 		}
 
-		// With the wallet the server settles the purchase; without it the local balance has already paid
-		// and the persisted request reaches the server after the next login.
+		// With the wallet the server settles the purchase; without it the local balance has already paid,
+		// the persisted request reaches the server once logged in, and the wallet is fetched again after it.
 		public static void PurchaseProduct(CommerceProduct product, string currency, Action<bool> callback)
 		{
 			if (product == null)
@@ -72,7 +72,12 @@ namespace Spitfire
 			RequestPurchase request = new RequestPurchase() { product = product, currency = currency };
 			if (!CoinWalletAvailable())
 			{
-				QueueExecutor.QueueRequest(request);
+				QueueExecutor.QueueRequest(request, new RequestReceiver<User>((user, error) => {
+					if (error == null)
+					{
+						RefreshWallet();
+					}
+				}));
 				callback(true);
 				return;
 			}
