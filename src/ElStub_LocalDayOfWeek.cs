@@ -55,6 +55,6 @@ public class ElStub_LocalDayOfWeek : EligibilityConditionStub, EligibilityExpiry
 
 		// When the target day is today the result is tonight's midnight; if now is Wednesday (3)
 		// and the target is Monday (1), 5 days past tomorrow.
-		return DateTime.Now.Date.AddDays( 1 ) + TimeSpan.FromDays( daysUntilFormat );
+		return ( DateTime.Now.Date.AddDays( 1 ) + TimeSpan.FromDays( daysUntilFormat ) ).ToUniversalTime();
 	}
 }

@@ -82,6 +82,7 @@ public class InterruptionManager : Singleton<InterruptionManager>
 					if(!string.IsNullOrEmpty(i.m_timerReference))
 					{
 						Singleton<SaveDataManager>.Instance.GetSaveDataModel().SetTimeOfEvent(i.m_timerReference, DateTime.UtcNow);
+						Singleton<SaveDataManager>.Instance.Save();
 					}
 
 					// The check runs after the count is raised, so with a limit of 2 the pass stops

@@ -95,6 +95,22 @@ public class AdTests : IDisposable
 		Assert.True(AdSupport.Interstitial.IsPlacementReady("level_complete"));
 	}
 
+	// AppConfig's own rule: an interstitial once 120 seconds have passed since the last.
+	[Fact]
+	public void LevelsWithinTwoMinutesOfAnInterstitialShowNoOther()
+	{
+		OpenFirstLevel();
+		int told = MoPub.Told.Count;
+		CompleteLevel();
+		CompleteLevel();
+		CompleteLevel();
+		Assert.Single(MoPubSince(told), t => t == "showInterstitialAd " + AdUnit);
+
+		SaveDataManager.Instance.GetSaveDataModel().InterstitialLastShownAt = DateTime.UtcNow.AddSeconds(-121);
+		CompleteLevel();
+		Assert.Equal(2, MoPubSince(told).Count(t => t == "showInterstitialAd " + AdUnit));
+	}
+
 	private static string CloseCoinShop()
 	{
 		Tap("CoinButton");

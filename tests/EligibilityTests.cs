@@ -39,8 +39,8 @@ public class EligibilityTests
 		var noExpiry = Condition("{\"m_conditionType\":\"PlatformIsAndroid\"}");
 
 		Assert.True(plain.HasExpiry());
-		Assert.Equal(DateTime.Now.Date.AddDays(1), plain.GetNextExpiry());
-		Assert.Equal(DateTime.Now.Date.AddDays(3), negated.GetNextExpiry());
+		Assert.Equal(DateTime.Now.Date.AddDays(1).ToUniversalTime(), plain.GetNextExpiry());
+		Assert.Equal(DateTime.Now.Date.AddDays(3).ToUniversalTime(), negated.GetNextExpiry());
 		Assert.False(noExpiry.HasExpiry());
 		Assert.Equal(DateTime.MaxValue, noExpiry.GetNextExpiry());
 	}

@@ -1,7 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Threading;
 using Host;
 using UnityEngine;
@@ -259,6 +261,31 @@ public class GiftTests : IDisposable
 		Assert.Equal("OfferCoinPackPopup", Popup);
 		Assert.Equal("COIN SALE|300 COINS|$1.99|$0.99", string.Join("|", Texts.Take(4)));
 		Assert.Matches(@"^(\d+d:\d+h|\d+h:\d+min|\d+min(:\d+sec)?)$", Texts[4]);
+	}
+
+	[Fact]
+	public void TheSaleCountdownRunsToLocalMidnightOfItsLastDayInAZoneOffUtc()
+	{
+		// Twelve hours west of UTC, as the phone's zone.
+		string zone = Environment.GetEnvironmentVariable("TZ");
+		Environment.SetEnvironmentVariable("TZ", "Etc/GMT+12");
+		TimeZoneInfo.ClearCachedData();
+		try
+		{
+			Start();
+			Save.PredictLocalHardCurrencyChange(-85, null);
+			Tap("CoinButton");
+
+			// The coin sale runs to the midnight ending Sunday, local time; the shop's pack shows what is left ("6d:4h", "9h:12min").
+			TimeSpan left = DateTime.Today.AddDays(1 + (7 - (int)DateTime.Today.DayOfWeek) % 7) - DateTime.Now;
+			double minutes = Regex.Matches(string.Join(" ", Texts), @"(\d+)(d|h|min|sec)\b").Sum(m => int.Parse(m.Groups[1].Value) * new Dictionary<string, double> { ["d"] = 1440, ["h"] = 60, ["min"] = 1, ["sec"] = 1 / 60.0 }[m.Groups[2].Value]);
+			Assert.InRange(left.TotalMinutes - minutes, -1, 60);
+		}
+		finally
+		{
+			Environment.SetEnvironmentVariable("TZ", zone);
+			TimeZoneInfo.ClearCachedData();
+		}
 	}
 
 	[Fact]

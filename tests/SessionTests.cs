@@ -121,6 +121,21 @@ public class SessionTests : IDisposable
 	}
 
 	[Fact]
+	public void ARestartWithinTheSalesWaitShowsNoSale()
+	{
+		// Under 20 coins with a level complete the coin sale shows, then waits 240 minutes, a restart between.
+		Start(levelsComplete: 1);
+		Save.PredictLocalHardCurrencyChange(10 - Save.GetHardCurrency(), null);
+		ToTheMenus();
+		Assert.Equal(new[] { "OfferCoinPackPopup" }, Popups);
+
+		Start(levelsComplete: 1);
+		Save.PredictLocalHardCurrencyChange(10 - Save.GetHardCurrency(), null);
+		ToTheMenus();
+		Assert.Empty(Popups);
+	}
+
+	[Fact]
 	public void AResumeAfterMoreThanTheMinimumGapStartsANewSession()
 	{
 		Start();
