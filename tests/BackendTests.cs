@@ -171,4 +171,19 @@ public class BackendTests : IDisposable
 		Assert.True(paid);
 		Until(() => CommerceMethods.AvailableCoins == 90);
 	}
+
+	[Fact]
+	public void AReceiptNoStorePaidIsRefused()
+	{
+		Start();
+		// A receipt in the game's own form (IAPOffers.GetVerificationString) for an order no billing stand-in issued.
+		string signedData = new JObject { ["orderId"] = "order-unpaid", ["productId"] = "coins_small" }.ToString();
+		string receipt = Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(
+			new JObject { ["SKPaymentTransactionReceiptSignedData"] = signedData, ["SKPaymentTransactionReceiptSignature"] = "" }.ToString()));
+		bool? credited = null;
+		CommerceMethods.VerifyCoinsInAppPurchase(CommerceMethods.GetProductWithName("coins_small"), receipt, ok => credited = ok, new Dictionary<string, object>(), "USD");
+		Until(() => credited != null);
+		Assert.False(credited);
+		Assert.Equal(100, CommerceMethods.AvailableCoins);
+	}
 }

@@ -34,7 +34,6 @@ public class CoinsTests : IDisposable
 	// backend has sent its catalogue and the coin wallet; the web player logs in to Facebook when asked.
 	private void Start(string store, bool online = true, bool facebookLogin = true)
 	{
-		Facebook.Unity.FB.LogOut();
 		Scene.Build(new HostOptions { DataDir = m_data, Store = store == "webgl" ? "googleplay" : store, Platform = store == "webgl" ? "webgl" : "android" });
 		EngineLoop.RunUntilIdle(1f);
 		if (online)
@@ -66,7 +65,7 @@ public class CoinsTests : IDisposable
 		.Where(r => r.Key.StartsWith("api/commerce/purchase") && r.Value.Contains("\"receipt\"")).Select(r => r.Value).ToList();
 
 	[Theory]
-	[InlineData("googleplay", "$0.99", "trackEvent pur4se revenue 0.99 USD transaction GPA.")]
+	[InlineData("googleplay", "$0.99", "trackEvent pur4se revenue 0.99 USD transaction ")]
 	[InlineData("amazon", "US$ 0.99", "trackEvent pur4se revenue 0.99 USD transaction ")]
 	[InlineData("webgl", "$0.99", "trackEvent pur4se revenue 0.99 USD")]
 	public void PaidPurchaseCreditsSavesVerifiesAttributesAndClosesTheShop(string store, string price, string attribution)

@@ -23,7 +23,6 @@ public class SocialTests : IDisposable
 	public void Dispose()
 	{
 		EngineLoop.Reset();
-		FB.LogOut();
 		Directory.Delete(m_data, true);
 	}
 
@@ -130,7 +129,6 @@ public class SocialTests : IDisposable
 	public void AchievementsAreReportedAtTheirThresholdsOnceSignedIn()
 	{
 		Start(debug: true);
-		PlayGamesPlatform.Progress.Clear();
 		Func<string[]> reported = () => PlayGamesPlatform.Progress.Where(p => p.Value == 100).Select(p => p.Key).OrderBy(k => k).ToArray();
 		Action<int> complete = count =>
 		{

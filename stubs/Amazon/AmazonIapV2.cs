@@ -137,6 +137,7 @@ namespace com.amazon.device.iap.cpt
 					response.Status = "SUCCESSFUL";
 					response.PurchaseReceipt = new PurchaseReceipt { ReceiptId = Guid.NewGuid().ToString("N"), Sku = sku, ProductType = data.ProductType };
 					m_unfulfilled.Add(response.PurchaseReceipt);
+					Server.Backend.PaidTransaction(response.PurchaseReceipt.ReceiptId);
 				}
 				Tell("purchase " + sku + ": " + response.Status);
 				m_purchase?.Invoke(response);

@@ -25,10 +25,18 @@ namespace BestHTTP
 
 		public void Send()
 		{
+			EngineLoop.RequestSent();
 			m_task = Task.Run(async () =>
 			{
-				using (HttpResponseMessage message = await s_http.GetAsync(Server.UrlMap.Resolve(m_uri.AbsoluteUri), m_cancel.Token))
-					Response = new HTTPResponse((int)message.StatusCode, await message.Content.ReadAsByteArrayAsync(m_cancel.Token));
+				try
+				{
+					using (HttpResponseMessage message = await s_http.GetAsync(Server.UrlMap.Resolve(m_uri.AbsoluteUri), m_cancel.Token))
+						Response = new HTTPResponse((int)message.StatusCode, await message.Content.ReadAsByteArrayAsync(m_cancel.Token));
+				}
+				finally
+				{
+					EngineLoop.AnswerIn();
+				}
 			});
 		}
 

@@ -1,8 +1,10 @@
 // Stand-in for the Facebook SDK's FB class: init, the stand-in player's login and logout, Graph calls, app requests, app events and Canvas payments.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using Facebook.MiniJSON;
+using StandIns;
 using UnityEngine;
 
 namespace Facebook.Unity
@@ -10,17 +12,7 @@ namespace Facebook.Unity
 	public class AppEvent
 	{
 		public string Name;
-		public float? ValueToSum;
 		public Dictionary<string, object> Parameters;
-	}
-
-	public class AppRequest
-	{
-		public string Id;
-		public string Message;
-		public string Title;
-		public string Data;
-		public List<string> To;
 	}
 
 	public static class FB
@@ -30,13 +22,23 @@ namespace Facebook.Unity
 		public static string AppId { get; set; } = "100000000000001";
 		public static bool IsLoggedIn => AccessToken.CurrentAccessToken != null;
 		public static readonly List<AppEvent> LoggedEvents = new List<AppEvent>();
-		public static readonly List<AppRequest> SentRequests = new List<AppRequest>();
 
 		internal static string NextId() => (++s_nextId).ToString();
 
+		// The phone keeps the login, its token and permissions, in the data folder until logout.
+		static string LoginFile => Path.Combine(Application.persistentDataPath, "FacebookLogin.json");
+
 		public static void Init(InitDelegate onInitComplete)
 		{
-			Callbacks.Post(() => onInitComplete());
+			AccessToken.CurrentAccessToken = null;
+			if (File.Exists(LoginFile))
+			{
+				var kept = (Dictionary<string, object>)Json.Deserialize(File.ReadAllText(LoginFile));
+				AccessToken.CurrentAccessToken = new AccessToken((string)kept["token"]);
+				StandInPlayer.GrantedPermissions.Clear();
+				StandInPlayer.GrantedPermissions.AddRange(((List<object>)kept["permissions"]).Cast<string>());
+			}
+			Later.Run(() => onInitComplete());
 		}
 
 		public static void ActivateApp()
@@ -60,7 +62,11 @@ namespace Facebook.Unity
 			foreach (string p in new[] { "public_profile" }.Concat(permissions ?? Enumerable.Empty<string>()))
 				if (!StandInPlayer.GrantedPermissions.Contains(p))
 					StandInPlayer.GrantedPermissions.Add(p);
-			AccessToken.CurrentAccessToken = new AccessToken("EAAT" + Guid.NewGuid().ToString("N"));
+			AccessToken.CurrentAccessToken = new AccessToken(Guid.NewGuid().ToString("N"));
+			File.WriteAllText(LoginFile, Json.Serialize(new Dictionary<string, object>
+			{
+				{ "token", AccessToken.CurrentAccessToken.TokenString }, { "permissions", StandInPlayer.GrantedPermissions },
+			}));
 			Debug.Log("[Facebook] Logged in as " + StandInPlayer.Me.Name + " (" + string.Join(",", StandInPlayer.GrantedPermissions) + ")");
 			string raw = Json.Serialize(new Dictionary<string, object>
 			{
@@ -68,12 +74,13 @@ namespace Facebook.Unity
 				{ "access_token", AccessToken.CurrentAccessToken.TokenString },
 				{ "granted_permissions", string.Join(",", StandInPlayer.GrantedPermissions) },
 			});
-			Callbacks.Post(() => callback(new Result(raw)));
+			Later.Run(() => callback(new Result(raw)));
 		}
 
 		public static void LogOut()
 		{
 			AccessToken.CurrentAccessToken = null;
+			File.Delete(LoginFile);
 			Debug.Log("[Facebook] Logged out");
 		}
 
@@ -103,19 +110,18 @@ namespace Facebook.Unity
 			List<string> recipients = to != null ? to.ToList() : StandInPlayer.Friends.ConvertAll(f => f.Id);
 			if (recipients.Count == 0)
 			{
-				Callbacks.Post(() => callback(new Result("{\"cancelled\":true}", null, true)));
+				Later.Run(() => callback(new Result("{\"cancelled\":true}", null, true)));
 				return;
 			}
-			var request = new AppRequest { Id = NextId(), Message = message, Title = title, Data = data, To = recipients };
-			SentRequests.Add(request);
-			Debug.Log("[Facebook] App request " + request.Id + " \"" + title + "\": \"" + message + "\" to " + string.Join(",", recipients));
-			string raw = Json.Serialize(new Dictionary<string, object> { { "request", request.Id }, { "to", recipients } });
-			Callbacks.Post(() => callback(new Result(raw)));
+			string id = NextId();
+			Debug.Log("[Facebook] App request " + id + " \"" + title + "\": \"" + message + "\" to " + string.Join(",", recipients));
+			string raw = Json.Serialize(new Dictionary<string, object> { { "request", id }, { "to", recipients } });
+			Later.Run(() => callback(new Result(raw)));
 		}
 
 		public static void LogAppEvent(string logEvent, float? valueToSum = null, Dictionary<string, object> parameters = null)
 		{
-			LoggedEvents.Add(new AppEvent { Name = logEvent, ValueToSum = valueToSum, Parameters = parameters });
+			LoggedEvents.Add(new AppEvent { Name = logEvent, Parameters = parameters });
 			Debug.Log("[Facebook] App event " + logEvent + (valueToSum.HasValue ? " " + valueToSum.Value : "") + (parameters != null ? " " + Json.Serialize(parameters) : ""));
 		}
 
@@ -132,7 +138,6 @@ namespace Facebook.Unity
 			{
 				public long Id;
 				public string Product;
-				public int Quantity;
 				public string Status;
 			}
 
@@ -145,69 +150,17 @@ namespace Facebook.Unity
 				Debug.Log("[Facebook] Canvas.Pay " + action + " " + quantity + " x " + product + (NextPayPaid ? ": paid" : ": cancelled"));
 				if (!NextPayPaid)
 				{
-					Callbacks.Post(() => callback(new Result("{\"error_code\":1383010,\"error_message\":\"User canceled the order.\"}", null, true)));
+					Later.Run(() => callback(new Result("{\"cancelled\":true}", null, true)));
 					return;
 				}
 				NextPayPaid = false;
-				var payment = new Payment { Id = long.Parse(NextId()), Product = product, Quantity = quantity, Status = "completed" };
+				var payment = new Payment { Id = long.Parse(NextId()), Product = product, Status = "completed" };
 				Payments.Add(payment);
 				string raw = Json.Serialize(new Dictionary<string, object>
 				{
 					{ "payment_id", payment.Id }, { "quantity", quantity.ToString() }, { "status", payment.Status },
 				});
-				Callbacks.Post(() => callback(new Result(raw)));
-			}
-		}
-	}
-
-	// The SDK answers on the main thread a frame later; this hidden object delivers the queued answers in its Update.
-	class Callbacks : MonoBehaviour
-	{
-		static readonly List<Action> s_queue = new List<Action>();
-		static Callbacks s_instance;
-
-		// From the main thread: the runner is made on first use, and again if a scene reset destroyed it.
-		internal static void Post(Action action)
-		{
-			EnsureRunner();
-			Enqueue(action);
-		}
-
-		internal static void EnsureRunner()
-		{
-			if (s_instance == null)
-			{
-				var go = new GameObject("FacebookStandIn");
-				DontDestroyOnLoad(go);
-				s_instance = go.AddComponent<Callbacks>();
-			}
-		}
-
-		// From any thread, once the runner is made.
-		internal static void Enqueue(Action action)
-		{
-			lock (s_queue)
-				s_queue.Add(action);
-		}
-
-		void Update()
-		{
-			Action[] due;
-			lock (s_queue)
-			{
-				due = s_queue.ToArray();
-				s_queue.Clear();
-			}
-			foreach (Action a in due)
-			{
-				try
-				{
-					a();
-				}
-				catch (Exception e)
-				{
-					Debug.LogException(e);
-				}
+				Later.Run(() => callback(new Result(raw)));
 			}
 		}
 	}

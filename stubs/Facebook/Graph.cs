@@ -3,7 +3,9 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net.Http;
+using System.Threading.Tasks;
 using Facebook.MiniJSON;
+using StandIns;
 using UnityEngine;
 
 namespace Facebook.Unity
@@ -15,10 +17,9 @@ namespace Facebook.Unity
 
 		internal static void Call(string query, HttpMethod method, IDictionary<string, string> form, WWWForm wwwForm, FacebookDelegate<IGraphResult> callback)
 		{
-			Callbacks.EnsureRunner();
 			if (!FB.IsLoggedIn)
 			{
-				Callbacks.Enqueue(() => callback(Error(2500, "An active access token must be used to query information about the current user.")));
+				Later.Run(() => callback(Error("not logged in")));
 				return;
 			}
 			string path = query.TrimStart('/');
@@ -43,10 +44,10 @@ namespace Facebook.Unity
 			Result result;
 			string token;
 			if (args.TryGetValue("access_token", out token) && token != AccessToken.CurrentAccessToken.TokenString)
-				result = Error(190, "Invalid OAuth access token.");
+				result = Error("invalid access token");
 			else
 				result = Answer(user, parts, args, method, form, wwwForm);
-			Callbacks.Enqueue(() => callback(result));
+			Later.Run(() => callback(result));
 		}
 
 		static Result Answer(StandInUser user, string[] parts, Dictionary<string, string> args, HttpMethod method, IDictionary<string, string> form, WWWForm wwwForm)
@@ -59,7 +60,7 @@ namespace Facebook.Unity
 			{
 				string bad;
 				var node = Node(user, fields, out bad);
-				return bad == null ? Ok(node) : Error(100, "(#100) Tried accessing nonexisting field (" + bad + ") on node type (User)");
+				return bad == null ? Ok(node) : Error("unknown field " + bad);
 			}
 			if (user == me && edge == "friends" && method == HttpMethod.GET)
 			{
@@ -69,10 +70,10 @@ namespace Facebook.Unity
 					string bad;
 					var node = Node(friend, fields, out bad);
 					if (bad != null)
-						return Error(100, "(#100) Tried accessing nonexisting field (" + bad + ") on node type (User)");
+						return Error("unknown field " + bad);
 					data.Add(node);
 				}
-				return Ok(new Dictionary<string, object> { { "data", data }, { "summary", new Dictionary<string, object> { { "total_count", data.Count } } } });
+				return Ok(new Dictionary<string, object> { { "data", data } });
 			}
 			if (user != null && edge == "picture" && method == HttpMethod.GET)
 			{
@@ -82,7 +83,7 @@ namespace Facebook.Unity
 			if (user == me && (edge == "scores" || edge == "photos") && method == HttpMethod.POST)
 			{
 				if (!StandInPlayer.GrantedPermissions.Contains("publish_actions"))
-					return Error(200, "(#200) Requires extended permission: publish_actions");
+					return Error("publish_actions not granted");
 				if (edge == "scores")
 				{
 					me.Score = int.Parse(form["score"]);
@@ -90,9 +91,8 @@ namespace Facebook.Unity
 					return Ok(new Dictionary<string, object> { { "success", true } });
 				}
 				string id = FB.NextId();
-				StandInPlayer.PostedPhotoSizes.Add(wwwForm.data.Length);
 				Debug.Log("[Facebook] Photo " + id + " posted (" + wwwForm.data.Length + " bytes)");
-				return Ok(new Dictionary<string, object> { { "id", id }, { "post_id", me.Id + "_" + id } });
+				return Ok(new Dictionary<string, object> { { "id", id } });
 			}
 			if (user == null && edge == "scores" && method == HttpMethod.GET)
 			{
@@ -101,7 +101,7 @@ namespace Facebook.Unity
 				var data = players.Where(p => p.Score.HasValue).OrderByDescending(p => p.Score.Value).Select(ScoreEntry).ToList<object>();
 				return Ok(new Dictionary<string, object> { { "data", data } });
 			}
-			return Error(100, "Unsupported " + method.ToString().ToLowerInvariant() + " request.");
+			return Error("unsupported request");
 		}
 
 		// The fields asked for (the id always); the first unknown field is given back in bad.
@@ -138,7 +138,6 @@ namespace Facebook.Unity
 			{
 				{ "score", user.Score.Value },
 				{ "user", new Dictionary<string, object> { { "id", user.Id }, { "name", user.Name } } },
-				{ "application", new Dictionary<string, object> { { "id", FB.AppId } } },
 			};
 		}
 
@@ -147,7 +146,7 @@ namespace Facebook.Unity
 		{
 			return new Dictionary<string, object>
 			{
-				{ "height", height }, { "width", width }, { "is_silhouette", false },
+				{ "height", height }, { "width", width },
 				{ "url", Host + user.Id + "/picture?width=" + width + "&height=" + height },
 			};
 		}
@@ -157,10 +156,9 @@ namespace Facebook.Unity
 			return new Result(Json.Serialize(answer));
 		}
 
-		static Result Error(int code, string message)
+		static Result Error(string message)
 		{
-			var error = new Dictionary<string, object> { { "message", message }, { "type", "OAuthException" }, { "code", code } };
-			return new Result(Json.Serialize(new Dictionary<string, object> { { "error", error } }), message);
+			return new Result(null, message);
 		}
 
 		static void Send(string query, HttpMethod method, IDictionary<string, string> form, WWWForm wwwForm, FacebookDelegate<IGraphResult> callback)
@@ -178,22 +176,21 @@ namespace Facebook.Unity
 			{
 				request.Content = new FormUrlEncodedContent(form);
 			}
-			s_http.SendAsync(request).ContinueWith(t =>
+			Task<Result> answer = s_http.SendAsync(request).ContinueWith(t =>
 			{
-				Result result;
 				try
 				{
 					HttpResponseMessage response = t.Result;
 					string body = response.Content.ReadAsStringAsync().Result;
 					var error = (Json.Deserialize(body) as Dictionary<string, object>)?.GetValueOrDefault("error") as Dictionary<string, object>;
-					result = response.IsSuccessStatusCode && error == null ? new Result(body) : new Result(body, error != null ? (string)error["message"] : response.ReasonPhrase);
+					return response.IsSuccessStatusCode && error == null ? new Result(body) : new Result(body, error != null ? (string)error["message"] : response.ReasonPhrase);
 				}
 				catch (Exception e)
 				{
-					result = new Result(null, e.GetBaseException().Message);
+					return new Result(null, e.GetBaseException().Message);
 				}
-				Callbacks.Enqueue(() => callback(result));
 			});
+			Later.When(answer, () => callback(answer.Result));
 		}
 	}
 }

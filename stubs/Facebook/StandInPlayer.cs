@@ -30,7 +30,6 @@ namespace Facebook.Unity
 		public static string Currency = "USD";
 		// Kept by the account across logins, as Facebook keeps them.
 		public static readonly List<string> GrantedPermissions = new List<string>();
-		public static readonly List<int> PostedPhotoSizes = new List<int>();
 
 		internal static StandInUser Find(string id)
 		{

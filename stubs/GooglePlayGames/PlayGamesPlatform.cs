@@ -2,20 +2,32 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.IO;
+using Newtonsoft.Json;
 using StandIns;
 using UnityEngine;
 using UnityEngine.SocialPlatforms;
 
 namespace GooglePlayGames
 {
-	// Answers come a frame later, as from the Play Games service. Progress (percent) and steps are kept in memory.
+	// Answers come a frame later, as from the Play Games service. Progress (percent) and steps are kept in the data
+	// folder, read again at each start.
 	public class PlayGamesPlatform : ISocialPlatform
 	{
+		class Kept
+		{
+			public Dictionary<string, double> progress = new Dictionary<string, double>();
+			public Dictionary<string, int> steps = new Dictionary<string, int>();
+		}
+
 		public static readonly List<string> Told = new List<string>();
-		public static readonly Dictionary<string, double> Progress = new Dictionary<string, double>();
-		public static readonly Dictionary<string, int> Steps = new Dictionary<string, int>();
+		static Kept s_kept = new Kept();
+		public static Dictionary<string, double> Progress => s_kept.progress;
+		public static Dictionary<string, int> Steps => s_kept.steps;
 		public static PlayGamesPlatform Instance { get; } = new PlayGamesPlatform();
 		static bool s_signedIn;
+
+		static string KeptFile => Path.Combine(Application.persistentDataPath, "PlayGames.json");
 
 		class Player : ILocalUser
 		{
@@ -38,6 +50,7 @@ namespace GooglePlayGames
 		public static void Activate()
 		{
 			Social.Active = Instance;
+			s_kept = File.Exists(KeptFile) ? JsonConvert.DeserializeObject<Kept>(File.ReadAllText(KeptFile)) : new Kept();
 			Tell("Activate");
 		}
 
@@ -86,6 +99,7 @@ namespace GooglePlayGames
 			if (signedIn)
 			{
 				record();
+				File.WriteAllText(KeptFile, JsonConvert.SerializeObject(s_kept));
 			}
 			Later.Run(() => callback?.Invoke(signedIn));
 		}

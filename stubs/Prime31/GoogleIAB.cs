@@ -101,7 +101,7 @@ public static class GoogleIAB
 			GooglePurchase purchase = new GooglePurchase
 			{
 				productId = sku,
-				orderId = "GPA.STANDIN-" + (++s_orders),
+				orderId = "order-" + (++s_orders),
 				packageName = AndroidJavaObject.packageName,
 				purchaseTime = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds(),
 				purchaseState = GooglePurchase.GooglePurchaseState.Purchased,
@@ -110,6 +110,7 @@ public static class GoogleIAB
 				signature = "",
 			};
 			s_held.Add(purchase);
+			Server.Backend.PaidTransaction(purchase.orderId);
 			Answer("purchase " + sku + " paid: " + purchase.orderId, () => GoogleIABManager.PurchaseSucceeded(purchase));
 		});
 	}

@@ -30,6 +30,8 @@ namespace Server
 		static readonly Dictionary<long, Account> s_accounts = new Dictionary<long, Account>();
 		static long s_lastUserId;
 		static JObject s_data;
+		// The store transactions the billing stand-ins issued for paid purchases, until credited.
+		static readonly HashSet<string> s_paidTransactions = new HashSet<string>();
 
 		// Where the accounts are kept between runs of the host, as a server keeps them (null: in memory only).
 		public static string StateFile;
@@ -37,6 +39,12 @@ namespace Server
 		public static void Reset()
 		{
 			lock (s_accounts) s_accounts.Clear();
+		}
+
+		// A billing stand-in's word that a purchase was paid, as the store would confirm it.
+		public static void PaidTransaction(string transaction)
+		{
+			lock (s_paidTransactions) s_paidTransactions.Add(transaction);
 		}
 
 		public static void Handle(HttpListenerContext context, string path, string body)
@@ -135,8 +143,8 @@ namespace Server
 			return 404;
 		}
 
-		// Without a receipt the product's coin price is taken; either way its wallet amount is credited.
-		// Store products (type 2) need a receipt.
+		// Without a receipt the product's coin price is taken; a receipt must be of a paid store transaction not yet
+		// credited. Either way the product's wallet amount is credited. Store products (type 2) need a receipt.
 		static JObject Purchase(Account account, JObject request)
 		{
 			string name = (string)request.SelectToken("product.name");
@@ -152,7 +160,8 @@ namespace Server
 			{
 				return Error("unknown product");
 			}
-			if (string.IsNullOrEmpty((string)request["receipt"]))
+			string receipt = (string)request["receipt"];
+			if (string.IsNullOrEmpty(receipt))
 			{
 				if ((int)product["type"] == 2)
 				{
@@ -172,8 +181,22 @@ namespace Server
 				}
 				account.coins -= price;
 			}
+			else if (!ClaimPaidTransaction(receipt))
+			{
+				return Error("receipt not paid");
+			}
 			account.coins += (long?)product.SelectToken("walletAmount.amount") ?? 0;
 			return Ok(new JObject { ["userId"] = account.userId });
+		}
+
+		// The receipt is the base64 of the store's signed data and signature (IAPOffers.GetVerificationString); the
+		// signed data names the transaction: Google Play's orderId or Amazon's receiptId. True once for each paid one.
+		static bool ClaimPaidTransaction(string receipt)
+		{
+			JObject sent = JObject.Parse(Encoding.UTF8.GetString(Convert.FromBase64String(receipt)));
+			JObject signedData = JObject.Parse((string)sent["SKPaymentTransactionReceiptSignedData"] ?? "{}");
+			string transaction = (string)signedData["orderId"] ?? (string)signedData["receiptId"];
+			lock (s_paidTransactions) return transaction != null && s_paidTransactions.Remove(transaction);
 		}
 
 		static JObject SessionUser(Account account)

@@ -10,7 +10,7 @@ using UnityEngine;
 namespace Server
 {
 	// Answers for the stand-in Facebook player (Facebook.Unity.StandInPlayer) and the token the Facebook
-	// stand-in gave at login. Errors are Graph's {"error": {message, type, code}}.
+	// stand-in gave at login. An error is {"error": {"message": ...}}.
 	public static class Graph
 	{
 		public const string AppName = "WordFill";
@@ -52,7 +52,7 @@ namespace Server
 				AccessToken token = AccessToken.CurrentAccessToken;
 				if (token == null || context.Request.QueryString["access_token"] != token.TokenString)
 				{
-					Error(context, 400, 190, "OAuthException", "Invalid OAuth access token.");
+					Error(context, 400, "invalid access token");
 					return;
 				}
 				JArray data;
@@ -69,13 +69,12 @@ namespace Server
 				StandInServer.Reply(context, 200, "image/png", new Texture2D(width, height).EncodeToPNG());
 				return;
 			}
-			Error(context, 400, 100, "GraphMethodException", "Unsupported " + method.ToLowerInvariant() + " request.");
+			Error(context, 400, "unsupported request");
 		}
 
-		static void Error(HttpListenerContext context, int status, int code, string type, string message)
+		internal static void Error(HttpListenerContext context, int status, string message)
 		{
-			JObject error = new JObject { ["message"] = message, ["type"] = type, ["code"] = code };
-			StandInServer.Reply(context, status, "application/json", new JObject { ["error"] = error }.ToString());
+			StandInServer.Reply(context, status, "application/json", new JObject { ["error"] = new JObject { ["message"] = message } }.ToString());
 		}
 	}
 }

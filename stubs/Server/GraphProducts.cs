@@ -14,8 +14,7 @@ namespace Server
 			JObject product = (JObject)Backend.Data["facebookProducts"]?[url];
 			if (product == null)
 			{
-				JObject error = new JObject { ["message"] = "(#803) Some of the aliases you requested do not exist: " + url, ["type"] = "OAuthException", ["code"] = 803 };
-				StandInServer.Reply(context, 404, "application/json", new JObject { ["error"] = error }.ToString());
+				Graph.Error(context, 404, "unknown product " + url);
 				return;
 			}
 			JObject answer = new JObject

@@ -123,13 +123,16 @@ namespace Server
 				{
 					Handle(context);
 				}
-				catch (Exception e) when (httpListener.IsListening)
+				catch (Exception e)
 				{
-					Reply(context, 500, "text/plain", e.ToString());
-				}
-				catch (Exception)
-				{
-					return;
+					// A fault is answered 500, unless the reply was already begun or the server is stopping.
+					try
+					{
+						Reply(context, 500, "text/plain", e.ToString());
+					}
+					catch (Exception)
+					{
+					}
 				}
 			}
 		}

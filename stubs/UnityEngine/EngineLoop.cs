@@ -2,6 +2,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Threading;
 
 namespace UnityEngine
 {
@@ -12,8 +13,9 @@ namespace UnityEngine
 	// Frame()             one frame: Start for new behaviours, Update, Invoke timers, coroutines, animations,
 	//                     LateUpdate, OnGUI, end-of-frame coroutines, destroys; then time moves on by Time.Step.
 	// RunUntilIdle(max)   at least one frame, then frames until nothing waits (coroutines, Invoke timers,
-	//                     animations, destroys, presses, unstarted behaviours) or max simulated seconds
-	//                     passed; true if idle.
+	//                     animations, destroys, presses, unstarted behaviours, HTTP answers on their way
+	//                     or not yet read by a frame) or max simulated seconds passed; true if idle. While
+	//                     answers are on their way, frames keep in step with real time.
 	// RunFor(seconds)     frames for that much simulated time.
 	// Pause(paused)       OnApplicationPause(paused) to every awake behaviour on an active object; a pause saves PlayerPrefs.
 	// PressBack()         Input.GetKeyDown(KeyCode.Escape) is true in the next frame.
@@ -32,11 +34,21 @@ namespace UnityEngine
 		internal static int s_building;
 		private static bool s_backPending;
 		private static bool s_guiPressed;
+		private static int s_requestsOnTheirWay, s_answersUnread;
 
 		public static IReadOnlyList<string> GuiDrawn { get; private set; } = new string[0];
 		public static event Action<string> Notice;
 
 		internal static void Tell(string what) => Notice?.Invoke(what);
+
+		// The stand-ins' HTTP tells when a request goes out and when its answer is in, from any thread.
+		internal static void RequestSent() => Interlocked.Increment(ref s_requestsOnTheirWay);
+
+		internal static void AnswerIn()
+		{
+			Interlocked.Increment(ref s_answersUnread);
+			Interlocked.Decrement(ref s_requestsOnTheirWay);
+		}
 
 		public static void BuildScene(Action build)
 		{
@@ -81,6 +93,7 @@ namespace UnityEngine
 		public static void Frame()
 		{
 			Time.frameCount++;
+			Interlocked.Exchange(ref s_answersUnread, 0);
 			Input.s_back = s_backPending;
 			s_backPending = false;
 			foreach (MonoBehaviour mb in s_behaviours.ToArray())
@@ -158,7 +171,8 @@ namespace UnityEngine
 		}
 
 		private static bool Busy => s_coroutines.Count > 0 || s_invokes.Count > 0 || s_animations.Count > 0 || s_pendingDestroys.Count > 0
-			|| s_backPending || GUILayout.s_press != null || s_guiPressed || s_behaviours.Exists(mb => !mb.m_started && CanRun(mb));
+			|| s_backPending || GUILayout.s_press != null || s_guiPressed || s_behaviours.Exists(mb => !mb.m_started && CanRun(mb))
+			|| s_requestsOnTheirWay > 0 || s_answersUnread > 0;
 
 		public static bool RunUntilIdle(float maxSeconds = 10f)
 		{
@@ -166,6 +180,10 @@ namespace UnityEngine
 			do
 			{
 				Frame();
+				if (s_requestsOnTheirWay > 0)
+				{
+					Thread.Sleep((int)(Time.Step * 1000f));
+				}
 			}
 			while (Busy && Time.time < end);
 			return !Busy;

@@ -128,7 +128,6 @@ namespace UnityEngine
 		public Color(float r, float g, float b, float a) { this.r = r; this.g = g; this.b = b; this.a = a; }
 		public Color(float r, float g, float b) : this(r, g, b, 1f) { }
 		public static Color white => new Color(1f, 1f, 1f, 1f);
-		public static Color black => new Color(0f, 0f, 0f, 1f);
 		public static Color clear => new Color(0f, 0f, 0f, 0f);
 		public static Color Lerp(Color x, Color y, float t)
 		{
@@ -182,7 +181,6 @@ namespace UnityEngine
 		public static int Abs(int i) => Math.Abs(i);
 		public static float Floor(float f) => (float)Math.Floor(f);
 		public static int CeilToInt(float f) => (int)Math.Ceiling(f);
-		public static int FloorToInt(float f) => (int)Math.Floor(f);
 		public static int RoundToInt(float f) => (int)Math.Round(f);
 		public static float Pow(float f, float p) => (float)Math.Pow(f, p);
 		public static float Clamp(float v, float min, float max) => v < min ? min : v > max ? max : v;

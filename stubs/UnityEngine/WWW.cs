@@ -26,6 +26,7 @@ namespace UnityEngine
 			HttpRequestMessage request = new HttpRequestMessage(form == null ? HttpMethod.Get : HttpMethod.Post, Server.UrlMap.Resolve(url));
 			if (form != null)
 				request.Content = form.Content();
+			EngineLoop.RequestSent();
 			Task.Run(() => Send(request));
 		}
 
@@ -45,6 +46,7 @@ namespace UnityEngine
 				m_error = e.Message;
 			}
 			m_isDone = true;
+			EngineLoop.AnswerIn();
 		}
 
 		public string url { get; }
