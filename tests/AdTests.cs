@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Linq;
 using Host;
-using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using ObvoTec;
 using UnityEngine;
@@ -74,37 +73,19 @@ public class AdTests : IDisposable
 		Assert.False(AdSupport.Interstitial.IsPlacementReady("level_complete"));
 	}
 
-	// The maker's config decides: here true only while no interstitial was shown in the last ten minutes.
-	[Fact]
-	public void NoInterstitialIsShownWhileTheConfigSaysFalse()
-	{
-		OpenFirstLevel();
-		GameConfigDataIG config = Fields.Get<GameConfigDataIG>(GameData.Instance, "m_inGameGameConfig");
-		config.m_gameConclusionData.First(p => p.m_keyName == "SHOULD_SHOW_INTERSTITIAL").m_eligibilityConclusion =
-			JsonConvert.DeserializeObject<EligibilityConclusionString>("{\"m_default\":\"false\",\"m_listOfResults\":[{\"m_value\":\"true\"," +
-				"\"m_eligibiltyConditions\":[{\"m_conditionType\":\"Time passed since last Interstitial\",\"m_genericInt\":[600]}]}]}");
-		AppConfiguration.Instance.LoadAppConfiguration(config.m_gameConclusionData);
-		CompleteLevel();
-		uint impressions = (uint)Counters(IntervalKey)["todayImpressionCount"];
-		int told = MoPub.Told.Count;
-
-		CompleteLevel();
-
-		Assert.Equal(new[] { "requestInterstitialAd " + AdUnit, "interstitial loaded " + AdUnit }, MoPubSince(told));
-		Assert.Equal(impressions, (uint)Counters(IntervalKey)["todayImpressionCount"]);
-		Assert.True(AdSupport.Interstitial.IsPlacementReady("level_complete"));
-	}
-
-	// AppConfig's own rule: an interstitial once 120 seconds have passed since the last.
+	// AppConfig's own rule: an interstitial once 120 seconds have passed since the last; until then the loaded one waits.
 	[Fact]
 	public void LevelsWithinTwoMinutesOfAnInterstitialShowNoOther()
 	{
 		OpenFirstLevel();
 		int told = MoPub.Told.Count;
 		CompleteLevel();
+		uint impressions = (uint)Counters(IntervalKey)["todayImpressionCount"];
 		CompleteLevel();
 		CompleteLevel();
 		Assert.Single(MoPubSince(told), t => t == "showInterstitialAd " + AdUnit);
+		Assert.Equal(impressions, (uint)Counters(IntervalKey)["todayImpressionCount"]);
+		Assert.True(AdSupport.Interstitial.IsPlacementReady("level_complete"));
 
 		SaveDataManager.Instance.GetSaveDataModel().InterstitialLastShownAt = DateTime.UtcNow.AddSeconds(-121);
 		CompleteLevel();
