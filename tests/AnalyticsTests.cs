@@ -43,7 +43,6 @@ public class AnalyticsTests : IDisposable
 	private static string Popup => Shell.OpenPopup() != null ? Shell.OpenPopup().name.Replace("(Clone)", "") : null;
 	private static SaveDataModel Save => SaveDataManager.Instance.GetSaveDataModel();
 	private static string Language => GameState.Instance.GetGameDataLanguageCode();
-	private static LoadedBoard Board => BoardManager.Instance.GetLoadedBoard();
 	private static List<CategoryGroup> Categories => GameData.Instance.GetAllCategoryGroups();
 
 	// Solves the loaded board as a player would: each word selected by its first square and typed with

@@ -178,11 +178,7 @@ public class GiftTests : IDisposable
 
 		Tap("Level");
 		Assert.Matches(@"^HintButton \[HINT \| 10 \| 5 \| -50% \| 3h:59m\]$", Label("HintButton"));
-		BoardTemplate.Word word = BoardManager.Instance.GetLoadedBoard().GetLoadedTemplate().GetWords()[0];
-		for (int i = 0; i < 3 && Fields.Get<BoardTemplate.Word>(BoardManager.Instance.GetLoadedBoard(), "m_selectedWord") == null; i++)
-		{
-			Tap(word.m_startLocation.m_x + "," + word.m_startLocation.m_y);
-		}
+		Select(Board.GetLoadedTemplate().GetWords()[0]);
 		UntilWalletRefreshed(() => Tap("HintButton"));
 		Assert.True(Bought("hint_offer"));
 		Assert.False(Bought("hint"));

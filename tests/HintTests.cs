@@ -42,34 +42,10 @@ public class HintTests : IDisposable
 
 	private static SaveDataModel Save => SaveDataManager.Instance.GetSaveDataModel();
 	private static int Coins => Save.GetHardCurrency();
-	private static LoadedBoard Board => BoardManager.Instance.GetLoadedBoard();
-	private static BoardTemplate.Word Selected => Fields.Get<BoardTemplate.Word>(Board, "m_selectedWord");
 	private static string HintLabel => Shell.Label(GameObject.Find("HintButton").GetComponent<tk2dUIItem>());
 	private static int HintsBought => Server.StandInServer.Received().Count(r => r.Key.StartsWith("api/commerce/purchase") && r.Value.Contains("\"name\":\"hint\""));
 
-	private static List<BoardTile> Tiles(BoardTemplate.Word word)
-	{
-		List<BoardTile> tiles = new List<BoardTile>();
-		Board.ForEachLetterInWord(word, tile => { tiles.Add(tile); return true; });
-		return tiles;
-	}
-
 	private static List<BoardTile> Open(BoardTemplate.Word word) => Tiles(word).Where(t => t.GetState() == BoardTile.BoardTileState.Unfilled).ToList();
-
-	private static void Select(BoardTemplate.Word word)
-	{
-		for (int i = 0; i < 3 && Selected != word; i++)
-		{
-			Tap(word.m_startLocation.m_x + "," + word.m_startLocation.m_y);
-		}
-		Assert.Same(word, Selected);
-	}
-
-	private static void TapKey(char letter)
-	{
-		Shell.Reachable().First(i => i.name == "Key" && i.GetComponentsInChildren<tk2dTextMesh>()[0].text == letter.ToString()).SimulateClick();
-		EngineLoop.RunUntilIdle();
-	}
 
 	// Taps the hint button and waits for the backend's answer to the hint purchase and the wallet it sends after it.
 	private static void Hint(int coinsAfter)

@@ -31,39 +31,14 @@ public class PlayTests : IDisposable
 	private static string ActiveScreen => UIScreenManager.Instance.ActiveScreen.name;
 	private static SaveDataModel Save => SaveDataManager.Instance.GetSaveDataModel();
 	private static string Language => GameState.Instance.GetGameDataLanguageCode();
-	private static LoadedBoard Board => BoardManager.Instance.GetLoadedBoard();
 	private static BoardTemplate Template => Board.GetLoadedTemplate();
-	private static BoardTemplate.Word Selected => Fields.Get<BoardTemplate.Word>(Board, "m_selectedWord");
 	private static CategoryGroup Category(int i) => GameData.Instance.GetAllCategoryGroups()[i];
-
-	private static List<BoardTile> Tiles(BoardTemplate.Word word)
-	{
-		List<BoardTile> tiles = new List<BoardTile>();
-		Board.ForEachLetterInWord(word, tile => { tiles.Add(tile); return true; });
-		return tiles;
-	}
 
 	private static List<BoardTile> AllTiles => Fields.Get<BoardTile[,]>(Board, "m_gridTiles").Cast<BoardTile>().Where(t => t != null).ToList();
 
 	private static InputLetter[] ActiveKeys => UnityEngine.Object.FindObjectsOfType<InputLetter>().Where(k => k.IsActivated()).ToArray();
 
 	private static bool KeyboardShown => Fields.Get<GameObject>(BoardManager.Instance.GetKeyboard(), "m_activeHieararchy").activeInHierarchy;
-
-	// Taps the word's first square until the board selects that word.
-	private static void Select(BoardTemplate.Word word)
-	{
-		for (int i = 0; i < 3 && Selected != word; i++)
-		{
-			Tap(word.m_startLocation.m_x + "," + word.m_startLocation.m_y);
-		}
-		Assert.Same(word, Selected);
-	}
-
-	private static void TapKey(char letter)
-	{
-		Shell.Reachable().First(i => i.name == "Key" && i.GetComponentsInChildren<tk2dTextMesh>()[0].text == letter.ToString()).SimulateClick();
-		EngineLoop.RunUntilIdle();
-	}
 
 	// Types the word's open squares right but for one: there it types a key the word has to spare.
 	// Returns that square.

@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
+using System.Linq;
 using System.Threading;
 using Host;
 using UnityEngine;
@@ -24,6 +26,32 @@ internal static class TestSteps
 	public static void Tap(string name)
 	{
 		Shell.Tap(name);
+		EngineLoop.RunUntilIdle();
+	}
+
+	public static LoadedBoard Board => BoardManager.Instance.GetLoadedBoard();
+	public static BoardTemplate.Word Selected => Fields.Get<BoardTemplate.Word>(Board, "m_selectedWord");
+
+	public static List<BoardTile> Tiles(BoardTemplate.Word word)
+	{
+		List<BoardTile> tiles = new List<BoardTile>();
+		Board.ForEachLetterInWord(word, tile => { tiles.Add(tile); return true; });
+		return tiles;
+	}
+
+	// Taps the word's first square until the board selects that word.
+	public static void Select(BoardTemplate.Word word)
+	{
+		for (int i = 0; i < 3 && Selected != word; i++)
+		{
+			Tap(word.m_startLocation.m_x + "," + word.m_startLocation.m_y);
+		}
+		Assert.Same(word, Selected);
+	}
+
+	public static void TapKey(char letter)
+	{
+		Shell.Reachable().First(i => i.name == "Key" && i.GetComponentsInChildren<tk2dTextMesh>()[0].text == letter.ToString()).SimulateClick();
 		EngineLoop.RunUntilIdle();
 	}
 }
