@@ -83,10 +83,20 @@ public class CoinsTests : IDisposable
 		// The web store's payment is checked by Parse calls that answer on their own threads.
 		Until(() => Coins == 200);
 		Assert.False(ShopOpen);
-		Until(() => Spitfire.CommerceMethods.AvailableCoins == 200 && ReceiptsSent.Count == 1);
+		Until(() => ReceiptsSent.Count == 1);
 		Assert.Contains("\"name\":\"coins_small\"", ReceiptsSent[0]);
 		Assert.Contains(Adjust.Told, t => t.StartsWith("trackEvent fp1st1"));
 		Assert.Contains(Adjust.Told, t => t.StartsWith(attribution));
+
+		// The backend credited the store's transaction, once: the same receipt again credits nothing.
+		bool? credited = null;
+		Spitfire.CommerceMethods.VerifyCoinsInAppPurchase(Spitfire.CommerceMethods.GetProductWithName("coins_small"),
+			(string)Newtonsoft.Json.Linq.JObject.Parse(ReceiptsSent[0])["receipt"], ok => credited = ok, new Dictionary<string, object>(), "USD");
+		Until(() => credited != null);
+		Assert.False(credited);
+		// A restart with the backend up loads its wallet.
+		Start(store, true, false);
+		Assert.Equal(200, Coins);
 
 		// The coins are in the save: a restart with the backend down still has them.
 		Server.StandInServer.Down = true;

@@ -32,6 +32,8 @@ namespace Server
 		static JObject s_data;
 		// The store transactions the billing stand-ins issued for paid purchases, until credited.
 		static readonly HashSet<string> s_paidTransactions = new HashSet<string>();
+		// The Facebook payments (Canvas stand-in) credited so far.
+		static readonly HashSet<long> s_creditedPayments = new HashSet<long>();
 
 		// Where the accounts are kept between runs of the host, as a server keeps them (null: in memory only).
 		public static string StateFile;
@@ -181,7 +183,7 @@ namespace Server
 				}
 				account.coins -= price;
 			}
-			else if (!ClaimPaidTransaction(receipt))
+			else if (!ClaimPaidTransaction(receipt, name))
 			{
 				return Error("receipt not paid");
 			}
@@ -190,12 +192,24 @@ namespace Server
 		}
 
 		// The receipt is the base64 of the store's signed data and signature (IAPOffers.GetVerificationString); the
-		// signed data names the transaction: Google Play's orderId or Amazon's receiptId. True once for each paid one.
-		static bool ClaimPaidTransaction(string receipt)
+		// signed data names the transaction: Google Play's orderId or Amazon's receiptId. The web store's receipt has
+		// none: its transaction is a completed Facebook payment of the product's URL ("facebookProducts"). True once
+		// for each paid one.
+		static bool ClaimPaidTransaction(string receipt, string product)
 		{
 			JObject sent = JObject.Parse(Encoding.UTF8.GetString(Convert.FromBase64String(receipt)));
-			JObject signedData = JObject.Parse((string)sent["SKPaymentTransactionReceiptSignedData"] ?? "{}");
-			string transaction = (string)signedData["orderId"] ?? (string)signedData["receiptId"];
+			string signedData = (string)sent["SKPaymentTransactionReceiptSignedData"];
+			if (signedData == null)
+			{
+				lock (s_creditedPayments)
+				{
+					Facebook.Unity.FB.Canvas.Payment payment = Facebook.Unity.FB.Canvas.Payments.Find(p => p.Status == "completed"
+						&& (string)Data["facebookProducts"][p.Product]?["product"] == product && !s_creditedPayments.Contains(p.Id));
+					return payment != null && s_creditedPayments.Add(payment.Id);
+				}
+			}
+			JObject signed = JObject.Parse(signedData);
+			string transaction = (string)signed["orderId"] ?? (string)signed["receiptId"];
 			lock (s_paidTransactions) return transaction != null && s_paidTransactions.Remove(transaction);
 		}
 
