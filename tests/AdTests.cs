@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using Host;
 using Newtonsoft.Json.Linq;
@@ -11,18 +10,10 @@ using static TestSteps;
 
 // Ads (issue 6): the interstitial asked for and shown after a completed level as AppConfig says, its interval
 // counters, and the rewarded-video offer when the coin shop closes.
-public class AdTests : IDisposable
+public class AdTests : GameTest
 {
-	private readonly string m_data = Path.Combine(Path.GetTempPath(), "wordfill-tests", Guid.NewGuid().ToString("N"));
-
 	private const string AdUnit = "android-interstitial-level-complete";
 	private const string IntervalKey = "adinterval_level_complete_interval";
-
-	public void Dispose()
-	{
-		EngineLoop.Reset();
-		Directory.Delete(m_data, true);
-	}
 
 	private void Start()
 	{

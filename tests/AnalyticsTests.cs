@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using com.adjust.sdk;
 using Facebook.Unity;
@@ -12,15 +11,12 @@ using ZalviZo;
 using static TestSteps;
 
 // Analytics, attribution, cross-promotion and content updates (issue 15), through the booted game.
-public class AnalyticsTests : IDisposable
+public class AnalyticsTests : GameTest
 {
-	private readonly string m_data = Path.Combine(Path.GetTempPath(), "wordfill-tests", Guid.NewGuid().ToString("N"));
-
-	public void Dispose()
+	public override void Dispose()
 	{
-		EngineLoop.Reset();
+		base.Dispose();
 		Parse.ParseServer.ResetAssets();
-		Directory.Delete(m_data, true);
 	}
 
 	private void Start()
@@ -29,20 +25,6 @@ public class AnalyticsTests : IDisposable
 		EngineLoop.RunUntilIdle();
 	}
 
-	// Frames, in step with real time, until done holds (network answers arrive meanwhile).
-	private static void Until(Func<bool> done)
-	{
-		for (int i = 0; i < 300 && !done(); i++)
-		{
-			Shell.Wait(0.2f);
-		}
-		Assert.True(done());
-	}
-
-	private static string ActiveScreen => UIScreenManager.Instance.ActiveScreen.name;
-	private static string Popup => Shell.OpenPopup() != null ? Shell.OpenPopup().name.Replace("(Clone)", "") : null;
-	private static SaveDataModel Save => SaveDataManager.Instance.GetSaveDataModel();
-	private static string Language => GameState.Instance.GetGameDataLanguageCode();
 	private static List<CategoryGroup> Categories => GameData.Instance.GetAllCategoryGroups();
 
 	// Solves the loaded board as a player would: each word selected by its first square and typed with

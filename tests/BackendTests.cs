@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using Host;
 using Newtonsoft.Json.Linq;
 using Server;
@@ -13,20 +11,11 @@ using Xunit;
 using static TestSteps;
 
 // The backend client (issue 4) as the started game uses it, against the stand-in server on loopback.
-public class BackendTests : IDisposable
+public class BackendTests : GameTest
 {
-	private readonly string m_data = Path.Combine(Path.GetTempPath(), "wordfill-tests", Guid.NewGuid().ToString("N"));
-
 	public BackendTests()
 	{
 		StandInServer.Reset();
-	}
-
-	public void Dispose()
-	{
-		StandInServer.Down = false;
-		EngineLoop.Reset();
-		Directory.Delete(m_data, true);
 	}
 
 	// Starts the game (the billing plugin's listeners go with the last scene).
@@ -41,18 +30,6 @@ public class BackendTests : IDisposable
 		Build();
 		EngineLoop.Frame();
 		Until(() => CommerceMethods.CoinWalletAvailable());
-	}
-
-	// Frames in step with real time, so that the server's answers arrive, until done.
-	private static void Until(Func<bool> done)
-	{
-		Stopwatch clock = Stopwatch.StartNew();
-		while (!done() && clock.ElapsedMilliseconds < 10000)
-		{
-			EngineLoop.Frame();
-			Thread.Sleep(10);
-		}
-		Assert.True(done());
 	}
 
 	// The backend paths the server was asked for since the given count of requests; analytics events

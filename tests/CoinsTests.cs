@@ -1,9 +1,6 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
-using System.IO;
 using System.Linq;
-using System.Threading;
 using com.adjust.sdk;
 using com.amazon.device.iap.cpt;
 using Host;
@@ -13,21 +10,11 @@ using ZalviZo;
 using static TestSteps;
 
 // Coins (issue 10): the counter, the coin shop and buying coins through each store.
-public class CoinsTests : IDisposable
+public class CoinsTests : GameTest
 {
-	private readonly string m_data = Path.Combine(Path.GetTempPath(), "wordfill-tests", Guid.NewGuid().ToString("N"));
-
 	public CoinsTests()
 	{
 		Server.StandInServer.Reset();
-		Server.StandInServer.Down = false;
-	}
-
-	public void Dispose()
-	{
-		Server.StandInServer.Down = false;
-		EngineLoop.Reset();
-		Directory.Delete(m_data, true);
 	}
 
 	// A fresh install of the build for the store ("webgl": the web build, whose store is Facebook's), once the
@@ -47,7 +34,6 @@ public class CoinsTests : IDisposable
 		}
 	}
 
-	private static int Coins => SaveDataManager.Instance.GetSaveDataModel().GetHardCurrency();
 	private static bool ShopOpen => UIPopupManager.Instance.IsCurrentlyShowingPopup;
 	private static string[] Labels => Shell.Reachable().Select(Shell.Label).ToArray();
 

@@ -13,16 +13,8 @@ using static TestSteps;
 
 // The maker's core classes (issue 3) as the booted game uses them: system loading, configuration,
 // named texts, popups, the pool and the encrypted save file.
-public class CoreTests : IDisposable
+public class CoreTests : GameTest
 {
-	private readonly string m_data = Path.Combine(Path.GetTempPath(), "wordfill-tests", Guid.NewGuid().ToString("N"));
-
-	public void Dispose()
-	{
-		EngineLoop.Reset();
-		Directory.Delete(m_data, true);
-	}
-
 	private Scene Start(string data = null)
 	{
 		Scene scene = Scene.Build(new HostOptions { DataDir = data ?? m_data });

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using Host;
 using UnityEngine;
@@ -10,19 +9,16 @@ using static TestSteps;
 
 // The debug menu (issue 17): drawn only in a debug build, blocks input while open, completes all levels
 // but the last, completes the level in play.
-public class DebugTests : IDisposable
+public class DebugTests : GameTest
 {
-	private readonly string m_data = Path.Combine(Path.GetTempPath(), "wordfill-tests", Guid.NewGuid().ToString("N"));
-
-	public void Dispose()
+	public override void Dispose()
 	{
 		// The input layers outlive a restart of the scene: a test that stopped with the panel open closes it.
 		if (DebugPanel.Instance != null && Fields.Get<bool>(DebugPanel.Instance, "m_isShowingPanel"))
 		{
 			DebugPanel.Instance.CloseDebugPanel();
 		}
-		EngineLoop.Reset();
-		Directory.Delete(m_data, true);
+		base.Dispose();
 	}
 
 	private void Start(bool debug)
@@ -37,10 +33,6 @@ public class DebugTests : IDisposable
 		EngineLoop.PressGui(label);
 		EngineLoop.RunUntilIdle();
 	}
-
-	private static string ActiveScreen => UIScreenManager.Instance.ActiveScreen.name;
-	private static SaveDataModel Save => SaveDataManager.Instance.GetSaveDataModel();
-	private static string Language => GameState.Instance.GetGameDataLanguageCode();
 
 	// Every board of the language with its pack, in the order of categories, packs and boards.
 	private static List<(BoardGroup pack, BoardTemplate board)> AllBoards()

@@ -1,10 +1,7 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
-using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
-using System.Threading;
 using Host;
 using UnityEngine;
 using Xunit;
@@ -15,23 +12,18 @@ using static TestSteps;
 
 // The daily gift and event sales (issue 11): the gift offered when due, chosen by AppConfig's rules, and what each
 // kind gives; a sale's popup shown while its conditions hold, once per its wait. Times are set in the game's save.
-public class GiftTests : IDisposable
+public class GiftTests : GameTest
 {
-	private readonly string m_data = Path.Combine(Path.GetTempPath(), "wordfill-tests", Guid.NewGuid().ToString("N"));
-
 	public GiftTests()
 	{
 		Server.StandInServer.Reset();
-		Server.StandInServer.Down = false;
 	}
 
-	public void Dispose()
+	public override void Dispose()
 	{
-		Server.StandInServer.Down = false;
-		EngineLoop.Reset();
+		base.Dispose();
 		// The backend forgets the player, whose coins the next test's login would find.
 		Server.StandInServer.Reset();
-		Directory.Delete(m_data, true);
 	}
 
 	// A fresh install, once the backend has sent its catalogue and the coin wallet (unless it is down).
@@ -56,9 +48,6 @@ public class GiftTests : IDisposable
 		Spitfire.CommerceMethods.CoinWalletRefreshedEvent -= count;
 	}
 
-	private static SaveDataModel Save => SaveDataManager.Instance.GetSaveDataModel();
-	private static int Coins => Save.GetHardCurrency();
-	private static string Popup => Shell.OpenPopup()?.name.Replace("(Clone)", "");
 	private static string[] Texts => Shell.OpenPopup().GetComponentsInChildren<tk2dTextMesh>().Select(t => t.text).Where(t => t != "").ToArray();
 	private static string Label(string item) => Shell.Label(Shell.Reachable().First(i => i.name == item));
 	private static bool Bought(string product) => Server.StandInServer.Received().Any(r => r.Key.StartsWith("api/commerce/purchase") && r.Value.Contains("\"name\":\"" + product + "\""));

@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
-using System.IO;
 using System.Linq;
 using System.Threading;
 using Host;
@@ -11,22 +9,18 @@ using ZalviZo;
 using static TestSteps;
 
 // Hints (issue 9): the hint button buys a hint from the backend for its coin cost and fills a square of the selected word.
-public class HintTests : IDisposable
+public class HintTests : GameTest
 {
-	private readonly string m_data = Path.Combine(Path.GetTempPath(), "wordfill-tests", Guid.NewGuid().ToString("N"));
-
 	public HintTests()
 	{
 		Server.StandInServer.Reset();
 	}
 
-	public void Dispose()
+	public override void Dispose()
 	{
-		EngineLoop.Reset();
-		Server.StandInServer.Down = false;
+		base.Dispose();
 		// The backend forgets the player, whose coins the next test's login would find.
 		Server.StandInServer.Reset();
-		Directory.Delete(m_data, true);
 	}
 
 	// The first level, once the backend has sent its catalogue and the coin wallet (offline: once the catalogue kept from the last run is read).
@@ -40,8 +34,6 @@ public class HintTests : IDisposable
 		Tap("Level");
 	}
 
-	private static SaveDataModel Save => SaveDataManager.Instance.GetSaveDataModel();
-	private static int Coins => Save.GetHardCurrency();
 	private static string HintLabel => Shell.Label(GameObject.Find("HintButton").GetComponent<tk2dUIItem>());
 	private static int HintsBought => Server.StandInServer.Received().Count(r => r.Key.StartsWith("api/commerce/purchase") && r.Value.Contains("\"name\":\"hint\""));
 

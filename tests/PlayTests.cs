@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using Host;
 using UnityEngine;
@@ -10,16 +9,8 @@ using static TestSteps;
 
 // Playing a level (issue 8): select words, type, take back, complete, next board, pack reward, progress kept.
 // The right letters come from the game itself: the letter each square is checked against (BoardTile.GetLetter).
-public class PlayTests : IDisposable
+public class PlayTests : GameTest
 {
-	private readonly string m_data = Path.Combine(Path.GetTempPath(), "wordfill-tests", Guid.NewGuid().ToString("N"));
-
-	public void Dispose()
-	{
-		EngineLoop.Reset();
-		Directory.Delete(m_data, true);
-	}
-
 	private void Start()
 	{
 		Scene.Build(new HostOptions { DataDir = m_data });
@@ -28,9 +19,6 @@ public class PlayTests : IDisposable
 		Save.SetTimeOfEvent("CROSS_PROMOTE", System.DateTime.UtcNow);
 	}
 
-	private static string ActiveScreen => UIScreenManager.Instance.ActiveScreen.name;
-	private static SaveDataModel Save => SaveDataManager.Instance.GetSaveDataModel();
-	private static string Language => GameState.Instance.GetGameDataLanguageCode();
 	private static BoardTemplate Template => Board.GetLoadedTemplate();
 	private static CategoryGroup Category(int i) => GameData.Instance.GetAllCategoryGroups()[i];
 

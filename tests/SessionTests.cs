@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Threading;
 using Host;
@@ -13,22 +12,12 @@ using static TestSteps;
 
 // Sessions (issue 14): interruption popups in order, with their waits and limit; a new session after a
 // long pause; local notifications scheduled on pause and cancelled on resume.
-public class SessionTests : IDisposable
+public class SessionTests : GameTest
 {
-	private readonly string m_data = Path.Combine(Path.GetTempPath(), "wordfill-tests", Guid.NewGuid().ToString("N"));
-
 	public SessionTests()
 	{
 		Server.StandInServer.Reset();
 	}
-
-	public void Dispose()
-	{
-		EngineLoop.Reset();
-		Directory.Delete(m_data, true);
-	}
-
-	private static SaveDataModel Save => SaveDataManager.Instance.GetSaveDataModel();
 
 	// Starts the game; an old player started more than an hour ago (the daily gift is due); with two
 	// levels complete the cross-promotion popup has a game to promote.

@@ -9,9 +9,8 @@ using ZalviZo;
 using static TestSteps;
 
 // Settings (issue 13): language, sound, support e-mail, rating prompt, quitting and back navigation.
-public class SettingsTests : IDisposable
+public class SettingsTests : GameTest
 {
-	private readonly string m_data = Path.Combine(Path.GetTempPath(), "wordfill-tests", Guid.NewGuid().ToString("N"));
 	private readonly List<string> m_told = new List<string>();
 
 	public SettingsTests()
@@ -19,11 +18,10 @@ public class SettingsTests : IDisposable
 		EngineLoop.Notice += m_told.Add;
 	}
 
-	public void Dispose()
+	public override void Dispose()
 	{
 		EngineLoop.Notice -= m_told.Add;
-		EngineLoop.Reset();
-		Directory.Delete(m_data, true);
+		base.Dispose();
 	}
 
 	private void Start(SystemLanguage phone = SystemLanguage.English)
@@ -38,10 +36,7 @@ public class SettingsTests : IDisposable
 		EngineLoop.RunUntilIdle();
 	}
 
-	private static string ActiveScreen => UIScreenManager.Instance.ActiveScreen.name;
-	private static string Popup => Shell.OpenPopup() == null ? null : Shell.OpenPopup().name.Replace("(Clone)", "");
 	private static string[] Labels => Shell.Reachable().Select(Shell.Label).ToArray();
-	private static SaveDataModel Save => SaveDataManager.Instance.GetSaveDataModel();
 	private static string Text(string key) => LanguageProvider.Instance.GetNamedTextImmediate(key);
 
 	[Fact]

@@ -15,31 +15,13 @@ using static TestSteps;
 
 // Facebook, Google Play Games and Parse (issue 16): login states, the picture, app requests, achievements,
 // messages and config.
-public class SocialTests : IDisposable
+public class SocialTests : GameTest
 {
-	private readonly string m_data = Path.Combine(Path.GetTempPath(), "wordfill-tests", Guid.NewGuid().ToString("N"));
 	private Scene m_scene;
-
-	public void Dispose()
-	{
-		EngineLoop.Reset();
-		Directory.Delete(m_data, true);
-	}
 
 	private void Start(string store = "googleplay", bool debug = false)
 	{
 		m_scene = Scene.Build(new HostOptions { DataDir = m_data, Store = store, Debug = debug });
-		EngineLoop.RunUntilIdle();
-	}
-
-	// Frames in step with real time until the condition holds (network answers come from other threads).
-	private static void Until(Func<bool> done)
-	{
-		for (Stopwatch clock = Stopwatch.StartNew(); !done() && clock.ElapsedMilliseconds < 5000;)
-		{
-			EngineLoop.Frame();
-			Thread.Sleep(5);
-		}
 		EngineLoop.RunUntilIdle();
 	}
 

@@ -8,23 +8,13 @@ using ZalviZo;
 using static TestSteps;
 
 // The start (issue 7): boot to the start screen, browse categories, packs and levels, keep the save.
-public class StartTests : IDisposable
+public class StartTests : GameTest
 {
-	private readonly string m_data = Path.Combine(Path.GetTempPath(), "wordfill-tests", Guid.NewGuid().ToString("N"));
-
-	public void Dispose()
-	{
-		EngineLoop.Reset();
-		Directory.Delete(m_data, true);
-	}
-
 	private void Start()
 	{
 		Scene.Build(new HostOptions { DataDir = m_data });
 		EngineLoop.RunUntilIdle();
 	}
-
-	private static string ActiveScreen => UIScreenManager.Instance.ActiveScreen.name;
 
 	private static void Back()
 	{

@@ -6,6 +6,7 @@ using System.Threading;
 using Host;
 using UnityEngine;
 using Xunit;
+using ZalviZo;
 
 // Steps the tests take through the host's scene.
 internal static class TestSteps
@@ -28,6 +29,12 @@ internal static class TestSteps
 		Shell.Tap(name);
 		EngineLoop.RunUntilIdle();
 	}
+
+	public static string ActiveScreen => UIScreenManager.Instance.ActiveScreen.name;
+	public static string Popup => Shell.OpenPopup()?.name.Replace("(Clone)", "");
+	public static SaveDataModel Save => SaveDataManager.Instance.GetSaveDataModel();
+	public static int Coins => Save.GetHardCurrency();
+	public static string Language => GameState.Instance.GetGameDataLanguageCode();
 
 	public static LoadedBoard Board => BoardManager.Instance.GetLoadedBoard();
 	public static BoardTemplate.Word Selected => Fields.Get<BoardTemplate.Word>(Board, "m_selectedWord");

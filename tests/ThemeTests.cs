@@ -1,23 +1,20 @@
 using System;
-using System.IO;
 using System.Linq;
 using System.Threading;
 using Host;
 using UnityEngine;
 using Xunit;
 using ZalviZo;
+using static TestSteps;
 
 // The themes (issue 12): the shop lists and previews themes, sells them for coins or all at once through the store.
-public class ThemeTests : IDisposable
+public class ThemeTests : GameTest
 {
-	private readonly string m_data = Path.Combine(Path.GetTempPath(), "wordfill-tests", Guid.NewGuid().ToString("N"));
-
 	// The backend account these tests spent from is not left to other tests.
-	public void Dispose()
+	public override void Dispose()
 	{
 		Server.StandInServer.Reset();
-		EngineLoop.Reset();
-		Directory.Delete(m_data, true);
+		base.Dispose();
 	}
 
 	// A fresh install: a new backend account with the starting coins.
@@ -75,8 +72,6 @@ public class ThemeTests : IDisposable
 	private static void Buy(string theme) => Tap(Fields.Get<tk2dUIItem>(Tile(theme), "m_buyButton"));
 
 	private static string Current => ThemeManager.Instance.GetCurrentTheme()?.name;
-
-	private static SaveDataModel Save => SaveDataManager.Instance.GetSaveDataModel();
 
 	private static bool Unlocked(string theme) => Save.IsThemeUnlocked(theme);
 
