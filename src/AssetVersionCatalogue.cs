@@ -464,7 +464,7 @@ public class AssetVersionCatalogue : Singleton<AssetVersionCatalogue>
 
                 yield return StartCoroutine(downloader);
 
-                if (downloader.Response.IsSuccess)
+                if (downloader.Response != null && downloader.Response.IsSuccess)
                 {
                     da.Status = "DONE";
 
@@ -500,7 +500,8 @@ public class AssetVersionCatalogue : Singleton<AssetVersionCatalogue>
 
                         bool loadedAsset = LoadAsset(da, true, true);
 
-                        if (loadedAsset)
+                        // An asset whose added callback rejected it has had its file deleted: it is not fetched again
+                        if (loadedAsset || !FileSystem.Provider.Exists(da.GetPath(), FileSystem.FileType.FileCacheHighImportance))
                         {                           
                             if (m_toDownload.Contains(da))
                             {
@@ -797,7 +798,7 @@ public class AssetVersionCatalogue : Singleton<AssetVersionCatalogue>
                 if (!result && !string.IsNullOrEmpty(da.GetPath()) && FileSystem.Provider.Exists(da.GetPath(), FileSystem.FileType.FileCacheHighImportance))
                 {
                     FileSystem.Provider.Delete(da.GetPath(), FileSystem.FileType.FileCacheHighImportance);
-                    m_cachedAssets.Remove(da);
+                    UnloadAsset(da, false, false);
                 }
 
                 // Call any delegates

@@ -218,7 +218,8 @@ public class DownloadableAsset : ParseObject
       }
       catch(Exception)
       {
-
+        UnityEngine.Object.Destroy(m_loadedTexture);
+        m_loadedTexture = null;
       }
     }
     else
@@ -231,8 +232,6 @@ public class DownloadableAsset : ParseObject
 
   public void DeRegisterLoadAsTexture()
   {
-    // This also runs after a failed load where the count was never raised, so the count can drop
-    // below zero.
     m_textureUsers -= 1;
 
     if (m_textureUsers <= 0)
@@ -311,7 +310,7 @@ public class DownloadableAsset : ParseObject
 		{
       byte[] data = FileSystem.Provider.ReadAllBytes(GetPath(), FileSystem.FileType.FileCacheHighImportance);
 			MemoryStream output = new MemoryStream();
-      GZipStream gz = new GZipStream(new MemoryStream(data), CompressionMode.Decompress);
+      using GZipStream gz = new GZipStream(new MemoryStream(data), CompressionMode.Decompress);
 
 			// Reads in chunks through the shared t_buffer until Read returns 0, so concurrent
 			// calls on the same asset would corrupt each other.

@@ -61,8 +61,8 @@ public class DownloadedTextureCache : ZalviZo.Singleton<DownloadedTextureCache>
 
 		/// <summary>
 		/// With redirect=false, the Graph response gives the image address under data.url. The
-		/// download is then polled from Update. Receivers are told the current m_loaded state
-		/// straight away.
+		/// download is then polled from Update, and stays loading until it ends. Receivers are told
+		/// straight away only of a texture already loaded, or of a failure.
 		/// </summary>
 		public void Loaded(IGraphResult result)
 		{
@@ -80,8 +80,10 @@ public class DownloadedTextureCache : ZalviZo.Singleton<DownloadedTextureCache>
 					
 					Singleton<DownloadedTextureCache>.Instance.AddToPollList(this);
 
-					m_loading = false;
-					SendToUsers();
+					if (m_loaded)
+					{
+						SendToUsers();
+					}
 				}
 				catch
 				{
@@ -270,9 +272,9 @@ public class DownloadedTextureCache : ZalviZo.Singleton<DownloadedTextureCache>
                 // finished.
                 if (!m_urlLoader.MoveNext())
                 {
-                    DebugLog.Log("DOWNLOADED TEX CACHE: " + m_urlLoader.Response.IsSuccess);
+                    DebugLog.Log("DOWNLOADED TEX CACHE: " + (m_urlLoader.Response != null && m_urlLoader.Response.IsSuccess));
 
-                    if (m_urlLoader.Response.IsSuccess)
+                    if (m_urlLoader.Response != null && m_urlLoader.Response.IsSuccess)
                     {
                         try
                         {
@@ -281,7 +283,9 @@ public class DownloadedTextureCache : ZalviZo.Singleton<DownloadedTextureCache>
                                 FileSystem.FileType.FileCacheLowImportance,
                                 m_urlLoader.Response.Data);
 
+                            Texture2D previous = m_texture;
                             m_texture = m_urlLoader.Response.DataAsTexture2D;
+                            GameObject.Destroy(previous);
 
                             if (m_texture.width > 16 && m_texture.height > 16)
                             {
@@ -295,7 +299,7 @@ public class DownloadedTextureCache : ZalviZo.Singleton<DownloadedTextureCache>
                         catch (System.Exception e)
                         {
                             DebugLog.Log(e);
-                            m_loaded = true;
+                            m_loaded = false;
                         }
                     }
 
@@ -305,6 +309,7 @@ public class DownloadedTextureCache : ZalviZo.Singleton<DownloadedTextureCache>
                     }
 
                     // In every finished case, the request is disposed and taken off the poll list.
+                    m_loading = false;
                     m_urlLoader.Dispose();
                     m_urlLoader = null;
                     Singleton<DownloadedTextureCache>.Instance.RemoveFromPollList(this);

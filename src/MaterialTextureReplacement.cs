@@ -23,6 +23,14 @@ public class MaterialTextureReplacement : MonoBehaviour
 		Refresh();
 	}
 	
+	void OnDestroy()
+	{
+		if(!Singleton<AssetVersionCatalogue>.Instance.Null())
+		{
+			Singleton<AssetVersionCatalogue>.Instance.OnAnyNewData -= Refresh;
+		}
+	}
+	
 	void OnApplicationPause(bool paused)
 	{
 		if(!paused)

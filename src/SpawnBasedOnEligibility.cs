@@ -38,6 +38,14 @@ public class SpawnBasedOnEligibility : MonoBehaviour
 		}
 	}
 
+	private void OnDestroy()
+	{
+		if ( m_refreshOnNewData && AssetVersionCatalogue.Instance != null )
+		{
+			AssetVersionCatalogue.Instance.OnAnyNewData -= RefreshIfDifferent;
+		}
+	}
+
 	private void OnEnable()
 	{
 		Refresh();

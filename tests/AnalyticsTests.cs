@@ -245,6 +245,30 @@ public class AnalyticsTests : GameTest
 	}
 
 	[Fact]
+	public void ADownloadThatCannotConnectIsRetriedAndOneTheGameRejectsIsNotFetchedAgain()
+	{
+		Start();
+		Until(() => Spitfire.UserMethods.LoggedIn);
+		Parse.ParseServer.PublishAssets();
+		AssetVersionCatalogue.Instance.RegisterForAsset("SpaceLevels", asset => false);
+		Func<int> bundleFetches = () => Server.StandInServer.Received().Count(r => r.Key == "content/android/SpaceLevels_1.bundle");
+		int fetched = bundleFetches();
+
+		// The device is offline when the session's downloads start, and online again a moment later.
+		Server.StandInServer.Stop();
+		NewSession();
+		EngineLoop.RunUntilIdle();
+		Server.StandInServer.Start();
+		Until(() => Cached("AppConfig").FileVersion == 2 && bundleFetches() > fetched);
+		EngineLoop.RunUntilIdle();
+
+		Assert.Equal(2, Cached("LanguageData").FileVersion);
+		Assert.Equal(fetched + 1, bundleFetches());
+		Assert.Null(Cached("SpaceLevels"));
+		Assert.Equal(3, Categories.Count);
+	}
+
+	[Fact]
 	public void AWithdrawnBundleIsDroppedAtTheNextCheckAndItsCategoryGoes()
 	{
 		Start();

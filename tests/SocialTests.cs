@@ -84,6 +84,26 @@ public class SocialTests : GameTest
 	}
 
 	[Fact]
+	public void APictureThatCannotBeFetchedWhileOfflineRaisesNoFault()
+	{
+		Start();
+		string picture = Scene.GraphHost + StandInPlayer.Me.Id + "/picture?width";
+		Server.UrlMap.Set(picture, "http://127.0.0.1:1/");
+		List<string> faults = new List<string>();
+		Application.LogCallback log = (text, trace, type) => { if (type == LogType.Exception) faults.Add(text); };
+		Application.logMessageReceivedThreaded += log;
+
+		Tap("FacebookLogin");
+		EngineLoop.RunFor(1f);
+		Application.logMessageReceivedThreaded -= log;
+		Server.UrlMap.Set(picture, m_scene.ServerUrl + "graph/" + StandInPlayer.Me.Id + "/picture?width");
+
+		Assert.Equal("LoggedIn", Shown(m_scene.FacebookPanel));
+		Assert.Null(Picture);
+		Assert.Empty(faults);
+	}
+
+	[Fact]
 	public void GooglePlaySignsInAtStartAndByButtonOnlyInTheGooglePlayBuild()
 	{
 		Start();
