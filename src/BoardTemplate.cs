@@ -342,10 +342,10 @@ public class BoardTemplate : ScriptableObject
 
 							charsDescribed += i;
 
-							if( charsDescribed - 1 < hasComma.Length )
+							if( charsDescribed > 0 && charsDescribed - 1 < hasComma.Length )
 							{
 								// Marks the last letter of each part, e.g. "3,4" marks indexes 2
-								// and 6.
+								// and 6; an empty part before any letter marks nothing.
 								hasComma[charsDescribed - 1] = true;
 							}
 						}
@@ -355,7 +355,7 @@ public class BoardTemplate : ScriptableObject
 					{
 						if( x < m_width && y < m_height && x >= 0 && y >= 0 )
 						{
-							if( grid[x, y].m_filled && grid[x, y].m_letter != letter )
+							if( grid[x, y].m_filled && char.ToLower( grid[x, y].m_letter ) != char.ToLower( letter ) )
 							{
 								grid[x, y].m_clashDetected = true;
 							}

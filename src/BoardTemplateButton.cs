@@ -28,10 +28,10 @@ public class BoardTemplateButton : MonoBehaviour
 
         // Progress that meets the template's completion rules but lacks the cached flag gets the
         // flag set, so later fast checks agree.
-        if (m_progress.IsComplete(m_template) && !m_progress.IsCompleteFast())
+        if (!solved && m_progress.IsComplete(m_template))
         {
             m_progress.Complete = true;
-            solved = true;
+            solved = m_isComplete = true;
         }
 
         m_solvedHierarchy.SetActive(solved);

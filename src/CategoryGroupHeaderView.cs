@@ -37,6 +37,7 @@ public class CategoryGroupHeaderView : MonoBehaviour
     private void RespawnSubObjects()
     {
         string languageId = GameState.Instance.GetGameDataLanguageCode();
+        int spawnedIndex = 0;
         for (int i = 0; i < m_group.BoardGroups.Length; ++i)
         {
             BoardGroup group = m_group.BoardGroups[i];
@@ -44,9 +45,9 @@ public class CategoryGroupHeaderView : MonoBehaviour
             {
                 GameObject groupObj = null;
 
-                if (i < m_spawnedObjects.Count)
+                if (spawnedIndex < m_spawnedObjects.Count)
                 {
-                    groupObj = m_spawnedObjects[i];
+                    groupObj = m_spawnedObjects[spawnedIndex];
                 }
                 else
                 {
@@ -58,11 +59,19 @@ public class CategoryGroupHeaderView : MonoBehaviour
                 BoardGroupButton button = groupObj.GetComponent<BoardGroupButton>();
                 button.SetUp(m_group, group, m_isUnlocked);
 
-                if (i >= m_spawnedObjects.Count)
+                if (spawnedIndex >= m_spawnedObjects.Count)
                 {
                     m_spawnedObjects.Add(groupObj);
                 }
+                spawnedIndex++;
             }
+        }
+
+        // Buttons left over from a category with more packs go back to the pool.
+        while (m_spawnedObjects.Count > spawnedIndex)
+        {
+            PoolManager.Instance.ReturnToPool(m_spawnedObjects[spawnedIndex]);
+            m_spawnedObjects.RemoveAt(spawnedIndex);
         }
 
         // Layout runs after every button is parented, so newly fetched children are placed too.

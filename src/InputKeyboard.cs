@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
+using System.Linq;
 using ZalviZo;
 
 /// <summary>
@@ -92,9 +93,8 @@ public class InputKeyboard : MonoBehaviour
 			m_descriptionText.text = string.Format(Singleton<LanguageProvider>.Instance.GetNamedTextImmediate(m_multipleWords), numWords, forWord.m_splitDescription);
 		}
 
-		// This comparer returns a random -1, 0 or 1, which shuffles the keys. It is not a
-		// consistent ordering, so the result is neither uniform nor stable between calls.
-		lettersToCreate.Sort(delegate(ToBuild a, ToBuild b) {return Random.Range(-1, 2);});
+		// Shuffles the keys by a random key drawn once for each, so the order is consistent.
+		lettersToCreate = lettersToCreate.OrderBy(tb => Random.Range(0, int.MaxValue)).ToList();
 
 		foreach(ToBuild tb in lettersToCreate)
 		{ 

@@ -62,13 +62,17 @@ public class BoardTemplateTests
 		across.m_splitDescription = "3,5";
 		var down = W("qyz", 0, 0, false);
 		down.m_splitDescription = "1,2";
-		var grid = Board(8, 3, across, down).GetGridRepresentation();
+		// A solution imported with a leading space describes an empty first part.
+		var leading = W("kwj", 2, 2, true);
+		leading.m_splitDescription = "0,3";
+		var grid = Board(8, 3, across, down, leading).GetGridRepresentation();
 
 		var horizontal = Enumerable.Range(0, 8).Where(x => grid[x, 0].m_hasCommaHorizontal);
 		Assert.Equal(new[] { 2 }, horizontal);
 		Assert.True(grid[0, 0].m_hasCommaVertical);
 		Assert.False(grid[0, 2].m_hasCommaVertical);
 		Assert.False(grid[0, 1].m_hasCommaVertical);
+		Assert.DoesNotContain(true, Enumerable.Range(0, 8).Select(x => grid[x, 2].m_hasCommaHorizontal));
 	}
 
 	[Fact]

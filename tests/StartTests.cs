@@ -83,4 +83,41 @@ public class StartTests : GameTest
 		Assert.False(Fields.Get<GameObject>(tiles[1], "m_lockedPlate").activeSelf);
 		Assert.Equal(new[] { "Level", "BackButton" }, Labels);
 	}
+
+	[Fact]
+	public void ALevelWithEverySquareSavedShowsSolvedThoughItsFlagIsNotStoredYet()
+	{
+		Start();
+		BoardGroup pack = GameData.Instance.GetAllCategoryGroups()[0].BoardGroups[0];
+		// A pack whose reward is taken is not checked board by board when its screen opens.
+		Save.GetBoardGroupProgress(pack).HasReceivedReward = true;
+		BoardTemplate board = pack.GetBoard(Language, 0);
+		BoardTemplateProgress progress = Save.GetLevelProgress(pack, board);
+		for (int x = 0; x < board.m_width; x++)
+			for (int y = 0; y < board.m_height; y++)
+				progress.CompletedSquares.Add(new BoardTemplateProgress.CompletedSquare { m_x = x, m_y = y });
+
+		Tap("PLAY");
+		Tap("Pack");
+		BoardTemplateButton[] tiles = UnityEngine.Object.FindObjectsOfType<BoardTemplateButton>();
+		Assert.True(Fields.Get<GameObject>(tiles[0], "m_solvedHierarchy").activeSelf);
+		Assert.Equal(new[] { "Level", "BackButton" }, Labels);
+	}
+
+	[Fact]
+	public void AReusedHeaderShowsOneButtonForEachPackOfItsNewCategoryValidForTheLanguage()
+	{
+		Start();
+		Tap("PLAY");
+		CategoryGroup animals = GameData.Instance.GetAllCategoryGroups()[0];
+		CategoryGroupHeaderView header = UnityEngine.Object.FindObjectsOfType<CategoryGroupHeaderView>().First(h => h.GetCategoryGroup() == animals);
+		BoardGroup noBoards = ScriptableObject.CreateInstance<BoardGroup>().Set("m_languageGroups", new BoardGroup.LanguageGroup[0]);
+
+		header.SetUp(ScriptableObject.CreateInstance<CategoryGroup>().Set("m_groups", new[] { animals.BoardGroups[1] }).Set("m_categoryTitle", animals.CategoryTitle), true);
+		Assert.Equal(new[] { "Pack [PACK 1 | 0 / 3]", "BackButton" }, Labels);
+		CategoryGroup category = ScriptableObject.CreateInstance<CategoryGroup>().Set("m_groups", new[] { noBoards, animals.BoardGroups[1] }).Set("m_categoryTitle", animals.CategoryTitle);
+		header.SetUp(category, true);
+		header.SetUp(category, true);
+		Assert.Equal(new[] { "Pack [PACK 2 | 0 / 3]", "BackButton" }, Labels);
+	}
 }
