@@ -88,13 +88,13 @@ public class DailyGiftBadge : MonoBehaviour {
 
     private string GetTimeRemainingText(TimeSpan timeRemaining, bool showFullTimeRemaining)
     {
-        // Days are dropped by every branch below; e.g. 1 day 2 hours shows "2h:0m".
+        // Hours are total hours, so 1 day 2 hours shows "26h:0m".
         string text = timeRemaining.ToString();
         if(showFullTimeRemaining)
         {
-            text = string.Format("{0}h:{1}m:{2}s", timeRemaining.Hours, timeRemaining.Minutes, timeRemaining.Seconds);
+            text = string.Format("{0}h:{1}m:{2}s", (int)timeRemaining.TotalHours, timeRemaining.Minutes, timeRemaining.Seconds);
         }
-        else if(timeRemaining.Hours < 1)
+        else if(timeRemaining.TotalHours < 1)
         {
             // Under 2 minutes seconds are shown, e.g. 90 s gives "1m:30s" and 45 s gives "45s";
             // from 2 minutes only minutes, e.g. "5m".
@@ -116,7 +116,7 @@ public class DailyGiftBadge : MonoBehaviour {
         }
         else
         {
-            text = string.Format("{0}h:{1}m", timeRemaining.Hours, timeRemaining.Minutes);
+            text = string.Format("{0}h:{1}m", (int)timeRemaining.TotalHours, timeRemaining.Minutes);
         }
         return text;
     }

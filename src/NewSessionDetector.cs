@@ -73,7 +73,7 @@ public class NewSessionDetector : Singleton< NewSessionDetector >
 			}
 
 			//if we want to alert if the day rolled over
-			if(timeBetweenSessions.TotalDays > 0)
+			if(DateTime.UtcNow.Date > previousSessionEndTime.Date)
 			{
 				if(OnNewDaySessionStart != null)
 				{

@@ -32,13 +32,17 @@ public class SaveDataModel {
     }
     m_hardCurrencySmartCounter.Set(m_cachedCoins, true, null);
     m_unlockedThemes = new List<string>();
-    // Keeps the cached coins and counter in step with wallet refreshes. The handler holds a
-    // reference to this model for as long as the event exists.
-    Spitfire.CommerceMethods.CoinWalletRefreshedEvent += obj => {
+    // Keeps the cached coins and counter in step with wallet refreshes. A newer model takes the
+    // handler over, so an older one is no longer updated or held.
+    Spitfire.CommerceMethods.CoinWalletRefreshedEvent -= s_walletRefreshed;
+    s_walletRefreshed = obj => {
       m_hardCurrencySmartCounter.Set((int)Spitfire.CommerceMethods.AvailableCoins, true, null);
       m_cachedCoins = (int)Spitfire.CommerceMethods.AvailableCoins;
     };
+    Spitfire.CommerceMethods.CoinWalletRefreshedEvent += s_walletRefreshed;
   }
+
+  private static Action<TorroVel.CommerceWallet> s_walletRefreshed;
 
   [JsonProperty]
   private Dictionary<string, BoardTemplateProgress> m_progressData = new Dictionary<string, BoardTemplateProgress>();
@@ -140,11 +144,11 @@ public class SaveDataModel {
         // Drops everything from the colon and closes the bracket again, for example
         // "pack[board:en-us" becomes "pack[board]".
         string board_cat = kvp.Key.Substring(0, kvp.Key.IndexOf(":")).ToLower() + "]";
-        var index = FindLanguageToken(kvp.Key);
+        var index = FindLanguageToken(board_cat);
         if (index != -1) { // Has a language code token we know about
-          // When a known code is also present, the code is cut from the full key instead, and the
-          // lower-cased colon form is discarded.
-          board_cat = kvp.Key.Substring(0, index) + kvp.Key.Substring(index + 3, (kvp.Key.Length - (index + 3)));
+          // When a known code is also present, the code is cut from that key too, for example
+          // "pack[board_en:en-us" becomes "pack[board]".
+          board_cat = board_cat.Substring(0, index) + board_cat.Substring(index + 3, (board_cat.Length - (index + 3)));
         }
         if (!fixedBoardDict.ContainsKey(board_cat)) {
           fixedBoardDict[board_cat] = kvp.Value;

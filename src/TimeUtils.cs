@@ -32,8 +32,7 @@ public static class TimeUtils
 
         int moonPhaseInt = GetDayOfLunarCycleForDate( dateToCheck );
 
-        // Day 0 never comes out of GetDayOfLunarCycleForDate, which starts at 1, so New is reached
-        // only through this default.
+        // Day 0 is the first day after the new moon.
         MoonPhases outputPhase = MoonPhases.New;
 
         if ( moonPhaseInt == 0 )
@@ -73,7 +72,7 @@ public static class TimeUtils
     }
 
     /// <summary>
-    /// Returns a day of the cycle from 1 to about 30.
+    /// Returns a day of the cycle from 0 to 29.
     /// </summary>
     public static int GetDayOfLunarCycleForDate( DateTime dateToCheck )
 	{
@@ -90,8 +89,8 @@ public static class TimeUtils
 		//Second since the last new moon
 		float positionInCurrentLunarMonth = (float)( dateToCheck - unixStartForMoon ).TotalSeconds % lunarMonthInSeconds;
 		
-		// The +1 makes the first day of the cycle 1, so 36 hours in gives 2.
-		return (int) Mathf.Floor( positionInCurrentLunarMonth / daysInSeconds ) + 1;
+		// Whole days since the new moon, so 36 hours in gives 1.
+		return (int) Mathf.Floor( positionInCurrentLunarMonth / daysInSeconds );
 	}
 
 	/// <summary>

@@ -54,11 +54,13 @@ public class SaveDataTests : IDisposable
 			"\"animalspack1_[animalspack1board1_en]\":{\"Complete\":false,\"TimeSpent\":1}," +
 			"\"animalspack1_[animalspack1board1_fr]\":{\"Complete\":true,\"TimeSpent\":2}," +
 			"\"animalspack1_[animalspack1board1_de]\":{\"Complete\":false,\"TimeSpent\":3}," +
-			"\"animalspack1_[animalspack1board2:en-us\":{\"Complete\":false,\"TimeSpent\":7}}}");
+			"\"animalspack1_[animalspack1board2:en-us\":{\"Complete\":false,\"TimeSpent\":7}," +
+			"\"AnimalsPack1_[AnimalsPack1Board3_fr:fr-FR\":{\"Complete\":false,\"TimeSpent\":9}}}");
 		var group = Named<BoardGroup>("AnimalsPack1");
 
 		Assert.Equal(2, model.GetLevelProgress(group, Board("AnimalsPack1Board1", "qxw")).TimeSpent);
 		Assert.Equal(7, model.GetLevelProgress(group, Board("AnimalsPack1Board2", "qzt")).TimeSpent);
+		Assert.Equal(9, model.GetLevelProgress(group, Board("AnimalsPack1Board3", "qzv")).TimeSpent);
 		Assert.Equal(1, model.GetNumberOfLevelsCompleted());
 	}
 }

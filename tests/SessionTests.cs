@@ -153,6 +153,23 @@ public class SessionTests : GameTest
 		Assert.Contains("[AssetVersionCatalogue] Game ready - checking for new versions", logged);
 	}
 
+	[Fact]
+	public void OnlyAResumeOnALaterDayStartsANewDay()
+	{
+		Start();
+		int days = 0;
+		NewSessionDetector.Instance.OnNewDaySessionStart += () => days++;
+
+		Pause(true);
+		Pause(false);
+		Assert.Equal(0, days);
+
+		Pause(true);
+		PlayerPrefs.SetString("LastSessionEnded", DateTime.UtcNow.AddDays(-1).Ticks.ToString());
+		Pause(false);
+		Assert.Equal(1, days);
+	}
+
 	private static List<int> Pending => JsonConvert.DeserializeObject<List<int>>(PlayerPrefs.GetString("AndroidPendingNotifications"));
 
 	// The game's notifications (the daily gift's reminder has its own title) since the pause.

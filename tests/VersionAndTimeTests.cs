@@ -36,4 +36,10 @@ public class VersionAndTimeTests
 		var time = new DateTime(2020, 3, 4, hour, 0, 0);
 		Assert.Equal(expected, time.IsTimeBetweenTwoTimes(TimeSpan.FromHours(start), TimeSpan.FromHours(end)));
 	}
+
+	[Fact]
+	public void TheDayOfANewMoonIsTheNewPhase()
+	{
+		Assert.Equal(MoonPhases.New, TimeUtils.GetMoonPhaseForDate(new DateTime(1970, 1, 7, 12, 0, 0)));
+	}
 }
