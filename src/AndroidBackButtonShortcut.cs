@@ -20,7 +20,10 @@ public class AndroidBackButtonShortcut : MonoBehaviour
         // The camera is found once from this object's layer, so a later layer change is not picked
         // up.
         tk2dCamera toolkitCam = tk2dCamera.CameraForLayer(gameObject.layer);
-        m_uiCamera = toolkitCam.GetComponent<tk2dUICamera>();
+        if (toolkitCam != null)
+        {
+            m_uiCamera = toolkitCam.GetComponent<tk2dUICamera>();
+        }
     }
     
     void Update()

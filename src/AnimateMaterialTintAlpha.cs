@@ -11,7 +11,9 @@ public class AnimateMaterialTintAlpha : MonoBehaviour {
 
 	private void OnEnable () {
 
-		m_rendererTintColor = m_renderer.material.GetColor(m_tintName);
+		if(m_renderer != null) {
+			m_rendererTintColor = m_renderer.material.GetColor(m_tintName);
+		}
 		Update();
 
 	}

@@ -64,13 +64,17 @@ public class ColorGroup : ScriptableObject
 
 		var hue = 0.0f;
 
-		// Strict comparisons send ties to the blue branch; a grey colour has max equal to min and
-		// divides by zero.
-		if( color.r > color.g && color.r > color.b )
+		// A grey colour, with max equal to min, has no hue and gets 0; ties go to the first
+		// channel holding the maximum.
+		if( max == min )
+		{
+			hue = 0.0f;
+		}
+		else if( color.r >= color.g && color.r >= color.b )
 		{
 			hue = ( color.g - color.b ) / ( max - min );
 		}
-		else if( color.g > color.r && color.g > color.b )
+		else if( color.g >= color.r && color.g >= color.b )
 		{
 			hue = 2.0f + ( color.b - color.r ) / ( max - min );
 		}

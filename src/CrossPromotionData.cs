@@ -109,8 +109,7 @@ public class CrossPromotionData {
         public string m_appStoreLinkUniversal;
 
         /// <summary>
-        /// The universal link takes priority; otherwise the Android link is used even on iOS, since
-        /// the iOS field is never read here.
+        /// The universal link takes priority; otherwise the link of the platform the game is built for.
         /// </summary>
         public string GetStoreLink()
         {
@@ -120,7 +119,11 @@ public class CrossPromotionData {
             }
             else
             {
+                #if UNITY_IOS
+                return m_appStoreLinkiOS;
+                #else
                 return m_appStoreLinkAndroid;
+                #endif
             }
         }
     }

@@ -26,6 +26,8 @@ public class ExpandBrainScale : MonoBehaviour
             m_smartCounter = null;
         }
         m_brainTransform.localScale = Vector3.one;
+        // A running expansion stops with the object, so it must not block the next one.
+        m_running = false;
     }
 
     /// <summary>

@@ -70,7 +70,7 @@ public class HashTests : MonoBehaviour {
 			variationTotal += Mathf.Abs( outcomes[ i ] - ( totalTrials / 100 ) );
 		}
 
-		DebugLog.Log( "MIN: " + min + " MAX: " + max + " VARIATION AVERAGE: " + ( variationTotal / totalTrials ) );
+		DebugLog.Log( "MIN: " + min + " MAX: " + max + " VARIATION AVERAGE: " + ( (float) variationTotal / totalTrials ) );
 	}
 	
 	// Update is called once per frame

@@ -8,7 +8,11 @@ public class PlatformSpecific : MonoBehaviour
 	// Use this for initialization
 	void Awake ()
 	{
-		// Active state follows only the Android flag.
+		// Active state follows the flag of the platform the game is built for.
+		#if UNITY_IOS
+		m_hierarchy.gameObject.SetActive(m_iOS);
+		#else
 		m_hierarchy.gameObject.SetActive(m_Android);
+		#endif
 	}
 }

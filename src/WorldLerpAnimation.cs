@@ -27,6 +27,9 @@ public class WorldLerpAnimation : MonoBehaviour {
 			Vector3 localPos = transform.parent.worldToLocalMatrix.MultiplyPoint(pos);
 			
 			transform.localPosition = localPos;
+			// Update holds the object here while it remains active.
+			m_localPosition = localPos;
+			m_targetPosition = pos;
 			m_doneFirst = true;
 			m_remainActive = remainActive;
 			return;
