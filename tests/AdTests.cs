@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using Host;
 using Newtonsoft.Json.Linq;
@@ -83,6 +84,30 @@ public class AdTests : GameTest
 		Assert.Equal(2, MoPubSince(told).Count(t => t == "showInterstitialAd " + AdUnit));
 	}
 
+	// A placement of another ad unit keeps its own state while the level-complete unit loads, shows and is dismissed.
+	[Fact]
+	public void APlacementHearsOnlyItsOwnAdUnit()
+	{
+		InterstitialPlacement other = new InterstitialPlacement { name = "other", adUnitId = "android-interstitial-other" };
+		other.SetupEventListeners();
+		try
+		{
+			other.IsReady = true;
+			OpenFirstLevel();
+			CompleteLevel();
+			Assert.True(other.IsReady);
+			other.IsReady = false;
+			int told = MoPub.Told.Count;
+			CompleteLevel();
+			Assert.Contains("interstitial loaded " + AdUnit, MoPubSince(told));
+			Assert.False(other.IsReady);
+		}
+		finally
+		{
+			other.RemoveEventListeners();
+		}
+	}
+
 	private static string CloseCoinShop()
 	{
 		Tap("CoinButton");
@@ -128,5 +153,19 @@ public class AdTests : GameTest
 		Assert.Equal((1u, 3u, 0u), (interval.TickCount, interval.TotalTickCount, interval.TodayImpressionCount));
 		interval.Shown();
 		Assert.Equal(1u, interval.TodayImpressionCount);
+
+		// Counters saved before the phone's region changed load after it.
+		CultureInfo culture = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+		try
+		{
+			interval = AdInterval.Create("test");
+			Assert.Equal((0u, 3u, 1u), (interval.TickCount, interval.TotalTickCount, interval.TodayImpressionCount));
+			Assert.Equal(DateTime.Now.Date, interval.LastImpressionDate.Date);
+		}
+		finally
+		{
+			CultureInfo.CurrentCulture = culture;
+		}
 	}
 }

@@ -83,6 +83,21 @@ public class BackendTests : GameTest
 		Assert.Equal(UserMethods.Player.userId, UserIdLastSent("commerce/getBalance"));
 	}
 
+	// A player kept from another phone (its data restored here) logs in with this phone's device id.
+	[Fact]
+	public void AKeptPlayerLogsInWithThisPhonesDeviceId()
+	{
+		Start();
+		TorroVel.SessionUser kept = UserMethods.Player;
+		kept.deviceId = "another-phone";
+		Methods.Persistence.Put("player", kept);
+
+		int count = StandInServer.Received().Count;
+		Start();
+		JObject login = JObject.Parse(StandInServer.Received().Skip(count).First(r => r.Key == "api/user/login").Value);
+		Assert.Equal((string)FirstSent("user/device")["user"]["deviceId"], (string)login["user"]["deviceId"]);
+	}
+
 	[Fact]
 	public void LevelStartAndCompleteReachTheServer()
 	{

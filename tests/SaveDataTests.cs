@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
 using Newtonsoft.Json;
 using UnityEngine;
 using Xunit;
@@ -60,5 +62,35 @@ public class SaveDataTests : IDisposable
 		Assert.Equal(2, model.GetLevelProgress(group, Board("AnimalsPack1Board1", "qxw")).TimeSpent);
 		Assert.Equal(7, model.GetLevelProgress(group, Board("AnimalsPack1Board2", "qzt")).TimeSpent);
 		Assert.Equal(1, model.GetNumberOfLevelsCompleted());
+	}
+
+	[Fact]
+	public void ASavedTimeComesBackWholeInAnotherCulture()
+	{
+		var model = new SaveDataModel();
+		var shown = new DateTime(2026, 12, 14, 8, 3, 30, 250, DateTimeKind.Utc);
+		model.InterstitialLastShownAt = shown;
+		string json = JsonConvert.SerializeObject(model);
+
+		CultureInfo saved = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+		try
+		{
+			DateTime read = JsonConvert.DeserializeObject<SaveDataModel>(json).InterstitialLastShownAt.Value;
+			Assert.Equal((shown, DateTimeKind.Utc), (read, read.Kind));
+		}
+		finally
+		{
+			CultureInfo.CurrentCulture = saved;
+		}
+	}
+
+	[Fact]
+	public void ADataSaverLoadsTheBytesWrittenAndNoMore()
+	{
+		var ms = new MemoryStream();
+		ms.Write(new byte[] { 1, 2, 3 }, 0, 3);
+		new ZalviZo.DataSaver("DataSaverTest").Save(ms);
+		Assert.Equal(new byte[] { 1, 2, 3 }, new ZalviZo.DataSaver("DataSaverTest").Load().ToArray());
 	}
 }

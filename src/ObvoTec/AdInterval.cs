@@ -1,5 +1,6 @@
 using UnityEngine;
 using System;
+using System.Globalization;
 using Newtonsoft.Json;
 
 namespace ObvoTec
@@ -48,9 +49,7 @@ namespace ObvoTec
 
 		public DateTime LastImpressionDate {
 			get {
-				// This parses with the current culture, which is the same culture that ToString
-				// used to write the value.
-				return DateTime.Parse(intervalData.lastImpressionDateString);
+				return ParseDate(intervalData.lastImpressionDateString);
 			}
 		}
 
@@ -69,16 +68,14 @@ namespace ObvoTec
 		public void Shown()
 		{
 			intervalData.tickCount = 0;
-			intervalData.lastImpressionDateString = DateTime.Now.ToString ();
+			intervalData.lastImpressionDateString = DateTime.Now.ToString ("o");
 
-			DateTime lastImpressionCountDate = DateTime.Parse (intervalData.todayImpressionCountDateString);
-			// Only DayOfYear is compared, so the same day number in a different year does not
-			// trigger a reset.
-			if (lastImpressionCountDate.DayOfYear != DateTime.Now.DayOfYear)
+			DateTime lastImpressionCountDate = ParseDate (intervalData.todayImpressionCountDateString);
+			if (lastImpressionCountDate.Date != DateTime.Now.Date)
 			{
 				AdSupport.Log ("Reset today impression counter for interval " + intervalId);
 
-				intervalData.todayImpressionCountDateString = DateTime.Now.ToString();
+				intervalData.todayImpressionCountDateString = DateTime.Now.ToString("o");
 				intervalData.todayImpressionCount = 0;
 			}
 
@@ -123,11 +120,11 @@ namespace ObvoTec
 
 				AdSupport.Log ("Loaded interval data with key: " + key + " and json: " + intervalDataJson);
 
-				DateTime todayImpressionCountDate = DateTime.Parse(intervalData.todayImpressionCountDateString);
+				DateTime todayImpressionCountDate = ParseDate(intervalData.todayImpressionCountDateString);
 
 				// On load, today's count is cleared if the stored day differs. The stored date is
 				// left as is until the next Shown.
-				if(todayImpressionCountDate.DayOfYear != DateTime.Now.DayOfYear)
+				if(todayImpressionCountDate.Date != DateTime.Now.Date)
 				{
 					AdSupport.Log ("Reset today impression counter for interval " + intervalId);
 
@@ -137,6 +134,18 @@ namespace ObvoTec
 				// Session ticks start at 0 on every load, which means every app launch.
 				intervalData.sessionTickCount = 0;
 			}
+		}
+
+		// Dates are written in the round-trip form, which reads back in any culture; text saved
+		// before that is read in the current culture.
+		static DateTime ParseDate(string dateString)
+		{
+			DateTime date;
+			if (DateTime.TryParseExact(dateString, "o", CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind, out date))
+			{
+				return date;
+			}
+			return DateTime.Parse(dateString);
 		}
 
 		[Serializable]
@@ -153,8 +162,8 @@ namespace ObvoTec
 			public AdIntervalData()
 			{
 				// MinValue makes the first check see a very long gap and a stale day.
-				lastImpressionDateString = DateTime.MinValue.ToString();
-				todayImpressionCountDateString = DateTime.MinValue.ToString();
+				lastImpressionDateString = DateTime.MinValue.ToString("o");
+				todayImpressionCountDateString = DateTime.MinValue.ToString("o");
 			}
 		}
 	}

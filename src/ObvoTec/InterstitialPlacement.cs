@@ -62,15 +62,13 @@ namespace ObvoTec {
     }
 
     private bool shouldHandleEventWithAdUnitId(string adUnitId) {
-      // This always returns true, so every instance reacts to events from every ad unit and sets
-      // only its own flag.
-      return true;
+      // Each instance reacts only to the events of its own ad unit.
+      return adUnitId == this.adUnitId;
     }
 
     private void OnInterstitialLoaded(string adUnitId = null) {
       if (shouldHandleEventWithAdUnitId(adUnitId)) {
         AdSupport.Log("Loaded ad with id " + this.adUnitId);
-        // Any load event marks this placement ready, whichever ad unit actually fired it.
         IsReady = true;
       }
     }

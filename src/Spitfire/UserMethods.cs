@@ -96,7 +96,7 @@ namespace Spitfire {
 		static void Login()
 		{
 			SessionUser user = AddPlayerDeviceId(Player);
-			QueueExecutor.QueueRequest(new RequestLogin() { user = Player, advertisingId = GetIOSAdvertisingId()},
+			QueueExecutor.QueueRequest(new RequestLogin() { user = user, advertisingId = GetIOSAdvertisingId()},
 			                           new RequestReceiver<SessionUser>((fetchedDeviceUser, error) => {
 				// Only the "unknown username" server error resets the player. Other errors are
 				// ignored. The reset user has userId 0, so the flow restarts with device login.

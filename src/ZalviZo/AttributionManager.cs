@@ -94,10 +94,13 @@ namespace ZalviZo
         // Use this for initialization
         void Start()
         {
+            #if UNITY_IOS
+            string appToken = m_appTokenIOS;
+            #else
             string appToken = m_appTokenAndroid;
+            #endif
 
-            // Sandbox when the build profile uses development servers, Production otherwise. The
-            // Android token is used in both.
+            // Sandbox when the build profile uses development servers, Production otherwise.
             if(Singleton<BuildConfig>.Instance.GetCurrentBuildProfile().m_useDevelopmentServers)
             {
                 AdjustConfig adjustConfigDevelopment = new AdjustConfig(appToken, AdjustEnvironment.Sandbox);

@@ -17,9 +17,7 @@ namespace ZalviZo {
 		
 		public void Save( MemoryStream ms )
 		{
-			// GetBuffer returns the whole backing array, including capacity past Length, so Load
-			// can return a longer stream than was written.
-			byte[] bArray64 = ms.GetBuffer();
+			byte[] bArray64 = ms.ToArray();
 			string b64 = System.Convert.ToBase64String(bArray64);
             PlayerPrefsWrapper.SetString(m_name, b64);
 				

@@ -16,6 +16,14 @@ namespace ZalviZo
 			Singleton<IAPOffers>.Instance.OnSuccessfulPurchaseMade += OnPurchase;
 		}
 
+		void OnDestroy()
+		{
+			if (Singleton<IAPOffers>.Instance != null)
+			{
+				Singleton<IAPOffers>.Instance.OnSuccessfulPurchaseMade -= OnPurchase;
+			}
+		}
+
 		/// <summary>
 		/// The first-purchase event goes through the once-only flag. The purchase event is tracked
 		/// on every purchase with revenue, bypassing the flag and Facebook.

@@ -11,8 +11,8 @@ namespace ZalviZo {
 	/// </summary>
 	public class ParseBatchFetchWaiter<T> where T : ParseObject {
 		
-		private bool m_finished;
-		private bool m_successful;
+		private volatile bool m_finished;
+		private volatile bool m_successful;
 		
 		public ParseBatchFetchWaiter( List<T> objectsToFetch, bool force ) {
 			// With force set, every object is refetched. Otherwise only objects without data are

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using Newtonsoft.Json;
 using UnityEngine;
 
@@ -21,8 +22,13 @@ namespace ZalviZo
 			{
 				if (!string.IsNullOrEmpty(m_dateString))
 				{
-					// Parses with the current culture, so it has to read the format written by
-					// ToString below.
+					// Written in the round-trip form below, which keeps the kind and every tick in
+					// any culture; text saved before that is read in the current culture.
+					DateTime date;
+					if (DateTime.TryParseExact(m_dateString, "o", CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind, out date))
+					{
+						return date;
+					}
 					return DateTime.Parse(m_dateString);
 				}
 				return null;
@@ -31,7 +37,7 @@ namespace ZalviZo
 			{
 				if (value.HasValue)
 				{
-					m_dateString = value.ToString();
+					m_dateString = value.Value.ToString("o");
 				}
 				else
 				{
