@@ -116,6 +116,65 @@ public class CoinsTests : GameTest
 		Assert.False(ShopOpen);
 	}
 
+	[Theory]
+	[InlineData("googleplay")]
+	[InlineData("amazon")]
+	public void AnOfferTheStoreDoesNotSellFailsAndLeavesTheStoreFreeForTheNext(string store)
+	{
+		Start(store);
+		IAPOffers.IAPResult? result = null;
+		IAPOfferType unsold = new IAPOfferType { UniqueProductID = "coins_unsold", AndroidProductID = "coins_unsold", AmazonProductID = "coins_unsold", isConsumable = true };
+		IAPOffers.Instance.PurchaseItem(unsold, (r, o, rd) => result = r, Spitfire.CommerceMethods.GetProductWithName("coins_small"));
+		Assert.Equal(IAPOffers.IAPResult.Failure, result);
+		Assert.False(IAPOffers.Instance.IsPurchaseInProgress());
+	}
+
+	// A paid purchase the game did not finish (the app stopped before it was consumed or fulfilled) is held by the
+	// store; the next resume awards it once and tells the store, so the pack can be bought again.
+	[Theory]
+	[InlineData("googleplay")]
+	[InlineData("amazon")]
+	public void AHeldPurchaseIsAwardedOnceOnResumeAndConfirmedToTheStore(string store)
+	{
+		Start(store);
+		List<string> awarded = new List<string>();
+		IAPOffers.Instance.OnSuccessfulPurchaseMade += (offer, receipt) => awarded.Add(receipt.TransactionIdentifier);
+		PayNext(store);
+		if (store == "googleplay")
+		{
+			GoogleIAB.purchaseProduct("coins_small", "");
+		}
+		else
+		{
+			AmazonIapV2Impl.Instance.Purchase(new SkuInput { Sku = "coins_small" });
+		}
+		EngineLoop.RunUntilIdle(1f);
+		for (int i = 0; i < 2; i++)
+		{
+			EngineLoop.Pause(true);
+			EngineLoop.Pause(false);
+			EngineLoop.RunFor(6f);
+		}
+		Assert.Single(awarded);
+		Assert.Contains(store == "googleplay" ? GoogleIAB.Told : AmazonIapV2Impl.Told, t => t.StartsWith("consume coins_small succeeded") || t.EndsWith(" FULFILLED"));
+
+		int coins = Coins;
+		Tap("CoinButton");
+		PayNext(store);
+		Tap("Pack");
+		Until(() => Coins == coins + 100);
+	}
+
+	[Fact]
+	public void BillingNotSupportedAtFirstIsRetriedUntilTheShopHasItsProducts()
+	{
+		Scene.Build(new HostOptions { DataDir = m_data });
+		GoogleIAB.TestBillingNotSupportedNextInit();
+		EngineLoop.RunFor(12f);
+		Assert.Contains("billing not supported", GoogleIAB.Told);
+		Assert.True(IAPOffers.Instance.HasReceivedItemData());
+	}
+
 	[Fact]
 	public void ATileOnSaleShowsBothPricesAndBuysTheSaleProductForThePacksCoins()
 	{

@@ -65,6 +65,12 @@ namespace ZalviZo
                     skuInput.Sku = m_currentlyPurchasing.AmazonProductID;
                     m_iapService.Purchase(skuInput);
                 }
+                else
+                {
+                    Dictionary<string, object> failureData = new Dictionary<string, object>();
+                    failureData.Add("reason", "No Valid Offer for " + offer.AmazonProductID);
+                    HandlePurchaseFailure(offer, failureData);
+                }
             }
         }
 
@@ -221,6 +227,22 @@ namespace ZalviZo
                 foreach (var receipt in gpur.Receipts)
                 {
                     DebugLog.Log("[IAPOfferProvider] Found Purchase Receipt for SKU: " + receipt.Sku + " - Product Type: " + receipt.ProductType);
+
+                    // Award the item and tell Amazon, as a purchase response would
+                    IAPOfferType offer = HasItems() ? OfferForProductID(receipt.Sku) : null;
+                    if (offer != null)
+                    {
+                        PurchaseResponse pr = new PurchaseResponse();
+                        pr.Status = "SUCCESSFUL";
+                        pr.AmazonUserData = gpur.AmazonUserData;
+                        pr.PurchaseReceipt = receipt;
+                        HandlePurchaseSuccess(offer, new IAPReceiptData(pr));
+
+                        NotifyFulfillmentInput notifyFulfillment = new NotifyFulfillmentInput();
+                        notifyFulfillment.ReceiptId = receipt.ReceiptId;
+                        notifyFulfillment.FulfillmentResult = "FULFILLED";
+                        m_iapService.NotifyFulfillment(notifyFulfillment);
+                    }
                 }
             }
         }

@@ -54,7 +54,7 @@ namespace ZalviZo
         public override void Setup(List<IAPOfferType> withOffers)        
         {       
             // Cancel any pending query inventory retry and query for the new offers
-            StopAllCoroutines();
+            StopCoroutine("WaitAndRetryProductQuery");
 
             if(withOffers != null && withOffers.Count > 0 && !IsProcessingPurchase())
             {
@@ -79,7 +79,7 @@ namespace ZalviZo
                 }                
                 else
                 {
-                    this.StartCoroutine(WaitAndRetryProductQuery());
+                    this.StartCoroutine("WaitAndRetryProductQuery");
                 }
             }
         }
@@ -96,8 +96,17 @@ namespace ZalviZo
                     return (ot.AndroidProductID == offer.AndroidProductID);
                 });                    
                                         
-                // call into GP to purchase product via SKU
-                GoogleIAB.purchaseProduct(m_purchaseInProgess.AndroidProductID, "abcdefg"); // need to supply a string to check against the returned receipt
+                if(m_purchaseInProgess != null)
+                {
+                    // call into GP to purchase product via SKU
+                    GoogleIAB.purchaseProduct(m_purchaseInProgess.AndroidProductID, "abcdefg"); // need to supply a string to check against the returned receipt
+                }
+                else
+                {
+                    var data = new Dictionary<string, object>();
+                    data.Add("reason", "No Valid Offer for " + offer.AndroidProductID);
+                    HandlePurchaseFailure(offer, data);
+                }
             }
             else
             {
@@ -163,7 +172,7 @@ namespace ZalviZo
                     // A purchase may have completed before the query inventory call, for example, the player pressed the purchase button
                     // before we had a valid SKU response. So if a purchase fails we try and get the latest inventory in order to cancel the purchase.
                     // i.e. set PurchaseInProgress to null
-                    this.StartCoroutine(WaitAndRetryProductQuery());
+                    this.StartCoroutine("WaitAndRetryProductQuery");
                 };
                 
                 GoogleIABManager.consumePurchaseSucceededEvent += purchaseInfo =>
@@ -188,13 +197,13 @@ namespace ZalviZo
                     {
                         DebugLog.Log("[IAPOfferProvider] Failed to Consume: " + m_purchaseInProgess.AndroidProductID + "(" + reason + "). Retrying..");
                         
-                        GoogleIAB.consumeProduct(m_purchaseInProgess.AndroidProductID);
+                        this.StartCoroutine(WaitAndRetryConsume(m_purchaseInProgess.AndroidProductID));
                     }
                     else
                     {
                         DebugLog.LogWarning("[IAPOfferProvider] Failed to Consume an <UNKNOWN> Product(" + reason + ")...");
 
-                        this.StartCoroutine(WaitAndRetryProductQuery());
+                        this.StartCoroutine("WaitAndRetryProductQuery");
                     }
                 };
                 
@@ -202,7 +211,7 @@ namespace ZalviZo
                 {
                     DebugLog.LogWarning("[IAPOfferProvider] query inventory failed: " + obj);
 
-                    this.StartCoroutine(WaitAndRetryProductQuery());         
+                    this.StartCoroutine("WaitAndRetryProductQuery");         
                 };
                 
                 // take in separate list as we may have retrieved pre-existing product."sandbox" purchases.
@@ -220,7 +229,7 @@ namespace ZalviZo
             // Called when resumed
             if(!paused && IsSupportedForCurrentPlatform())
             {
-                this.StartCoroutine(WaitAndRetryProductQuery());
+                this.StartCoroutine("WaitAndRetryProductQuery");
             }
         }
                
@@ -251,7 +260,7 @@ namespace ZalviZo
             }
             else
             {
-                this.StartCoroutine(WaitAndRetryProductQuery());
+                this.StartCoroutine("WaitAndRetryProductQuery");
             }
             
             // check for any existing purchases - should only be 3rd party purchases
@@ -272,6 +281,11 @@ namespace ZalviZo
                         {
                             IAPReceiptData receiptData = new IAPReceiptData(purchaseInfo);
                             HandlePurchaseSuccess(ot, receiptData);
+
+                            if(ot.isConsumable)
+                            {
+                                GoogleIAB.consumeProduct(ot.AndroidProductID);
+                            }
                         }
                         catch (Exception e)
                         {
@@ -295,6 +309,13 @@ namespace ZalviZo
             Setup(m_candidateOffers);
         }
         
+        IEnumerator WaitAndRetryConsume(string productId)
+        {
+            yield return new WaitForSeconds(m_retryDelay);
+
+            GoogleIAB.consumeProduct(productId);
+        }
+
         IEnumerator WaitAndRetryInit()
         {     
             yield return new WaitForSeconds(m_retryDelay);

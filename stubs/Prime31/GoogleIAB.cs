@@ -8,6 +8,7 @@ using UnityEngine;
 
 // The store answers a frame later. Its catalogue is GoogleIABPrices.json (sku -> priceAmountMicros, priceCurrencyCode).
 // A purchase is not paid unless a test called TestPayNextPurchase first; a paid purchase is held until consumed.
+// Billing is supported unless a test called TestBillingNotSupportedNextInit first.
 // The plugin's listeners are static and outlive a scene, so a rebuilt scene (a restart of the app) calls TestReset.
 public static class GoogleIAB
 {
@@ -16,9 +17,11 @@ public static class GoogleIAB
 	static Dictionary<string, GoogleSkuInfo> s_catalogue;
 	static bool s_initialised;
 	static bool s_payNext;
+	static bool s_unsupportedNext;
 	static int s_orders;
 
 	public static void TestPayNextPurchase() => s_payNext = true;
+	public static void TestBillingNotSupportedNextInit() => s_unsupportedNext = true;
 
 	// Forgets listeners, held purchases and what it was told, as a fresh install would have it.
 	public static void TestReset()
@@ -28,6 +31,7 @@ public static class GoogleIAB
 		Told.Clear();
 		s_initialised = false;
 		s_payNext = false;
+		s_unsupportedNext = false;
 	}
 
 	static Dictionary<string, GoogleSkuInfo> Catalogue
@@ -52,8 +56,15 @@ public static class GoogleIAB
 	public static void init(string publicKey)
 	{
 		Tell("init");
+		bool unsupported = s_unsupportedNext;
+		s_unsupportedNext = false;
 		Later.Run(() =>
 		{
+			if (unsupported)
+			{
+				Answer("billing not supported", () => GoogleIABManager.BillingNotSupported("Billing unavailable"));
+				return;
+			}
 			s_initialised = true;
 			GoogleIABManager.BillingSupported();
 		});
@@ -168,6 +179,7 @@ public static class GoogleIABManager
 	}
 
 	internal static void BillingSupported() => billingSupportedEvent?.Invoke();
+	internal static void BillingNotSupported(string error) => billingNotSupportedEvent?.Invoke(error);
 	internal static void QueryInventorySucceeded(List<GooglePurchase> held, List<GoogleSkuInfo> found) => queryInventorySucceededEvent?.Invoke(held, found);
 	internal static void QueryInventoryFailed(string error) => queryInventoryFailedEvent?.Invoke(error);
 	internal static void PurchaseSucceeded(GooglePurchase purchase) => purchaseSucceededEvent?.Invoke(purchase);
