@@ -68,6 +68,53 @@ public class SocialTests : GameTest
 	}
 
 	[Fact]
+	public void FieldRequestsAndAppRequestsAnswerTheirCallersAndKeepWhatWasLoaded()
+	{
+		List<StandInUser> friends = StandInPlayer.Friends.ToList();
+		try
+		{
+			Start();
+			Shell.Tap("FacebookLogin");
+			for (int frame = 0; FacebookManager.Instance.Profile == null; frame++)
+			{
+				Assert.True(frame < 100, "no profile");
+				EngineLoop.Frame();
+			}
+			FacebookProfileData me = FacebookManager.Instance.Profile.ProfileData;
+			Assert.False(me.HasData);
+			Assert.Null(me.ValueForField("name"));
+			Until(() => FacebookManager.Instance.HasInitialisedFriendList());
+
+			// A callback that asks for another field is called back for that one too.
+			bool called = false;
+			me.RequestField("picture", () => me.RequestField("currency", () => called = true));
+			Until(() => called);
+
+			// Friends keep their names when asked for a field; with no friends the callback comes at once.
+			int answered = 0;
+			FacebookFriendList list = FacebookManager.Instance.FriendList;
+			list.RequestFieldOnFriends("picture", () => answered++);
+			Until(() => answered == 1);
+			Assert.Equal("Robin Friend", list[friends[0].Id].Name);
+			StandInPlayer.Friends.Clear();
+			FacebookManager.Instance.StartCoroutine(list.RefreshFriendData());
+			EngineLoop.RunUntilIdle();
+			list.RequestFieldOnFriends("picture", () => answered++);
+			Assert.Equal(2, answered);
+
+			// A request to one who is no longer a friend fails with a plain text error: it is done, and failed.
+			FacebookAppRequestWaiter request = new FacebookAppRequestWaiter(new[] { friends[0].Id }, OGActionType.SEND, null, "Gift", "A gift for you");
+			Until(() => request.IsDone());
+			Assert.False(request.WasSuccess());
+		}
+		finally
+		{
+			StandInPlayer.Friends.Clear();
+			StandInPlayer.Friends.AddRange(friends);
+		}
+	}
+
+	[Fact]
 	public void ANewStartWithTheKeptLoginShowsThePictureFromDisk()
 	{
 		Start();

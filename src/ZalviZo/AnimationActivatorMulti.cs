@@ -74,6 +74,9 @@ namespace ZalviZo
         {
             if (this.m_animClipShow != null)
             {
+                // A hidden object is activated first, since its animations only run while it is active.
+                this.gameObject.SetActive(true);
+
                 if (this.gameObject.activeInHierarchy)
                 {
                     // Cancels any pending show or hide sequence, so an earlier hide cannot
@@ -219,12 +222,13 @@ namespace ZalviZo
 
             this.m_animation[index].Sample();
 
-            if (!this.m_boolValue)
+            // Only the last animation starts the wait for the whole group, so the callback runs once.
+            if (index == this.m_animation.Length - 1 && !this.m_boolValue)
             {
                 // we're animating off-screen
                 this.StartCoroutine(this.DeactivateWhenHidden(callback));
             }
-            else
+            else if (index == this.m_animation.Length - 1)
             {
                 // we're animating on-screen
                 this.StartCoroutine(this.CallbackWhenShown(callback));

@@ -113,8 +113,14 @@ namespace ZalviZo
 	        }
 	        else
 	        {
-	            // The error text is parsed as JSON, so a plain text error throws here.
-	            m_errorObject = JsonConvert.DeserializeObject<Dictionary<string, object>>(response.Error);
+	            // The error text may be plain text and not JSON, and then no error object is kept.
+	            try
+	            {
+	                m_errorObject = JsonConvert.DeserializeObject<Dictionary<string, object>>(response.Error);
+	            }
+	            catch (JsonException)
+	            {
+	            }
 	            DebugLog.LogWarning(response.Error);
 	        }
         

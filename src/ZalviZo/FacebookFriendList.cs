@@ -75,8 +75,7 @@ namespace ZalviZo
 	    }
 	
 	    /// <summary>
-	    /// The callback fires once every friend has answered, so with zero friends it is never
-	    /// called.
+	    /// The callback fires once every friend has answered, and at once with zero friends.
 	    /// </summary>
 	    public void RequestFieldOnFriends(string field, Action callback)
 	    {
@@ -84,6 +83,10 @@ namespace ZalviZo
 	        {
 	            var nFriends = m_friendData.Values.Count;
 	            var nProcessed = 0;
+	            if (nFriends == 0 && callback != null)
+	            {
+	                callback();
+	            }
 	            foreach (FacebookProfileData data in m_friendData.Values)
 	            {
 	                data.RequestField(field, delegate()

@@ -63,6 +63,7 @@ namespace ZalviZo
 	            // success it receives the response body and a null error.
 	            callback(didError ? string.Empty : objectCreationRequest.text, objectCreationRequest.error);
 	        }
+	        objectCreationRequest.Dispose();
 	    }
 
 	    private string GetURL()

@@ -43,14 +43,17 @@ namespace ZalviZo
         public bool IsBusy { get; private set; }
 
         /// <summary>
-        /// Needs HasData. A profile without "name" gives null.
+        /// Null before any data, and for a profile without "name".
         /// </summary>
         public string Name
         {
             get
             {
                 object data = null;
-                m_profile.TryGetValue("name", out data);
+                if (m_profile != null)
+                {
+                    m_profile.TryGetValue("name", out data);
+                }
                 return (string)data;
             }
         }
@@ -66,7 +69,10 @@ namespace ZalviZo
             get
             {
                 object id = null;
-                m_profile.TryGetValue("id", out id);
+                if (m_profile != null)
+                {
+                    m_profile.TryGetValue("id", out id);
+                }
                 return (string)id;
             }
         }
@@ -99,8 +105,9 @@ namespace ZalviZo
                 // Only one pending callback is kept, so a later request replaces an earlier one
                 // that has not fired yet.
                 m_refreshCallback = callback;
-                // Starting from a null list, requesting "picture" gives ",picture".
-                m_fields = m_fields + "," + field;
+                // A profile built from data has no list, so it starts from the fields it holds, and
+                // the refresh that replaces it keeps them.
+                m_fields = (m_fields == null ? string.Join(",", m_profile.Keys) : m_fields) + "," + field;
 
                 // @note: We can't know whether or not the profile data was indeed refreshed
                 // ...we MIGHT let them know if there is no data but that doesn't tell us
@@ -169,12 +176,13 @@ namespace ZalviZo
             {
                 DebugLog.Log("[FacebookProfileData] FB Error: " + response.Error);
                 IsBusy = false;
-                // Cleared after the call so each callback fires at most once, on error as well as
-                // on success.
+                // Cleared before the call so each callback fires at most once, on error as well as
+                // on success, and one that the callback itself requests is kept.
                 if (m_refreshCallback != null)
                 {
-                    m_refreshCallback();
+                    Action refreshCallback = m_refreshCallback;
                     m_refreshCallback = null;
+                    refreshCallback();
                 }
             }
             // Response is good!
@@ -195,8 +203,9 @@ namespace ZalviZo
                 // Send off any callbacks still waiting...
                 if (m_refreshCallback != null)
                 {
-                    m_refreshCallback();
+                    Action refreshCallback = m_refreshCallback;
                     m_refreshCallback = null;
+                    refreshCallback();
                 }
 
                 // Listeners hear only about successful refreshes, after the single callback has

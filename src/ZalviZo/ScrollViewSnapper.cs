@@ -85,6 +85,12 @@ namespace ZalviZo
 				}
 			}
 
+			// Without content there is nothing to snap to.
+			if(closestGo == null)
+			{
+				yield break;
+			}
+
 			float target = m_scrollView.scrollAxes == tk2dUIScrollableArea.Axes.XAxis ? closestGo.GetComponent<Transform>().localPosition.x : closestGo.GetComponent<Transform>().localPosition.y;
 			float originalValue = m_scrollView.Value;
 			// Converts an offset to the normalised Value: offset 200 with content 1000 and visible

@@ -105,9 +105,15 @@ namespace Facebook.Unity
 		}
 
 		// With no recipients given, the stand-in player picks all their friends; with none to pick, the dialog is cancelled.
+		// A recipient who is not a friend fails the request with a plain text error, as the SDK's dialogs do.
 		static void SendRequest(string message, IEnumerable<string> to, string data, string title, FacebookDelegate<IAppRequestResult> callback)
 		{
 			List<string> recipients = to != null ? to.ToList() : StandInPlayer.Friends.ConvertAll(f => f.Id);
+			if (recipients.Exists(r => !StandInPlayer.Friends.Exists(f => f.Id == r)))
+			{
+				Later.Run(() => callback(new Result(null, "Invalid recipient")));
+				return;
+			}
 			if (recipients.Count == 0)
 			{
 				Later.Run(() => callback(new Result("{\"cancelled\":true}", null, true)));
