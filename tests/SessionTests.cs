@@ -125,15 +125,17 @@ public class SessionTests : GameTest
 	}
 
 	[Fact]
-	public void AResumeAfterMoreThanTheMinimumGapStartsANewSession()
+	public void AResumeAfterMoreThanTheMinimumGapStartsANewSessionAndOnALaterDayANewDay()
 	{
 		Start();
-		int sessions = 0;
+		int sessions = 0, days = 0;
 		NewSessionDetector.Instance.OnNewSessionStart += () => sessions++;
+		NewSessionDetector.Instance.OnNewDaySessionStart += () => days++;
 
 		Pause(true);
 		Pause(false);
 		Assert.Equal(0, sessions);
+		Assert.Equal(0, days);
 
 		// The pause lasted 59 s, then 61 s; the minimum gap is 60 s.
 		Pause(true);
@@ -151,18 +153,6 @@ public class SessionTests : GameTest
 		Assert.Equal(1, sessions);
 		// The asset catalogue checks for new content again.
 		Assert.Contains("[AssetVersionCatalogue] Game ready - checking for new versions", logged);
-	}
-
-	[Fact]
-	public void OnlyAResumeOnALaterDayStartsANewDay()
-	{
-		Start();
-		int days = 0;
-		NewSessionDetector.Instance.OnNewDaySessionStart += () => days++;
-
-		Pause(true);
-		Pause(false);
-		Assert.Equal(0, days);
 
 		Pause(true);
 		PlayerPrefs.SetString("LastSessionEnded", DateTime.UtcNow.AddDays(-1).Ticks.ToString());
