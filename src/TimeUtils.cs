@@ -32,7 +32,7 @@ public static class TimeUtils
 
         int moonPhaseInt = GetDayOfLunarCycleForDate( dateToCheck );
 
-        // Day 0 is the first day after the new moon.
+        // Day 0, the first day since the new moon, is the New phase.
         MoonPhases outputPhase = MoonPhases.New;
 
         if ( moonPhaseInt == 0 )
