@@ -178,9 +178,9 @@ public class AnalyticsInterface : ZalviZo.Singleton<AnalyticsInterface>
         int index = 1;
         foreach (CategoryGroup group in levelData)
         {
-            foreach (BoardGroup group2 in group.BoardGroups)
+            foreach (BoardGroup pack in group.BoardGroups)
             {
-                if (group2 == boardGroup)
+                if (pack == boardGroup)
                 {
                     return index;
                 }
@@ -200,9 +200,9 @@ public class AnalyticsInterface : ZalviZo.Singleton<AnalyticsInterface>
         int index = 1;
         foreach (CategoryGroup group in levelData)
         {
-            foreach (BoardGroup group2 in group.BoardGroups)
+            foreach (BoardGroup pack in group.BoardGroups)
             {
-                if (group2 == boardGroup)
+                if (pack == boardGroup)
                 {
                     return index;
                 }
