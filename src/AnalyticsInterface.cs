@@ -95,7 +95,7 @@ public class AnalyticsInterface : ZalviZo.Singleton<AnalyticsInterface>
             eventData.Add("hintsUsed", hintsUsed);
             eventData.Add("timeSpent", timeSpent);
             eventData.Add("timeSpentThisTime", GameState.Instance.TimeSpentStaringAtCurrentBoardRightNow);
-            eventData.Add("lettersRemovedByDynamicDifficulty", (progress != null) ? (int)progress.NumLettersToRemove : 0);
+            eventData.Add("lettersRemovedByDynamicDifficulty", (progress != null) ? progress.NumLettersToRemove : 0);
             // This is the count from UseHint since the last OnLevelOpen, unlike "hintsUsed", which
             // is read from the saved progress.
             eventData.Add("hintsUsedThisLevel", m_hintsUsed);
@@ -103,7 +103,7 @@ public class AnalyticsInterface : ZalviZo.Singleton<AnalyticsInterface>
 
             // With no progress this serialises null, so the key holds the JSON text "null" rather
             // than an empty value.
-            string wordTaps = Newtonsoft.Json.JsonConvert.SerializeObject((progress != null) ? (object)progress.GetWordTaps() : null);
+            string wordTaps = Newtonsoft.Json.JsonConvert.SerializeObject((progress != null) ? progress.GetWordTaps() : null);
             eventData.Add("wordTaps", wordTaps);
 
             LoadedBoard loadedBoard = BoardManager.Instance.GetLoadedBoard();

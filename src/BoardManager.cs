@@ -29,7 +29,7 @@ public class BoardManager : Singleton<BoardManager> {
 	/// </summary>
 	public LoadedBoard CreateLoadedBoard (BoardGroup boardGroup, BoardTemplate boardTemplate) {
 	
-		GameObject loadedBoardGameObject = (GameObject) GameObject.Instantiate(m_loadedBoardPrefab);
+		GameObject loadedBoardGameObject = GameObject.Instantiate(m_loadedBoardPrefab);
 		BoardTemplateProgress progress = Singleton<SaveDataManager>.Instance.GetSaveDataModel().GetLevelProgress(boardGroup, boardTemplate);
 		
 		LoadedBoard loadedBoard = loadedBoardGameObject.GetComponent<LoadedBoard>();
