@@ -35,14 +35,14 @@ public class BoardGroup : ScriptableObject
 		{
 			if(lg.m_languageId == language)
 			{
-				int num = 0;
+				int templateCount = 0;
 				foreach(BoardTemplate bt in lg.m_boardTemplates)
 				{
 					if(bt != null)
-						num++;
+						templateCount++;
 				}
 
-				if(num > 0)
+				if(templateCount > 0)
 				{
 					hasSomething = true;
 					break;
