@@ -317,7 +317,7 @@ public class BoardTemplate : ScriptableObject
 			{
 				if( !word.m_hidden )
 				{
-					int commaNum = 0;
+					int letterIndex = 0;
 
 					var start = word.m_startLocation;
 					int dx = word.m_along ? 1 : 0;
@@ -362,30 +362,30 @@ public class BoardTemplate : ScriptableObject
 
 							grid[x, y].m_filled = true;
 							grid[x, y].m_letter = letter;
-							grid[x, y].m_letterIndex = commaNum;
+							grid[x, y].m_letterIndex = letterIndex;
 							grid[x, y].m_wordIndex.Add( wordNum );
 
 							if( word.m_along )
 							{
 								// The word's final letter never shows a separator, even though it
 								// always ends a part.
-								grid[x, y].m_hasCommaHorizontal = hasComma[commaNum] && !( commaNum == word.GetWord().Length - 1 );
+								grid[x, y].m_hasCommaHorizontal = hasComma[letterIndex] && !( letterIndex == word.GetWord().Length - 1 );
 							}
 							else
 							{
-								grid[x, y].m_hasCommaVertical = hasComma[commaNum] && !( commaNum == word.GetWord().Length - 1 );
+								grid[x, y].m_hasCommaVertical = hasComma[letterIndex] && !( letterIndex == word.GetWord().Length - 1 );
 							}
 
 							if( word.m_shown != null
-							    && word.m_shown.Length > commaNum )
+							    && word.m_shown.Length > letterIndex )
 							{
-								grid[x, y].m_isShown |= word.m_shown[commaNum];
+								grid[x, y].m_isShown |= word.m_shown[letterIndex];
 							}
 						}
 
 						x += dx;
 						y += dy;
-						commaNum++;
+						letterIndex++;
 					}
 				}
 
