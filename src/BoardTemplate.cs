@@ -369,11 +369,11 @@ public class BoardTemplate : ScriptableObject
 							{
 								// The word's final letter never shows a separator, even though it
 								// always ends a part.
-								grid[x, y].m_hasCommaHorizontal = hasComma[letterIndex] && !( letterIndex == word.GetWord().Length - 1 );
+								grid[x, y].m_hasCommaHorizontal = hasComma[letterIndex] && letterIndex != word.GetWord().Length - 1;
 							}
 							else
 							{
-								grid[x, y].m_hasCommaVertical = hasComma[letterIndex] && !( letterIndex == word.GetWord().Length - 1 );
+								grid[x, y].m_hasCommaVertical = hasComma[letterIndex] && letterIndex != word.GetWord().Length - 1;
 							}
 
 							if( word.m_shown != null
