@@ -461,17 +461,17 @@ public class BoardTemplate : ScriptableObject
 
 		char[,] grid_Cells = new char[m_width, m_height];
 
-		foreach( var word in grid.Elements( "cell" ) )
+		foreach( var cell in grid.Elements( "cell" ) )
 		{
-			var xValString = word.Attribute( "x" ).Value;
-			var yValString = word.Attribute( "y" ).Value;
+			var xValString = cell.Attribute( "x" ).Value;
+			var yValString = cell.Attribute( "y" ).Value;
 			var xVal = int.Parse( xValString ) - 1;
 			var yVal = int.Parse( yValString ) - 1;
 
-			if( word.Attribute( "solution" ) != null )
+			if( cell.Attribute( "solution" ) != null )
 			{
-				var wordString = word.Attribute( "solution" ).Value;
-				grid_Cells[xVal, yVal] = wordString[0];
+				var solution = cell.Attribute( "solution" ).Value;
+				grid_Cells[xVal, yVal] = solution[0];
 			}
 		}
 
@@ -559,10 +559,10 @@ public class BoardTemplate : ScriptableObject
 		if( fillInLetters )
 		{
 			m_words = newWords;
-			var gridThing = GetGridRepresentation();
+			var gridSquares = GetGridRepresentation();
 			var soloLetters = new List<BoardTemplate.GridSquare>();
 			int letterCount = 0;
-			foreach( var g in gridThing )
+			foreach( var g in gridSquares )
 			{
 				if( g != null
 				    && g.m_filled )
