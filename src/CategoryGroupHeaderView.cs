@@ -109,8 +109,8 @@ public class CategoryGroupHeaderView : MonoBehaviour
 
             foreach (GameObject groupObject in m_spawnedObjects)
             {
-                BoardGroupButton group = groupObject.GetComponent<BoardGroupButton>();
-                group.RefreshProgress(m_isUnlocked);
+                BoardGroupButton button = groupObject.GetComponent<BoardGroupButton>();
+                button.RefreshProgress(m_isUnlocked);
             }
         }
     }
