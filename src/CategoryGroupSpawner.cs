@@ -44,7 +44,7 @@ public class CategoryGroupSpawner : ScreenItemSpawner
     /// </summary>
     private IEnumerator Refresh(ActivatorCallback callback)
     {
-        List<CategoryGroup> group = GameData.Instance.GetAllCategoryGroups();
+        List<CategoryGroup> categoryGroups = GameData.Instance.GetAllCategoryGroups();
         bool previousCategoryGroupWasComplete = true;
         // Content stays inactive while headers are set up, then is reactivated before layout and
         // measuring.
@@ -53,9 +53,9 @@ public class CategoryGroupSpawner : ScreenItemSpawner
 
         int spawnedIndex = 0;
 
-        for (int cgIndex = 0; cgIndex < group.Count; ++cgIndex)
+        for (int cgIndex = 0; cgIndex < categoryGroups.Count; ++cgIndex)
         {
-            if (group[cgIndex].IsValidForLanguage(languageId))
+            if (categoryGroups[cgIndex].IsValidForLanguage(languageId))
             {
                 GameObject cgObj = null;
                 if (spawnedIndex < m_spawnedObjects.Count)
@@ -70,7 +70,7 @@ public class CategoryGroupSpawner : ScreenItemSpawner
 
                 Transform t = cgObj.GetComponent<Transform>();
                 t.parent = m_groupTransform;
-                CategoryGroup cg = group[cgIndex];
+                CategoryGroup cg = categoryGroups[cgIndex];
                 CategoryGroupHeaderView button = cgObj.GetComponent<CategoryGroupHeaderView>();
                 button.SetUp(cg, previousCategoryGroupWasComplete);
                 previousCategoryGroupWasComplete = cg.IsCompleteFast();
