@@ -89,8 +89,8 @@ public class CategoryGroupSpawner : ScreenItemSpawner
         }
 
         m_groupTransform.gameObject.SetActive(true);
-        FixedLayout layoutGrid = m_groupTransform.GetComponent<FixedLayout>();
-        layoutGrid.RepositionChildren();
+        FixedLayout layout = m_groupTransform.GetComponent<FixedLayout>();
+        layout.RepositionChildren();
         // Content length is measured after layout, so scrolling and ScrollToGroup use the final
         // size.
         m_scrollArea.ContentLength = m_scrollArea.MeasureContentLength();
