@@ -124,8 +124,7 @@ public class CategoryGroupSpawner : ScreenItemSpawner
                 {
                     Transform objectTransform = groupHeader.GetComponent<Transform>();
                     float objectYPos = Mathf.Abs(objectTransform.localPosition.y);
-                    float val = objectYPos / (m_scrollArea.ContentLength - m_scrollArea.VisibleAreaLength);
-                    m_scrollArea.Value = val;
+                    m_scrollArea.Value = objectYPos / (m_scrollArea.ContentLength - m_scrollArea.VisibleAreaLength);
                     break;
                 }
 
