@@ -328,8 +328,7 @@ public class DownloadableAsset : ParseObject
 				}
 			}
 
-      string result = Encoding.UTF8.GetString(output.ToArray()); 
-			return result;
+			return Encoding.UTF8.GetString(output.ToArray());
 		}
 
 		return FileSystem.Provider.ReadAllText(GetPath(), FileSystem.FileType.FileCacheHighImportance);
