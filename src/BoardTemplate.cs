@@ -317,7 +317,7 @@ public class BoardTemplate : ScriptableObject
 			{
 				if( !word.m_hidden )
 				{
-					int commaNum = 0;
+					int letterIndex = 0;
 
 					var start = word.m_startLocation;
 					int dx = word.m_along ? 1 : 0;
@@ -362,30 +362,30 @@ public class BoardTemplate : ScriptableObject
 
 							grid[x, y].m_filled = true;
 							grid[x, y].m_letter = letter;
-							grid[x, y].m_letterIndex = commaNum;
+							grid[x, y].m_letterIndex = letterIndex;
 							grid[x, y].m_wordIndex.Add( wordNum );
 
 							if( word.m_along )
 							{
 								// The word's final letter never shows a separator, even though it
 								// always ends a part.
-								grid[x, y].m_hasCommaHorizontal = hasComma[commaNum] && !( commaNum == word.GetWord().Length - 1 );
+								grid[x, y].m_hasCommaHorizontal = hasComma[letterIndex] && letterIndex != word.GetWord().Length - 1;
 							}
 							else
 							{
-								grid[x, y].m_hasCommaVertical = hasComma[commaNum] && !( commaNum == word.GetWord().Length - 1 );
+								grid[x, y].m_hasCommaVertical = hasComma[letterIndex] && letterIndex != word.GetWord().Length - 1;
 							}
 
 							if( word.m_shown != null
-							    && word.m_shown.Length > commaNum )
+							    && word.m_shown.Length > letterIndex )
 							{
-								grid[x, y].m_isShown |= word.m_shown[commaNum];
+								grid[x, y].m_isShown |= word.m_shown[letterIndex];
 							}
 						}
 
 						x += dx;
 						y += dy;
-						commaNum++;
+						letterIndex++;
 					}
 				}
 
@@ -461,17 +461,17 @@ public class BoardTemplate : ScriptableObject
 
 		char[,] grid_Cells = new char[m_width, m_height];
 
-		foreach( var word in grid.Elements( "cell" ) )
+		foreach( var cell in grid.Elements( "cell" ) )
 		{
-			var xValString = word.Attribute( "x" ).Value;
-			var yValString = word.Attribute( "y" ).Value;
+			var xValString = cell.Attribute( "x" ).Value;
+			var yValString = cell.Attribute( "y" ).Value;
 			var xVal = int.Parse( xValString ) - 1;
 			var yVal = int.Parse( yValString ) - 1;
 
-			if( word.Attribute( "solution" ) != null )
+			if( cell.Attribute( "solution" ) != null )
 			{
-				var wordString = word.Attribute( "solution" ).Value;
-				grid_Cells[xVal, yVal] = wordString[0];
+				var solution = cell.Attribute( "solution" ).Value;
+				grid_Cells[xVal, yVal] = solution[0];
 			}
 		}
 
@@ -559,10 +559,10 @@ public class BoardTemplate : ScriptableObject
 		if( fillInLetters )
 		{
 			m_words = newWords;
-			var gridThing = GetGridRepresentation();
+			var gridSquares = GetGridRepresentation();
 			var soloLetters = new List<BoardTemplate.GridSquare>();
 			int letterCount = 0;
-			foreach( var g in gridThing )
+			foreach( var g in gridSquares )
 			{
 				if( g != null
 				    && g.m_filled )

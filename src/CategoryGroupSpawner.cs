@@ -44,7 +44,7 @@ public class CategoryGroupSpawner : ScreenItemSpawner
     /// </summary>
     private IEnumerator Refresh(ActivatorCallback callback)
     {
-        List<CategoryGroup> group = GameData.Instance.GetAllCategoryGroups();
+        List<CategoryGroup> categoryGroups = GameData.Instance.GetAllCategoryGroups();
         bool previousCategoryGroupWasComplete = true;
         // Content stays inactive while headers are set up, then is reactivated before layout and
         // measuring.
@@ -53,9 +53,9 @@ public class CategoryGroupSpawner : ScreenItemSpawner
 
         int spawnedIndex = 0;
 
-        for (int cgIndex = 0; cgIndex < group.Count; ++cgIndex)
+        for (int cgIndex = 0; cgIndex < categoryGroups.Count; ++cgIndex)
         {
-            if (group[cgIndex].IsValidForLanguage(languageId))
+            if (categoryGroups[cgIndex].IsValidForLanguage(languageId))
             {
                 GameObject cgObj = null;
                 if (spawnedIndex < m_spawnedObjects.Count)
@@ -70,7 +70,7 @@ public class CategoryGroupSpawner : ScreenItemSpawner
 
                 Transform t = cgObj.GetComponent<Transform>();
                 t.parent = m_groupTransform;
-                CategoryGroup cg = group[cgIndex];
+                CategoryGroup cg = categoryGroups[cgIndex];
                 CategoryGroupHeaderView button = cgObj.GetComponent<CategoryGroupHeaderView>();
                 button.SetUp(cg, previousCategoryGroupWasComplete);
                 previousCategoryGroupWasComplete = cg.IsCompleteFast();
@@ -89,8 +89,8 @@ public class CategoryGroupSpawner : ScreenItemSpawner
         }
 
         m_groupTransform.gameObject.SetActive(true);
-        FixedLayout layoutGrid = m_groupTransform.GetComponent<FixedLayout>();
-        layoutGrid.RepositionChildren();
+        FixedLayout layout = m_groupTransform.GetComponent<FixedLayout>();
+        layout.RepositionChildren();
         // Content length is measured after layout, so scrolling and ScrollToGroup use the final
         // size.
         m_scrollArea.ContentLength = m_scrollArea.MeasureContentLength();
@@ -124,8 +124,7 @@ public class CategoryGroupSpawner : ScreenItemSpawner
                 {
                     Transform objectTransform = groupHeader.GetComponent<Transform>();
                     float objectYPos = Mathf.Abs(objectTransform.localPosition.y);
-                    float val = objectYPos / (m_scrollArea.ContentLength - m_scrollArea.VisibleAreaLength);
-                    m_scrollArea.Value = val;
+                    m_scrollArea.Value = objectYPos / (m_scrollArea.ContentLength - m_scrollArea.VisibleAreaLength);
                     break;
                 }
 
