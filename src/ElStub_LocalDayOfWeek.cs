@@ -47,14 +47,14 @@ public class ElStub_LocalDayOfWeek : EligibilityConditionStub, EligibilityExpiry
 		int now = (int) DateTime.Now.DayOfWeek;
 		int desiredDay = statementShouldBeTrue ? conditionData.GetInt( 1 ) : conditionData.GetInt( 0 );
 
-		int daysUntilFormat = desiredDay - now;
-		if ( daysUntilFormat < 0 )
+		int daysUntilDesiredDay = desiredDay - now;
+		if ( daysUntilDesiredDay < 0 )
 		{
-			daysUntilFormat += 7;
+			daysUntilDesiredDay += 7;
 		}
 
 		// When the target day is today the result is tonight's midnight; if now is Wednesday (3)
 		// and the target is Monday (1), 5 days past tomorrow.
-		return ( DateTime.Now.Date.AddDays( 1 ) + TimeSpan.FromDays( daysUntilFormat ) ).ToUniversalTime();
+		return ( DateTime.Now.Date.AddDays( 1 ) + TimeSpan.FromDays( daysUntilDesiredDay ) ).ToUniversalTime();
 	}
 }
