@@ -28,7 +28,7 @@ public class EligibilityConclusionGiftRewardInfo
         {
             foreach (EligibilityAndValue eav in m_listOfResults)
             {
-                bool eligibile = true;
+                bool eligible = true;
 
                 // An entry with no conditions always matches, so it ends the search. Entries
                 // placed after it are unreachable.
@@ -36,12 +36,12 @@ public class EligibilityConclusionGiftRewardInfo
                 {
                     foreach (EligibilityCondition ec in eav.m_eligibiltyConditions)
                     {
-                        eligibile &= ec.GetIsValid();
+                        eligible &= ec.GetIsValid();
                     }
                 }
 
                 // List order is priority order; the break keeps the earliest match.
-                if (eligibile)
+                if (eligible)
                 {
                     result = eav.m_value;
                     break;
