@@ -25,8 +25,7 @@ public class ElStub_HasAllWallpapersUnlocked : EligibilityConditionStub
 {
     public override bool StatementIsTrue(EligibilityCondition conditionData)
     {
-        bool statementIsTrue = SaveDataManager.Instance.GetSaveDataModel().AreAllThemesUnlocked();
-        return statementIsTrue;
+        return SaveDataManager.Instance.GetSaveDataModel().AreAllThemesUnlocked();
     }
 }
 
