@@ -44,17 +44,17 @@ public class FixedLayout : LayoutController
 		totalDimensions.y = rows * m_cellDimensions.y + ((rows - 1) * m_cellPadding.y);
 
 		// Starts at -1 so the first active child gets index 0, and inactive children leave no gap.
-		int activeChildCount = -1;	// Get the index of active objects, not all objects
+		int activeChildIndex = -1;	// Get the index of active objects, not all objects
 
 		for(int i = 0; i < transform.childCount; i++)
 		{	
 			Transform t = transform.GetChild(i);
 			if(t.gameObject.activeSelf)
 			{
-				activeChildCount++;
+				activeChildIndex++;
 				
-				int column = activeChildCount % columns;
-				int row = activeChildCount / columns;
+				int column = activeChildIndex % columns;
+				int row = activeChildIndex / columns;
 
 				Vector3 position = Vector3.zero;
 				// This is the cell centre, with rows stacking downward from the origin; column 1
