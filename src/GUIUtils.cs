@@ -37,11 +37,9 @@ public static class GUIUtils
 		}
 
 		Vector3 scaleVector = new Vector3( scale, scale, 1.0f );
-		Matrix4x4 noRotation = Matrix4x4.TRS( Vector3.zero,
+		return Matrix4x4.TRS( Vector3.zero,
             Quaternion.identity,
 			scaleVector );
-
-		return noRotation;
 	}
 
 }
