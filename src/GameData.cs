@@ -114,8 +114,7 @@ public class GameData : Singleton<GameData>,  LoadableSystem
 		DownloadableAsset appConfig = Singleton<AssetVersionCatalogue>.Instance.GetAssetFromName("AppConfig");
 		if(appConfig != null && appConfig.FileVersion > m_appDataVersion)
 		{
-			string text = appConfig.GetText();
-			m_inGameGameConfig = JsonConvert.DeserializeObject<GameConfigDataIG>(text);
+			m_inGameGameConfig = JsonConvert.DeserializeObject<GameConfigDataIG>(appConfig.GetText());
 			Singleton<AppConfiguration>.Instance.LoadAppConfiguration(m_inGameGameConfig.m_gameConclusionData);		
 			Singleton<IAPOffers>.Instance.SetUpFromJson(m_inGameGameConfig.m_storePurchaseTypes);
 			Singleton<CurrencyManager>.Instance.SetUpFromJson(m_inGameGameConfig.m_currencyPurchases);
