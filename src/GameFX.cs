@@ -21,8 +21,7 @@ public class GameFX : Singleton<GameFX>
         GameObject go = m_usePooling ? Singleton<PoolManager>.Instance.GetFromPool(m_hintFXPrefab) : Instantiate(m_hintFXPrefab) as GameObject;
         go.transform.parent = m_fxHierarchy;
         go.transform.localScale = Vector3.one;
-        Vector3 originPos = start;
-        go.transform.position = originPos;
+        go.transform.position = start;
         go.transform.localRotation = Quaternion.identity;
         // Zeroes local z so the hint sits on the hierarchy's plane.
         go.transform.localPosition = new Vector3(go.transform.localPosition.x, go.transform.localPosition.y, 0.0f);
