@@ -241,10 +241,10 @@ public class GameState : Singleton<GameState>
             if (m_boardGroup.IsComplete(GetGameDataLanguageCode()))
             {
                 SaveDataModel saveData = Singleton<SaveDataManager>.Instance.GetSaveDataModel();
-                BoardGroupProgress boardGroupProcess = saveData.GetBoardGroupProgress(m_boardGroup);
-                if(!boardGroupProcess.HasReceivedReward)
+                BoardGroupProgress boardGroupProgress = saveData.GetBoardGroupProgress(m_boardGroup);
+                if(!boardGroupProgress.HasReceivedReward)
                 {
-                    boardGroupProcess.HasReceivedReward = true;
+                    boardGroupProgress.HasReceivedReward = true;
                 }
 
                 if (m_categoryGroup != null)
