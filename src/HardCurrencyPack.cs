@@ -87,9 +87,9 @@ public class HardCurrencyPack : MonoBehaviour
         string offerTextRef = m_currencyOfferToBuy.OfferText;
         // OfferText is a named-text key whose format string takes the coin amount as {0}.
         string offerDescription = string.Format(ZalviZo.Singleton<LanguageProvider>.Instance.GetNamedTextImmediate(offerTextRef), howMuchHardCurrencyForOffer);
-        foreach (tk2dTextMesh text in m_defaultDescriptionText)
+        foreach (tk2dTextMesh descriptionText in m_defaultDescriptionText)
         {
-            text.text = offerDescription.ToUpper();
+            descriptionText.text = offerDescription.ToUpper();
         }
 
         DailyGiftManager.ActiveOfferDetails dailyGiftDetails = ZalviZo.Singleton<DailyGiftManager>.Instance.IsShopCoinsBonusActive();
