@@ -68,7 +68,7 @@ public class InputKeyboard : MonoBehaviour
 		foreach(char c in lettersActive)
 		{
 			ToBuild tb = new ToBuild();
-			tb.m_c = c;
+			tb.m_character = c;
 			tb.m_isActive = true;
 			lettersToCreate.Add(tb);
 		}
@@ -76,7 +76,7 @@ public class InputKeyboard : MonoBehaviour
 		foreach(char c in lettersInactive)
 		{
 			ToBuild tb = new ToBuild();
-			tb.m_c = c;
+			tb.m_character = c;
 			tb.m_isActive = false;
 			lettersToCreate.Add(tb);
 		}
@@ -105,7 +105,7 @@ public class InputKeyboard : MonoBehaviour
 			gInstance.transform.localScale = Vector3.one;
 			InputLetter inputLetter = gInstance.GetComponent<InputLetter>();
 			m_createdLetters.Add(inputLetter);
-			inputLetter.SetUp(tb.m_c, this);
+			inputLetter.SetUp(tb.m_character, this);
 			inputLetter.Activate(tb.m_isActive);
 		}
 
@@ -175,7 +175,7 @@ public class InputKeyboard : MonoBehaviour
 
 	private class ToBuild
 	{
-		public char m_c;
+		public char m_character;
 		public bool m_isActive;
 	}
 }
