@@ -212,8 +212,7 @@ public class LanguagePackSelection : Singleton<LanguagePackSelection>, LoadableS
     public string GetSelectedLanguageUniqueId()
     {
     	if (m_loaded) {
-			string selection = Singleton<SaveDataManager>.Instance.GetSaveDataModel().GetLanguageSelection();
-    		return selection;
+			return Singleton<SaveDataManager>.Instance.GetSaveDataModel().GetLanguageSelection();
     	} else {
     		return GetAuto();
     	}
