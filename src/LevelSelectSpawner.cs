@@ -51,11 +51,11 @@ public class LevelSelectSpawner : CustomActivator
     /// </summary>
     private float GetT(int index)
     {
-        int j = index % m_numColumns;
-        int h = index / m_numColumns;
+        int column = index % m_numColumns;
+        int row = index / m_numColumns;
 
-        float vSplit = (float)h / (float)m_numRows;
-        float hSplit = (float)j / (float)(m_numColumns * m_numRows) * m_columnTransitionFactor;
+        float vSplit = (float)row / (float)m_numRows;
+        float hSplit = (float)column / (float)(m_numColumns * m_numRows) * m_columnTransitionFactor;
 
         return vSplit + hSplit;
     }
