@@ -74,7 +74,7 @@ public class LevelSelectSpawner : CustomActivator
     {
         // Stops any coroutines still running from an earlier Show before the grid is rebuilt.
         StopAllCoroutines();
-        var currentMainBoard = Singleton<GameState>.Instance.GetCurrentlySelectedBoardGroup();
+        var currentBoardGroup = Singleton<GameState>.Instance.GetCurrentlySelectedBoardGroup();
         var currentCategory = Singleton<GameState>.Instance.GetCurrentlySelectedCategoryGroup();
 
         m_spawnedObjects.ForEach(DestroyImmediate);
@@ -93,7 +93,7 @@ public class LevelSelectSpawner : CustomActivator
         // equals the number of groups.
         foreach (var boardGroup in currentCategory.BoardGroups)
         {
-            if (boardGroup == currentMainBoard)
+            if (boardGroup == currentBoardGroup)
                 break;
 
             sectionInCategoryNumber++;
@@ -104,7 +104,7 @@ public class LevelSelectSpawner : CustomActivator
 
         string languageCode = Singleton<GameState>.Instance.GetGameDataLanguageCode();
 
-        for (int i = 0; i < currentMainBoard.GetNumBoards(languageCode); ++i)
+        for (int i = 0; i < currentBoardGroup.GetNumBoards(languageCode); ++i)
         {
             GameObject go = Instantiate(m_levelSelectPrefab);
             Transform goTransform = go.GetComponent<Transform>();
