@@ -95,9 +95,9 @@ public class LoadedBoard : MonoBehaviour
 			// Remove at most max letters but keep at least min shown. For example, 20 filled, max
 			// 5, min 18 gives clamped 18 and removes 2.
 			int clamped = Mathf.Max(filledSquares - max, min);
-			int removeR = filledSquares - clamped;
+			int removeCount = filledSquares - clamped;
 
-			boardTemplateProgress.NumLettersToRemove = removeR;
+			boardTemplateProgress.NumLettersToRemove = removeCount;
 		}
 
 
