@@ -31,7 +31,7 @@ public class LocalNotificationWithEligibility {
 	public string GetAWordFromCurrentLevel(){
 		var allGroups = GameData.Instance.GetAllCategoryGroups();
 		
-		var langDestination = GameState.Instance.GetGameDataLanguageCode();
+		var languageCode = GameState.Instance.GetGameDataLanguageCode();
 		foreach (CategoryGroup categoryGroup in allGroups)
 		{
 			var groupSaveDataModel = SaveDataManager.Instance.GetSaveDataModel().GetCategoryGroupProgress(categoryGroup);
@@ -40,7 +40,7 @@ public class LocalNotificationWithEligibility {
 			}
 			
 			foreach (var boardGroup in categoryGroup.BoardGroups) {
-				foreach (var boardTemplate in boardGroup.GetBoardTemplates (langDestination)) {
+				foreach (var boardTemplate in boardGroup.GetBoardTemplates (languageCode)) {
 					var boardSaveDataModel = SaveDataManager.Instance.GetSaveDataModel().GetLevelProgress(boardGroup, boardTemplate);
 					if (boardSaveDataModel.IsComplete( boardTemplate )) {
 						continue;
