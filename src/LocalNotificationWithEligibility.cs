@@ -112,9 +112,7 @@ public class LocalNotificationWithEligibility {
 	}
 
 	public string GetTitleText() {
-		string returnText = ZalviZo.Singleton<LanguageProvider>.Instance.GetNamedTextImmediate( m_namedTextTitleKey );
-
-		return returnText;
+		return ZalviZo.Singleton<LanguageProvider>.Instance.GetNamedTextImmediate( m_namedTextTitleKey );
 	}
 
 	public int GetFlags() {
