@@ -150,18 +150,18 @@ public class ElStub_OfferReceivedXDaysAgoIs : EligibilityConditionStub
     {
         bool statementIsTrue = false;
 
-        DailyGiftManager.LockedInGift lg =
+        DailyGiftManager.LockedInGift claimedGift =
             SaveDataManager.Instance.GetSaveDataModel().GetDailyGiftClaimedXTimesAgo(conditionData.GetInt(0));
 
         // If there is no claim that many times back, as on a new save, the condition fails.
-        if (lg == null)
+        if (claimedGift == null)
         {
             return false;
         }
 
         // Compares the numeric enum value, so reordering GiftRewardType would break saved and
         // configured data.
-        statementIsTrue = (int)lg.m_giftType == conditionData.GetInt(1);
+        statementIsTrue = (int)claimedGift.m_giftType == conditionData.GetInt(1);
 
         return statementIsTrue;
     }
