@@ -51,11 +51,11 @@ public class LevelSelectSpawner : CustomActivator
     /// </summary>
     private float GetT(int index)
     {
-        int j = index % m_numColumns;
-        int h = index / m_numColumns;
+        int column = index % m_numColumns;
+        int row = index / m_numColumns;
 
-        float vSplit = (float)h / (float)m_numRows;
-        float hSplit = (float)j / (float)(m_numColumns * m_numRows) * m_columnTransitionFactor;
+        float vSplit = (float)row / (float)m_numRows;
+        float hSplit = (float)column / (float)(m_numColumns * m_numRows) * m_columnTransitionFactor;
 
         return vSplit + hSplit;
     }
@@ -74,7 +74,7 @@ public class LevelSelectSpawner : CustomActivator
     {
         // Stops any coroutines still running from an earlier Show before the grid is rebuilt.
         StopAllCoroutines();
-        var currentMainBoard = Singleton<GameState>.Instance.GetCurrentlySelectedBoardGroup();
+        var currentBoardGroup = Singleton<GameState>.Instance.GetCurrentlySelectedBoardGroup();
         var currentCategory = Singleton<GameState>.Instance.GetCurrentlySelectedCategoryGroup();
 
         m_spawnedObjects.ForEach(DestroyImmediate);
@@ -93,7 +93,7 @@ public class LevelSelectSpawner : CustomActivator
         // equals the number of groups.
         foreach (var boardGroup in currentCategory.BoardGroups)
         {
-            if (boardGroup == currentMainBoard)
+            if (boardGroup == currentBoardGroup)
                 break;
 
             sectionInCategoryNumber++;
@@ -104,7 +104,7 @@ public class LevelSelectSpawner : CustomActivator
 
         string languageCode = Singleton<GameState>.Instance.GetGameDataLanguageCode();
 
-        for (int i = 0; i < currentMainBoard.GetNumBoards(languageCode); ++i)
+        for (int i = 0; i < currentBoardGroup.GetNumBoards(languageCode); ++i)
         {
             GameObject go = Instantiate(m_levelSelectPrefab);
             Transform goTransform = go.GetComponent<Transform>();
