@@ -10,7 +10,7 @@ public class NewSessionDetector : Singleton< NewSessionDetector >
 	bool m_initialised = false;
 	bool m_wasPreviouslyPaused = false;
 
-	static string s_dialogPlayerPrefsKey = "LastSessionEnded";
+	static string s_lastSessionEndedKey = "LastSessionEnded";
 
 	public event System.Action OnNewSessionStart;
 	public event System.Action OnNewDaySessionStart;
@@ -53,17 +53,17 @@ public class NewSessionDetector : Singleton< NewSessionDetector >
 	void HandleEndSession()
 	{
 		// Stored as UTC ticks in decimal text so it can be parsed back with Convert.ToInt64.
-		PlayerPrefsWrapper.SetString(s_dialogPlayerPrefsKey, DateTime.UtcNow.Ticks.ToString()  );
+		PlayerPrefsWrapper.SetString(s_lastSessionEndedKey, DateTime.UtcNow.Ticks.ToString()  );
 	}
 
 	void CheckIfNewSessionStarted()
 	{ 
 		//if this is not the first time they've ever played (e.g. they have ended a previous session)
-		if(PlayerPrefsWrapper.HasKey(s_dialogPlayerPrefsKey) && !string.IsNullOrEmpty(PlayerPrefsWrapper.GetString(s_dialogPlayerPrefsKey)))
+		if(PlayerPrefsWrapper.HasKey(s_lastSessionEndedKey) && !string.IsNullOrEmpty(PlayerPrefsWrapper.GetString(s_lastSessionEndedKey)))
 		{
 			// Subtraction ignores DateTime.Kind, so comparing these ticks with UtcNow gives the
 			// real gap. Example: a 90 s gap with a 60 s minimum fires OnNewSessionStart.
-			DateTime previousSessionEndTime = new DateTime( Convert.ToInt64(PlayerPrefsWrapper.GetString(s_dialogPlayerPrefsKey)) );
+			DateTime previousSessionEndTime = new DateTime( Convert.ToInt64(PlayerPrefsWrapper.GetString(s_lastSessionEndedKey)) );
 			TimeSpan timeBetweenSessions = (DateTime.UtcNow - previousSessionEndTime);
 
 			//if we want to alert if a session began
