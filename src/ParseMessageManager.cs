@@ -38,22 +38,22 @@ public class ParseMessageManager : Singleton<ParseMessageManager> {
 			cloudParams.Add("versionNumber", VersionNumber.Instance.GetVersionFloatingPointNumber());
 			
 			
-			var pccc = new ParseCloudCallWaiter<List<object>>("fetchMessages", cloudParams);
-			while (pccc.IsDone () == false) {
+			var cloudCall = new ParseCloudCallWaiter<List<object>>("fetchMessages", cloudParams);
+			while (cloudCall.IsDone () == false) {
 				yield return null;
 			}
 			
-			if (pccc.IsError() == false) {
+			if (cloudCall.IsError() == false) {
 				// The list is replaced only when the fetch succeeds. On error the old messages
 				// stay, but cleanup and the event still run.
 				m_messages = new List<ParseMessage>();
 				
-				var receivedParseMessages = pccc.GetResult();
+				var receivedParseMessages = cloudCall.GetResult();
 				
-				foreach (var obj in receivedParseMessages) {
+				foreach (var receivedObject in receivedParseMessages) {
 					// Each result is cast to ParseMessage, which depends on the subclass
 					// registered in Start.
-					var pm = (ParseMessage)obj;
+					var pm = (ParseMessage)receivedObject;
 					DebugLog.Log("[ParseMessageManager] Got Message: "+pm);
 					
 					m_messages.Add(pm);
