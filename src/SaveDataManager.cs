@@ -29,22 +29,22 @@ public class SaveDataManager : ZalviZo.Singleton<SaveDataManager>, LoadableSyste
         if (GUILayout.Button("Complete All Levels up to last"))
         {
             var allcategories = ZalviZo.Singleton<GameData>.Instance.GetAllCategoryGroups();
-            for (int c0 = 0; c0 < allcategories.Count; c0++)
+            for (int categoryIndex = 0; categoryIndex < allcategories.Count; categoryIndex++)
             {
-                CategoryGroup cat = allcategories[c0];
-                for (int c1 = 0; c1 < cat.BoardGroups.Length;c1++)
+                CategoryGroup cat = allcategories[categoryIndex];
+                for (int groupIndex = 0; groupIndex < cat.BoardGroups.Length;groupIndex++)
                 {
-                    BoardGroup bg = cat.BoardGroups[c1];
+                    BoardGroup bg = cat.BoardGroups[groupIndex];
                     BoardTemplate[] all = bg.GetBoardTemplates(ZalviZo.Singleton<GameState>.Instance.GetGameDataLanguageCode());
-                    for (int c2 = 0; c2 < all.Length; c2++)
+                    for (int boardIndex = 0; boardIndex < all.Length; boardIndex++)
                     {
                         // Skips only the very last board of the last group in the last category,
                         // leaving exactly one level to play.
-                        if (c0 == allcategories.Count-1 && c1 == cat.BoardGroups.Length - 1 && c2 == all.Length - 1)
+                        if (categoryIndex == allcategories.Count-1 && groupIndex == cat.BoardGroups.Length - 1 && boardIndex == all.Length - 1)
                         {
                             continue;
                         }
-                        BoardTemplate t = all[c2];
+                        BoardTemplate t = all[boardIndex];
                         SaveDataManager.Instance.GetSaveDataModel().MarkLevelComplete(bg, t);
                     }
 
