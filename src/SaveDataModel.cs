@@ -35,7 +35,7 @@ public class SaveDataModel {
     // Keeps the cached coins and counter in step with wallet refreshes. A newer model takes the
     // handler over, so an older one is no longer updated or held.
     Spitfire.CommerceMethods.CoinWalletRefreshedEvent -= s_walletRefreshed;
-    s_walletRefreshed = obj => {
+    s_walletRefreshed = wallet => {
       m_hardCurrencySmartCounter.Set((int)Spitfire.CommerceMethods.AvailableCoins, true, null);
       m_cachedCoins = (int)Spitfire.CommerceMethods.AvailableCoins;
     };
@@ -133,7 +133,7 @@ public class SaveDataModel {
   /// language into one key, so progress carries across language settings.
   /// </summary>
   [ OnDeserialized ]
-  internal void OnDeserializingMethod(StreamingContext context) {
+  internal void OnDeserializedMethod(StreamingContext context) {
 
     m_hardCurrencySmartCounter.Set(GetHardCurrency(), true, null);
 
@@ -313,8 +313,8 @@ public class SaveDataModel {
 
   public void UpdateWordCompletion(BoardGroup bg, BoardTemplate bt, int timeIncrease, BoardTile[,] tiles) {
       if (bg != null) {
-          var gbData = GetLevelProgress(bg, bt);
-          gbData.UpdateProgress(timeIncrease, tiles);
+          var levelProgress = GetLevelProgress(bg, bt);
+          levelProgress.UpdateProgress(timeIncrease, tiles);
       }
   }
 
