@@ -63,26 +63,20 @@ public class StandardEncryptionFileSystem : FileSystemProvider
 			if (File.Exists(encryptedFilename))
 			{
 				byte[] encryptedData = File.ReadAllBytes(encryptedFilename);
-				byte[] decryptedData = Encryption.Decrypt (encryptedData, m_keyBytes, m_saltBytes);
-
-				return decryptedData;
+				return Encryption.Decrypt (encryptedData, m_keyBytes, m_saltBytes);
 			}
 			else if(File.Exists(encryptedOldLocation))
 			{
                 byte[] encryptedData = File.ReadAllBytes(encryptedOldLocation);
-                byte[] decryptedData = Encryption.Decrypt(encryptedData, m_keyBytes, m_saltBytes);
-
-                return decryptedData;
+                return Encryption.Decrypt(encryptedData, m_keyBytes, m_saltBytes);
 			}
             else if (File.Exists(filename))
             {
-                byte[] data = File.ReadAllBytes(filename);
-                return data;
+                return File.ReadAllBytes(filename);
             }
 			else
 			{
-				byte[] data = File.ReadAllBytes(oldLocation);
-				return data;
+				return File.ReadAllBytes(oldLocation);
 			}
 		}
 		else
@@ -100,8 +94,7 @@ public class StandardEncryptionFileSystem : FileSystemProvider
 	public override string ReadAllText( string filename, FileSystem.FileType fileType )
 	{
 		byte[] bytes = ReadAllBytes(filename, fileType);
-		string data = Encoding.UTF8.GetString(bytes);
-		return data;
+		return Encoding.UTF8.GetString(bytes);
 	}
 
 	/// <summary>
