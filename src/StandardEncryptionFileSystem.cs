@@ -139,8 +139,8 @@ public class StandardEncryptionFileSystem : FileSystemProvider
 
 			if(!exists)
 			{
-                string newLocation = GetOldLocation(filename);
-                return File.Exists(newLocation) || File.Exists(ModifyFilenameForEncryption(newLocation));
+                string oldLocation = GetOldLocation(filename);
+                return File.Exists(oldLocation) || File.Exists(ModifyFilenameForEncryption(oldLocation));
 			}
 			
 			return true;
