@@ -98,14 +98,14 @@ public partial class ThemeListDisplay : MonoBehaviour
     IEnumerator ScrollToPercent(float scrollPercent)
     {
         float originalValue = m_scrollableArea.Value;
-        float m_lerpTime = 0.20f;
+        float lerpDuration = 0.20f;
         float lerpTime = 0.0f;
         
         yield return new WaitForSeconds(0.2f);
 
-        while(lerpTime < m_lerpTime)
+        while(lerpTime < lerpDuration)
         {
-            m_scrollableArea.Value = Mathf.SmoothStep(originalValue, scrollPercent, lerpTime / m_lerpTime);
+            m_scrollableArea.Value = Mathf.SmoothStep(originalValue, scrollPercent, lerpTime / lerpDuration);
 
             lerpTime += Time.deltaTime;
 
