@@ -71,9 +71,9 @@ public class ThemedElement : MonoBehaviour
 
 		if(theme != null)
 		{
-			ThemeUISettings.ThemeElement newTheme = theme.m_themeSettings.GetThemeElementForType(m_elementType);
+			ThemeUISettings.ThemeElement themeElement = theme.m_themeSettings.GetThemeElementForType(m_elementType);
 			
-			if(newTheme != null)
+			if(themeElement != null)
 			{
 				// Only the first themed pass saves the material, so swapping theme to theme never
 				// stores a themed one.
@@ -82,14 +82,14 @@ public class ThemedElement : MonoBehaviour
 					m_previousMaterial = m_renderer.sharedMaterial;
 				}
 
-				if(newTheme.m_renderInTheme)
+				if(themeElement.m_renderInTheme)
 				{
 					ResourcesTextureCache.LoadedTextureAsset lta = null;
 					// The current shared material is passed as the cache key, which after an
 					// earlier theme is a cached themed material.
-					Material nm = ThemeManager.Instance.GetCachedMaterial(m_renderer.sharedMaterial, newTheme.m_replacementTextureName, newTheme.m_hueOffset, newTheme.m_lightnessOffset, newTheme.m_saturationOffset, out lta);
+					Material themedMaterial = ThemeManager.Instance.GetCachedMaterial(m_renderer.sharedMaterial, themeElement.m_replacementTextureName, themeElement.m_hueOffset, themeElement.m_lightnessOffset, themeElement.m_saturationOffset, out lta);
 					// Runs on the ThemeManager so the wait survives this object being deactivated.
-					ThemeManager.Instance.StartCoroutine(WaitToActivate(nm, lta));
+					ThemeManager.Instance.StartCoroutine(WaitToActivate(themedMaterial, lta));
 				}
 				else
 				{
