@@ -98,24 +98,24 @@ public static class TimeUtils
 	/// </summary>
 	public static DateTime? GetLowestValueOfTwoNullableDateTimes( DateTime? dateTime1, DateTime? dateTime2 )
 	{
-		DateTime? outout = null;
+		DateTime? lowest = null;
 
 		if ( dateTime1 != null && dateTime2 != null )
 		{
-			outout = dateTime1 != null && dateTime2 != null && dateTime1.Value < dateTime2.Value 
+			lowest = dateTime1 != null && dateTime2 != null && dateTime1.Value < dateTime2.Value 
 				? dateTime1 
 						: dateTime2;
 		}
 		else if ( dateTime1 != null)
 		{
-			outout = dateTime1;
+			lowest = dateTime1;
 		}
         else if (dateTime2 != null)
 		{
-			outout = dateTime2;
+			lowest = dateTime2;
 		}
 
-		return outout;
+		return lowest;
 	}
 
 	public static string[] GetMonthNamesAsArray()
