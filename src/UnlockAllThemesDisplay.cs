@@ -66,8 +66,8 @@ public class UnlockAllThemesDisplay : MonoBehaviour
 							{
 								// The time left until the sale ends; a sale with no expiry
 								// disables the timer instead.
-								var timeTaken = expiry.Value - System.DateTime.UtcNow;
-								m_countdownTimerDisplay.SetTimerText(timeTaken);
+								var timeLeft = expiry.Value - System.DateTime.UtcNow;
+								m_countdownTimerDisplay.SetTimerText(timeLeft);
 							}
 							else
 							{
