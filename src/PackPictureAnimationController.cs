@@ -155,11 +155,9 @@ public class PackPictureAnimationController : MonoBehaviour {
 			// the end, so the current picture lines up.
 			m_moveTransform.localPosition = new Vector3( m_pictureFixedLayout.GetBounds().x, 0f, 0f );
 		} else if ( currentIndex == lastBoardIndex ) {
-			Vector3 offset = new Vector3( -m_pictureFixedLayout.GetBounds().x, 0f, 0f );
-			m_moveTransform.localPosition = offset;
+			m_moveTransform.localPosition = new Vector3( -m_pictureFixedLayout.GetBounds().x, 0f, 0f );
 		} else {
-			Vector3 offset = Vector3.zero;
-			m_moveTransform.localPosition = offset;
+			m_moveTransform.localPosition = Vector3.zero;
 		}
 
 		for ( int i = 0; i < m_packPictures.Length; ++i ) {
