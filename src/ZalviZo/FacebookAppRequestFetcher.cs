@@ -72,7 +72,7 @@ namespace ZalviZo
 	    private void Start()
 	    {
 	        // Fires on both login and logout, and on logout the fetch reports an empty list.
-	        Singleton<FacebookManager>.Instance.OnLogInStateChanged += delegate(bool obj)
+	        Singleton<FacebookManager>.Instance.OnLogInStateChanged += delegate(bool loggedIn)
 	        {
 	            StartCoroutine(GetAppRequests());
 	        };

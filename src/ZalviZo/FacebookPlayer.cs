@@ -72,13 +72,13 @@ namespace ZalviZo
 	            if (values.ContainsKey("data"))
 	            {
 	                var list = values["data"] as List<object>;
-	                foreach (Dictionary<string, object> obj in list)
+	                foreach (Dictionary<string, object> entry in list)
 	                {
-	                    string permissionStr = (string)obj["permission"];
+	                    string permissionStr = (string)entry["permission"];
 	                    bool idMatches = (permissionStr == permissionId);
 	                    // A permission is only counted when its status is exactly "granted", so
 	                    // declined or expired entries return false.
-	                    bool isGranted = ((string)obj["status"] == "granted");
+	                    bool isGranted = ((string)entry["status"] == "granted");
                     
 	                    DebugLog.Log("[FacebookPlayer] Permission: " + permissionStr + ":[ matches: " + idMatches + ", granted: " + isGranted + "]");
 	                    if (idMatches && isGranted)

@@ -207,9 +207,9 @@ namespace ZalviZo
                     }
                 };
                 
-                GoogleIABManager.queryInventoryFailedEvent += obj =>
+                GoogleIABManager.queryInventoryFailedEvent += error =>
                 {
-                    DebugLog.LogWarning("[IAPOfferProvider] query inventory failed: " + obj);
+                    DebugLog.LogWarning("[IAPOfferProvider] query inventory failed: " + error);
 
                     this.StartCoroutine("WaitAndRetryProductQuery");         
                 };
