@@ -30,17 +30,17 @@ namespace ZalviZo
 		/// </summary>
 		void OnPurchase(IAPOfferType ot, IAPReceiptData rd)
 		{
-			AttributionEvent aae = Singleton<AttributionManager>.Instance.EventForName(m_onFirstPurchaseReference);
-			if(aae != null)
+			AttributionEvent firstPurchaseEvent = Singleton<AttributionManager>.Instance.EventForName(m_onFirstPurchaseReference);
+			if(firstPurchaseEvent != null)
 			{
-				Singleton<AttributionManager>.Instance.PostUniqueEvent(aae);
+				Singleton<AttributionManager>.Instance.PostUniqueEvent(firstPurchaseEvent);
 			}
 			
-			AttributionEvent aae2 = Singleton<AttributionManager>.Instance.EventForName(m_onPurchaseReference);
-			if(aae2 != null)
+			AttributionEvent purchaseEvent = Singleton<AttributionManager>.Instance.EventForName(m_onPurchaseReference);
+			if(purchaseEvent != null)
 			{
 				// send revenue event
-				var iapEvent = aae2.GetEvent();
+				var iapEvent = purchaseEvent.GetEvent();
 				iapEvent.setRevenue(ot.GetPrice(), Singleton<IAPOffers>.Instance.GetMainCurrencyType());
 				// Without receipt data, only the revenue is sent.
 				if (rd != null)
