@@ -92,7 +92,7 @@ namespace ZalviZo
                 DebugLog.Log("[GooglePlayServicesManager] ReportAchievementPercentageComplete: " + achievementId + " - " + progress + "%");
                 // Clamped after logging, so 150 is logged but reported as 100.
                 progress = Mathf.Clamp(progress, 0, 100);
-                Social.ReportProgress(achievementId, (double)progress, successCallback);
+                Social.ReportProgress(achievementId, progress, successCallback);
             }
             else if (successCallback != null)
             {
