@@ -21,7 +21,7 @@ namespace ZalviZo
         /// <summary>
         /// Stores 1 after a failed login and 0 after a successful one.
         /// </summary>
-        private static string s_attemptedLoginKey = "GooglePlayServices_didDeclineLogin";
+        private static string s_declinedLoginKey = "GooglePlayServices_didDeclineLogin";
 
         void Start()
         {
@@ -128,16 +128,16 @@ namespace ZalviZo
 
         private bool HasDeclinedLogIn()
         {
-            if (PlayerPrefsWrapper.HasKey(s_attemptedLoginKey))
+            if (PlayerPrefsWrapper.HasKey(s_declinedLoginKey))
             {
-                return PlayerPrefsWrapper.GetInt(s_attemptedLoginKey) == 1;
+                return PlayerPrefsWrapper.GetInt(s_declinedLoginKey) == 1;
             }
             return false;
         }
 
         private void SetDeclinedLogIn(bool didDecline)
         {
-            PlayerPrefsWrapper.SetInt(s_attemptedLoginKey, didDecline ? 1 : 0);
+            PlayerPrefsWrapper.SetInt(s_declinedLoginKey, didDecline ? 1 : 0);
         }
     }
 }
