@@ -85,7 +85,7 @@ namespace ZalviZo
 
                     if (delay != null)
                     {
-                        this.m_delay = delay.GetValueOrDefault();
+                        this.m_delay = delay.Value;
                     }
                     else
                     {
