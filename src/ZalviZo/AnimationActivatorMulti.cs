@@ -50,7 +50,7 @@ namespace ZalviZo
 
         private float m_delay;
 
-        private bool m_boolValue;
+        private bool m_showing;
 
         private bool m_enableColliders;
 
@@ -97,7 +97,7 @@ namespace ZalviZo
                         this.m_currentAnimationClip = this.m_animClipShow;
                     }
 
-                    this.m_boolValue = true;
+                    this.m_showing = true;
                     this.m_enableColliders = true;
                     this.m_audioEventValue = this.m_activateAudioEvent;
                     
@@ -137,7 +137,7 @@ namespace ZalviZo
                     // Zero is not negative, so a hide always starts at once and m_defaultDelay is
                     // ignored.
                     this.m_delay = 0.0f;
-                    this.m_boolValue = false;
+                    this.m_showing = false;
                     this.m_enableColliders = false;
                     this.m_audioEventValue = this.m_hideAudioEvent;
 
@@ -223,7 +223,7 @@ namespace ZalviZo
             this.m_animation[index].Sample();
 
             // Only the last animation starts the wait for the whole group, so the callback runs once.
-            if (index == this.m_animation.Length - 1 && !this.m_boolValue)
+            if (index == this.m_animation.Length - 1 && !this.m_showing)
             {
                 // we're animating off-screen
                 this.StartCoroutine(this.DeactivateWhenHidden(callback));
@@ -251,7 +251,7 @@ namespace ZalviZo
 
             // State and colliders change when the clip starts, not when it ends, so touch input
             // goes off as soon as a hide begins.
-            this.m_active = this.m_boolValue;
+            this.m_active = this.m_showing;
             this.EnableColliders(this.m_enableColliders);
 
             yield return null;
