@@ -22,21 +22,21 @@ namespace ZalviZo
         /// <param name="callback">Callback.</param>
 		public static void CustomActivate(this GameObject g, bool active, float? delay = null, ActivatorCallback callback = null)
 		{
-			CustomActivator deactivator = g.GetComponent<CustomActivator>();
+			CustomActivator activator = g.GetComponent<CustomActivator>();
 
-			if (deactivator != null)
+			if (activator != null)
 			{
 				if (active)
 				{
                     // Activated before Show, because the activator only animates when the object
                     // is active in the hierarchy.
                     g.SetActive(true);
-                    deactivator.Show(delay, callback);
+                    activator.Show(delay, callback);
 				}
 				else
 				{
                     // The object stays active here. The activator deactivates it once hidden.
-                    deactivator.Hide(callback);
+                    activator.Hide(callback);
 				}
 			}
 			else
@@ -73,11 +73,11 @@ namespace ZalviZo
 		{
 			// With an activator, its own flag is used instead of activeInHierarchy, so an object
 			// still waiting to show reads as inactive.
-			CustomActivator deactivator = g.GetComponent<CustomActivator>();
+			CustomActivator activator = g.GetComponent<CustomActivator>();
 
-			if (deactivator != null)
+			if (activator != null)
 			{
-				return deactivator.IsActive();
+				return activator.IsActive();
 			}
 			else
 			{
