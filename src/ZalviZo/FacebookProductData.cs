@@ -14,10 +14,10 @@ namespace ZalviZo
             public string CurrencyCode;
             public double Amount;
 
-            public PriceData(string cc, double a)
+            public PriceData(string currencyCode, double amount)
             {
-                CurrencyCode = cc;
-                Amount = a;
+                CurrencyCode = currencyCode;
+                Amount = amount;
             }
         }
 
