@@ -41,14 +41,14 @@ namespace ZalviZo
                 {
                     string currencyType = Singleton<IAPOffers>.Instance.GetMainCurrencyType();
 
-                    foreach (var i in (List<object>)priceData)
+                    foreach (var price in (List<object>)priceData)
                     {
                         object currency = null;
                         object amount = null;
 
                         // Grab the two pieces we care about
-                        if ((((Dictionary<string, object>)i).TryGetValue("currency", out currency)) &&
-                            (((Dictionary<string, object>)i).TryGetValue("amount", out amount)))
+                        if ((((Dictionary<string, object>)price).TryGetValue("currency", out currency)) &&
+                            (((Dictionary<string, object>)price).TryGetValue("amount", out amount)))
                         {
                             // We only care about one currency per Transaction, but let's store it all the same...
                             var convertedAmount = Convert.ToDouble(amount);
