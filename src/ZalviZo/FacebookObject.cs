@@ -135,8 +135,7 @@ namespace ZalviZo
 	    public override string ToString()
 	    {
 	        // The string includes the live access token.
-	        string finalStr = string.Format("[FacebookUserObject: URL:{0}, AccessToken:{1}, ObjectJSON:{2}, PrivacyJSON:{3}]", GetURL(), AccessToken.CurrentAccessToken.TokenString, GetObjectJSON(), GetPrivacyJSON());
-	        return finalStr;
+	        return string.Format("[FacebookUserObject: URL:{0}, AccessToken:{1}, ObjectJSON:{2}, PrivacyJSON:{3}]", GetURL(), AccessToken.CurrentAccessToken.TokenString, GetObjectJSON(), GetPrivacyJSON());
 	    }
 	}
 }
