@@ -69,7 +69,7 @@ namespace Spitfire {
 		static void CleanPlayerLogin()
 		{
 			SessionUser user = AddPlayerDeviceId(new SessionUser());
-			QueueExecutor.QueueRequest(new RequestDeviceLogin() { user = user, advertisingId = GetIOSAdvertisingId()},
+			QueueExecutor.QueueRequest(new RequestDeviceLogin() { user = user, advertisingId = GetAdvertisingId()},
 			                           new RequestReceiver<SessionUser>((fetchedDeviceUser, error) => {
 				if (error == null)
 				{
@@ -96,7 +96,7 @@ namespace Spitfire {
 		static void Login()
 		{
 			SessionUser user = AddPlayerDeviceId(Player);
-			QueueExecutor.QueueRequest(new RequestLogin() { user = user, advertisingId = GetIOSAdvertisingId()},
+			QueueExecutor.QueueRequest(new RequestLogin() { user = user, advertisingId = GetAdvertisingId()},
 			                           new RequestReceiver<SessionUser>((fetchedDeviceUser, error) => {
 				// Only the "unknown username" server error resets the player. Other errors are
 				// ignored. The reset user has userId 0, so the flow restarts with device login.
@@ -110,7 +110,7 @@ namespace Spitfire {
 			}));
 		}
 		
-		static String GetIOSAdvertisingId() {
+		static String GetAdvertisingId() {
 			return SpitfireUtils.GetAdvertisingIdentifier();
 		}
 		
