@@ -80,8 +80,8 @@ namespace Spitfire {
 				else 
 				{ 
 					QueueExecutor.QueueRequest(new RequestAutoRegister() { applicationSpecific = false, user = user},  
-					                                            new RequestReceiver<SessionUser>((autoUser, error2) => {
-						if (error2 == null)
+					                                            new RequestReceiver<SessionUser>((autoUser, registerError) => {
+						if (registerError == null)
 						{
 							Persistence.Put(PersistencePlayer, autoUser);
 							Login();
