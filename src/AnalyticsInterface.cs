@@ -144,9 +144,9 @@ public class AnalyticsInterface : ZalviZo.Singleton<AnalyticsInterface>
         }
 
         // Each gift getter returns an object or null, and only its presence is reported as a bool.
-        eventData.Add("CheaperHintsGiftActive", (DailyGiftManager.Instance.IsHintCoinLowerActive() != null) ? true : false);
-        eventData.Add("BonusCoinsFromPurchaseActive", (DailyGiftManager.Instance.IsShopCoinsBonusActive() != null) ? true : false);
-        eventData.Add("CheaperThemeGiftActive", (DailyGiftManager.Instance.IsThemePriceReducedActive() != null) ? true : false);
+        eventData.Add("CheaperHintsGiftActive", DailyGiftManager.Instance.IsHintCoinLowerActive() != null);
+        eventData.Add("BonusCoinsFromPurchaseActive", DailyGiftManager.Instance.IsShopCoinsBonusActive() != null);
+        eventData.Add("CheaperThemeGiftActive", DailyGiftManager.Instance.IsThemePriceReducedActive() != null);
 
         // Any failure while reading the asset catalogue is swallowed and the "AssetCatalogue" key
         // is left out, so the event is still sent.
