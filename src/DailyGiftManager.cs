@@ -259,21 +259,21 @@ public class DailyGiftManager : Singleton<DailyGiftManager>
         DateTime timeToReferenceFrom = SaveDataManager.Instance.GetSaveDataModel().GetDailyGiftLastClaimedTime();
 
         TimeSpan localTimeSpan = (DateTime.UtcNow - DateTime.Now);
-        DateTime nowTimeInDate = new DateTime(2000, 1, 1, 8, 0, 0);
-        DateTime nowTimeInUtc = nowTimeInDate + localTimeSpan;
+        DateTime referenceLocal = new DateTime(2000, 1, 1, 8, 0, 0);
+        DateTime referenceUtc = referenceLocal + localTimeSpan;
 
         // A claim time earlier than the reference (for example, never claimed) is clamped, so the
         // next gift falls one day after the reference, which is already in the past.
-        if (timeToReferenceFrom < nowTimeInUtc)
+        if (timeToReferenceFrom < referenceUtc)
         {
-            timeToReferenceFrom = nowTimeInUtc;
+            timeToReferenceFrom = referenceUtc;
         }
 
         // Truncates to whole days, so a claim 3.4 days after the reference yields 3 and the next
         // gift falls at the start of day 4.
-        int numberOfDays = (int) (timeToReferenceFrom - nowTimeInUtc).TotalDays;
+        int numberOfDays = (int) (timeToReferenceFrom - referenceUtc).TotalDays;
 
-        DateTime timeOfGift = nowTimeInUtc + TimeSpan.FromDays(numberOfDays + 1);
+        DateTime timeOfGift = referenceUtc + TimeSpan.FromDays(numberOfDays + 1);
         return timeOfGift;
     }
 
