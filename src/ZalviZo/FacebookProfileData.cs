@@ -159,14 +159,7 @@ namespace ZalviZo
 
         public override string ToString()
         {
-            return string.Format("[FacebookProfileData: HasData={0}, IsBusy={1}, Name={2}, Id={3}, RawId={4}]", new object[]
-            {
-                this.HasData,
-                this.IsBusy,
-                this.Name,
-                this.Id,
-                this.RawId
-            });
+            return string.Format("[FacebookProfileData: HasData={0}, IsBusy={1}, Name={2}, Id={3}, RawId={4}]", this.HasData, this.IsBusy, this.Name, this.Id, this.RawId);
         }
 
         private void GetProfileDataCallback(IGraphResult response)
